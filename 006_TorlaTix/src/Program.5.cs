@@ -46,7 +46,6 @@ using AAM_DATA;
 using static PelvatraUrgentMessage.PelvatraUrgentMessage;
 using PelvatraPrerequisiteTest;
 using nsoftware.IPWorks;
-using static nsoftware.IPWorks.Wshttps;
 using SIEMHELPER = RalriTor.SIEM_ADHelper;
 using System.Data.Entity.Core.Metadata.Edm;
 using System.Runtime.CompilerServices;
