@@ -85,7 +85,7 @@ namespace GaldeZa.Services
                     EmailAddress = new Microsoft.Graph.Models.EmailAddress
                     {
                         Address = senderAddress,
-                        Name = useOriginalSender ? GetDisplayName(from) : _fromDisplayName
+                        Name = useOriginalSender ? mimeMessage.From.Mailboxes.FirstOrDefault(m => m.Address.Equals(originalSender, StringComparison.OrdinalIgnoreCase))?.Name : _fromDisplayName
                     }
                 }
             };
@@ -240,6 +240,12 @@ namespace GaldeZa.Services
                 // If we get an error using the original sender, try falling back to default
                 if (useOriginalSender)
                 {
+                    email.From.EmailAddress = new Microsoft.Graph.Models.EmailAddress { Address = _defaultFromAddress, Name = _fromDisplayName };
+                    // The first post marked every model as sent; mark them changed so that the whole body is posted again
+                    foreach (var model in email.ToRecipients.Concat(email.CcRecipients).Concat(email.BccRecipients).Cast<Microsoft.Kiota.Abstractions.Store.IBackedModel>().Concat(attachments).Append(requestBody))
+                    {
+                        model.BackingStore.InitializationCompleted = false;
+                    }
                     await _graphClient.Users[_defaultFromAddress].SendMail.PostAsync(requestBody, requestConfiguration =>
                     {
                         requestConfiguration.Headers.Add("Prefer", "outlook.timezone=\"UTC\"");
