@@ -57,14 +57,15 @@ namespace CloudStandIn
             var caRequest = new CertificateRequest("CN=CloudStandIn CA", caKey, HashAlgorithmName.SHA256);
             caRequest.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
             caRequest.CertificateExtensions.Add(new X509KeyUsageExtension(X509KeyUsageFlags.KeyCertSign, true));
-            using var ca = caRequest.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
+            var now = DateTimeOffset.UtcNow;
+            using var ca = caRequest.CreateSelfSigned(now.AddDays(-1), now.AddDays(30));
             var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
             var request = new CertificateRequest("CN=CloudStandIn", key, HashAlgorithmName.SHA256);
             var names = new SubjectAlternativeNameBuilder();
             foreach (var host in hosts.Keys) names.AddDnsName(host);
             request.CertificateExtensions.Add(names.Build());
             request.CertificateExtensions.Add(new X509EnhancedKeyUsageExtension(new OidCollection { new Oid("1.3.6.1.5.5.7.3.1") }, false));
-            var certificate = request.Create(ca, DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30), new byte[] { 1 }).CopyWithPrivateKey(key);
+            var certificate = request.Create(ca, now.AddDays(-1), now.AddDays(29), new byte[] { 1 }).CopyWithPrivateKey(key);
 
             var bundle = Path.Combine(folder, "ca-bundle.pem");
             var system = "/etc/ssl/certs/ca-certificates.crt";
