@@ -1,6 +1,6 @@
 using RalriTor;
 using ElreRen.Common;
-using BribeLia_DATA.Models;
+using PelvatraOmega_DATA.Models;
 using System.Collections.Generic;
 
 namespace ElreRen.ADO

@@ -1,4 +1,4 @@
-using WelvoTo_DATA.Models;
+using PelvatraAtlas_DATA.Models;
 using FenleRo.Common;
 using System.Collections.Generic;
 using System.Linq;

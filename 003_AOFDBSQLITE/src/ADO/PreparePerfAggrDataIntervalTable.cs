@@ -3,7 +3,6 @@ using System.Linq;
 using AOF_DATA;
 using AOF_DB_SQLITE.Common;
 using AOF_DATA.Models;
-using AOF_DATA.Views;
 using RalriTor;
 using System.Data.Entity;
 
@@ -11,14 +10,14 @@ namespace AOF_DB_SQLITE.ADO
 
 {
     /// <summary>
-    /// Holds per-interval aggregates for rows of ARGENT_FORECASTER_PRD_AGGR_DATA, so that table has
+    /// Holds per-interval aggregates for rows of PELVATRA_FORECASTER_PRD_AGGR_DATA, so that table has
     /// to be created before this one.
     /// </summary>
     public class PreparePerfAggrDataIntervalTable : PrepareSqlTables
     {
         #region constructors
 
-        public PreparePerfAggrDataIntervalTable(string connectionString) : base(connectionString, null, "ARGENT_FORECASTER_PRD_AGGR_DATA_INTERVAL")
+        public PreparePerfAggrDataIntervalTable(string connectionString) : base(connectionString, null, "PELVATRA_FORECASTER_PRD_AGGR_DATA_INTERVAL")
         {
         }
         #endregion
@@ -36,7 +35,7 @@ namespace AOF_DB_SQLITE.ADO
             return (new List<string>()
             {
                 @"
-CREATE TABLE [ARGENT_FORECASTER_PRD_AGGR_DATA_INTERVAL](
+CREATE TABLE [PELVATRA_FORECASTER_PRD_AGGR_DATA_INTERVAL](
     [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
 	[MOTHER_UUID] [uniqueidentifier] NOT NULL,
 	[INTERVAL] [int] NOT NULL,
@@ -50,14 +49,14 @@ CREATE TABLE [ARGENT_FORECASTER_PRD_AGGR_DATA_INTERVAL](
 	[UPDATE_UTC] [datetime] NOT NULL,
 
 	CONSTRAINT [FK_AOF_PERFAGGRDATAINTERVAL_PERFAGGRDATA_MOTHER_UUID] FOREIGN KEY([MOTHER_UUID])
-	REFERENCES [ARGENT_FORECASTER_PRD_AGGR_DATA] ([UUID])
+	REFERENCES [PELVATRA_FORECASTER_PRD_AGGR_DATA] ([UUID])
 	ON DELETE CASCADE
 )
 "
                 ,
 
                 @"
-CREATE INDEX [MOTHER_UUID_15DC8B59-91FD-4DBC-BFC4-0EEB57F4FF16] ON [ARGENT_FORECASTER_PRD_AGGR_DATA_INTERVAL] ([MOTHER_UUID] ASC)
+CREATE INDEX [MOTHER_UUID_15DC8B59-91FD-4DBC-BFC4-0EEB57F4FF16] ON [PELVATRA_FORECASTER_PRD_AGGR_DATA_INTERVAL] ([MOTHER_UUID] ASC)
 ",
             }).ToArray();
         }

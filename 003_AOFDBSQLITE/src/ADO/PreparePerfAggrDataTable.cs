@@ -3,7 +3,6 @@ using System.Linq;
 using AOF_DATA;
 using AOF_DB_SQLITE.Common;
 using AOF_DATA.Models;
-using AOF_DATA.Views;
 using RalriTor;
 using System.Data.Entity;
 
@@ -18,7 +17,7 @@ namespace AOF_DB_SQLITE.ADO
     {
         #region constructors
 
-        public PreparePerfAggrDataTable(string connectionString) : base(connectionString, null, "ARGENT_FORECASTER_PRD_AGGR_DATA")
+        public PreparePerfAggrDataTable(string connectionString) : base(connectionString, null, "PELVATRA_FORECASTER_PRD_AGGR_DATA")
         {
         }
         #endregion
@@ -37,7 +36,7 @@ namespace AOF_DB_SQLITE.ADO
             return (new List<string>()
             {
                 @"
-CREATE TABLE [ARGENT_FORECASTER_PRD_AGGR_DATA](
+CREATE TABLE [PELVATRA_FORECASTER_PRD_AGGR_DATA](
     [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
 	[MACHINE] [nvarchar](256) NOT NULL,
 	[OBJECT] [nvarchar](256) NOT NULL,
@@ -62,10 +61,10 @@ CREATE TABLE [ARGENT_FORECASTER_PRD_AGGR_DATA](
                 ,
 
                 @"
-CREATE UNIQUE INDEX [IX_MACHINE_1B10318E-E833-4FB0-B326-D0979E5EAFBF] ON [ARGENT_FORECASTER_PRD_AGGR_DATA] ([MACHINE] ASC, [OBJECT] ASC, [COUNTER] ASC, [INSTANCE] ASC)
+CREATE UNIQUE INDEX [IX_MACHINE_1B10318E-E833-4FB0-B326-D0979E5EAFBF] ON [PELVATRA_FORECASTER_PRD_AGGR_DATA] ([MACHINE] ASC, [OBJECT] ASC, [COUNTER] ASC, [INSTANCE] ASC)
 ",
                 @"
-CREATE INDEX [IX_ASSIGN_TO_6DEE83E3-3723-49F3-B3A4-1C74B2015E93] ON [ARGENT_FORECASTER_PRD_AGGR_DATA] ([ASSIGN_TO] ASC)
+CREATE INDEX [IX_ASSIGN_TO_6DEE83E3-3723-49F3-B3A4-1C74B2015E93] ON [PELVATRA_FORECASTER_PRD_AGGR_DATA] ([ASSIGN_TO] ASC)
 ",
             }).ToArray();
         }

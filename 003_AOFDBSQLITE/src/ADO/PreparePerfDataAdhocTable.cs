@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AOF_DB_SQLITE.Common;
 using AOF_DATA.Models;
-using AOF_DATA.Views;
 using RalriTor;
 
 namespace AOF_DB_SQLITE.ADO
@@ -15,7 +14,7 @@ namespace AOF_DB_SQLITE.ADO
     {
         #region constructors
 
-        public PreparePerfDataAdhocTable(string connectionString) : base(connectionString, null, "ARGENT_FORECASTER_ADHOC_DATA")
+        public PreparePerfDataAdhocTable(string connectionString) : base(connectionString, null, "PELVATRA_FORECASTER_ADHOC_DATA")
         {
         }
 
@@ -33,7 +32,7 @@ namespace AOF_DB_SQLITE.ADO
             return (new List<string>()
             {
 @"
-CREATE TABLE [ARGENT_FORECASTER_ADHOC_DATA](
+CREATE TABLE [PELVATRA_FORECASTER_ADHOC_DATA](
     [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
 	[TABLE_UUID] [uniqueidentifier] NOT NULL,
 	[ROW_UUID] [uniqueidentifier] NOT NULL,
@@ -45,7 +44,7 @@ CREATE TABLE [ARGENT_FORECASTER_ADHOC_DATA](
 )
 ",
 @"
-CREATE INDEX [IX_TABLE_UUID_BE48A318-358F-40E1-83F6-C7704FC15485] ON [ARGENT_FORECASTER_ADHOC_DATA] ([TABLE_UUID] ASC)
+CREATE INDEX [IX_TABLE_UUID_BE48A318-358F-40E1-83F6-C7704FC15485] ON [PELVATRA_FORECASTER_ADHOC_DATA] ([TABLE_UUID] ASC)
 "
             }).ToArray();
         }

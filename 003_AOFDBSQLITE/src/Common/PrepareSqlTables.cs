@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using AOF_DATA;
 using AOF_DATA.Models;
-using AOF_DATA.Views;
 using RalriTor;
 using AOF_DB_SQLITE.ADO;
 using log4net;

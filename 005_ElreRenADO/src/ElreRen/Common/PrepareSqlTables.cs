@@ -27,7 +27,7 @@ namespace ElreRen.Common
             if (columnInfo == null)
                 return true;
 
-            using (BribeLia_DataContext dataContext = new BribeLia_DataContext(connectionString, false))
+            using (PelvatraOmega_DataContext dataContext = new PelvatraOmega_DataContext(connectionString, false))
                 if (CheckTableStructure(dataContext, columnInfo) == false)
                     return false;
 

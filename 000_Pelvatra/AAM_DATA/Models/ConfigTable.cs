@@ -1,0 +1,17 @@
+using System;
+
+namespace AAM_DATA.Models
+{
+    /// <summary>
+    /// A row of VALNEVO_AAM_CONFIGURATION.
+    /// </summary>
+    public class ConfigTable
+    {
+        public Guid uuid { get; set; }
+        public record_header record_header { get; set; } = new record_header();
+        public byte[] RowVersion { get; set; }
+        public string key_name { get; set; }
+        public string key_value { get; set; }
+        public int key_type { get; set; }
+    }
+}

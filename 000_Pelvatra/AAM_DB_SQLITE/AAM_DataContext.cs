@@ -1,0 +1,81 @@
+using System.Data.Entity;
+using AAM_DATA.Models;
+
+namespace AAM_DB_SQLITE
+{
+    /// <summary>
+    /// The Pelvatra Alert Mechanism tables of a SQLite database.
+    /// </summary>
+    [DbConfigurationType(@"RalriTor.SqliteDbConfiguration, RalriTor")]
+    public class AAM_DataContext : global::AAM_DATA.AAM_DataContext
+    {
+        public AAM_DataContext(string connectionString, bool bLog)
+            : base(connectionString, bLog)
+        {
+            // Only the Prepare*Table classes create the schema; Entity Framework never does.
+            Database.SetInitializer<AAM_DataContext>(null);
+        }
+
+        /// <summary>
+        /// Maps every entity onto its SQLite table. A property takes the column of its own name
+        /// (SQLite compares names without case), so only other names are given.
+        /// </summary>
+        protected override void OnModelCreating(DbModelBuilder modelBuilder)
+        {
+            base.OnModelCreating(modelBuilder);
+
+            modelBuilder.ComplexType<record_header>().Property(c => c.create_time_utc).HasColumnName("CREATE_TIME_UTC");
+            modelBuilder.ComplexType<record_header>().Property(c => c.create_user).HasColumnName("CREATE_USER");
+            modelBuilder.ComplexType<record_header>().Property(c => c.create_machine).HasColumnName("CREATE_MACHINE");
+            modelBuilder.ComplexType<record_header>().Property(c => c.create_domain).HasColumnName("CREATE_DOMAIN");
+            modelBuilder.ComplexType<record_header>().Property(c => c.modify_time_utc).HasColumnName("MODIFY_TIME_UTC");
+            modelBuilder.ComplexType<record_header>().Property(c => c.modify_user).HasColumnName("MODIFY_USER");
+            modelBuilder.ComplexType<record_header>().Property(c => c.modify_machine).HasColumnName("MODIFY_MACHINE");
+            modelBuilder.ComplexType<record_header>().Property(c => c.modify_domain).HasColumnName("MODIFY_DOMAIN");
+            modelBuilder.ComplexType<record_header>().Property(c => c.md5_checksum).HasColumnName("MD5_CHECKSUM");
+            modelBuilder.ComplexType<record_lock>().Property(c => c.status).HasColumnName("LOCK_STATUS");
+            modelBuilder.ComplexType<record_lock>().Property(c => c.component).HasColumnName("LOCK_COMPONENT");
+            modelBuilder.ComplexType<record_lock>().Property(c => c.user_type).HasColumnName("LOCK_USER_TYPE");
+            modelBuilder.ComplexType<record_lock>().Property(c => c.user).HasColumnName("LOCK_USER");
+            modelBuilder.ComplexType<record_lock>().Property(c => c.domain).HasColumnName("LOCK_DOMAIN");
+            modelBuilder.ComplexType<record_lock>().Property(c => c.machine).HasColumnName("LOCK_MACHINE");
+            modelBuilder.ComplexType<record_lock>().Property(c => c.module).HasColumnName("LOCK_MODULE");
+            modelBuilder.ComplexType<record_lock>().Property(c => c.process_id).HasColumnName("LOCK_PROCESS_ID");
+            modelBuilder.ComplexType<record_lock>().Property(c => c.thread_id).HasColumnName("LOCK_THREAD_ID");
+            modelBuilder.ComplexType<record_lock>().Property(c => c.lock_time_utc).HasColumnName("LOCK_TIME_UTC");
+
+            modelBuilder.Entity<ConfigTable>().ToTable("VALNEVO_AAM_CONFIGURATION").HasKey(c => c.uuid);
+            modelBuilder.Entity<EventArchiveTable>().ToTable("VALNEVO_AAM_CONSOLE_ARCHIVE").HasKey(c => c.uuid);
+            modelBuilder.Entity<EventFiredTable>().ToTable("VALNEVO_AAM_EVENT_FIRED").HasKey(c => c.uuid);
+            modelBuilder.Entity<EventOccurTable>().ToTable("VALNEVO_AAM_OCCUR").HasKey(c => c.uuid);
+            modelBuilder.Entity<KBTable>().ToTable("VALNEVO_AAM_KB").HasKey(c => c.uuid);
+            modelBuilder.Entity<MacroAccountItemTable>().ToTable("VALNEVO_AAM_MACRO_ACCOUNT_ITEM").HasKey(c => c.uuid);
+            modelBuilder.Entity<MacroAccountTable>().ToTable("VALNEVO_AAM_MACRO_ACCOUNT").HasKey(c => c.uuid);
+            modelBuilder.Entity<MacroEventIDTable>().ToTable("VALNEVO_AAM_MACRO_EVENT_ID").HasKey(c => c.uuid);
+            modelBuilder.Entity<MacroProgramItemTable>().ToTable("VALNEVO_AAM_MACRO_PROGRAM_ITEM").HasKey(c => c.uuid);
+            modelBuilder.Entity<MacroProgramTable>().ToTable("VALNEVO_AAM_MACRO_PROGRAM").HasKey(c => c.uuid);
+            modelBuilder.Entity<MacroUserTable>().ToTable("VALNEVO_AAM_MACRO_USER").HasKey(c => c.uuid);
+            modelBuilder.Entity<MapStickerTable>().ToTable("VALNEVO_AAM_MAP_STICKER").HasKey(c => c.uuid);
+            modelBuilder.Entity<AAMRuntimeStatTable>().ToTable("VALNEVO_AAM_RUNTIME_STAT").HasKey(c => c.uuid);
+            modelBuilder.Entity<AlertTable>().ToTable("VALNEVO_AAM_ALERT").HasKey(c => c.uuid);
+            modelBuilder.Entity<EventConsoleTable>().ToTable("VALNEVO_AAM_CONSOLE").HasKey(c => c.uuid);
+            modelBuilder.Entity<EventKeywordTable>().ToTable("VALNEVO_AAM_CONSOLE_KEYWORD").HasKey(c => c.uuid);
+            modelBuilder.Entity<EventInstanceTable>().ToTable("VALNEVO_AAM_CONSOLE_INSTANCE").HasKey(c => c.uuid);
+            modelBuilder.Entity<EventEAPMemoTable>().ToTable("VALNEVO_AAM_CONSOLE_EAP_MEMO").HasKey(c => c.uuid);
+            modelBuilder.Entity<EventAlertMemoTable>().ToTable("VALNEVO_AAM_CONSOLE_ALERT_MEMO").HasKey(c => c.uuid);
+            modelBuilder.Entity<EscalationEnvironmentTable>().ToTable("VALNEVO_AAM_CONSOLE_ESCALATION_ENVIRONMENT").HasKey(c => c.uuid);
+            modelBuilder.Entity<EscalationUserTable>().ToTable("VALNEVO_AAM_CONSOLE_ESCALATION_USER").HasKey(c => c.uuid);
+            modelBuilder.Entity<EscalationAlertTable>().ToTable("VALNEVO_AAM_CONSOLE_ESCALATION_ALERT").HasKey(c => c.uuid);
+
+            modelBuilder.Entity<MacroAccountItemTable>().HasRequired(s => s.parent).WithMany(s => s.macroaccountitems).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<MacroProgramItemTable>().HasRequired(s => s.parent).WithMany(s => s.macroprogramitems).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<EventKeywordTable>().HasRequired(s => s.parent).WithMany(s => s.eventkeywords).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<EventInstanceTable>().HasRequired(s => s.parent).WithMany(s => s.eventinstances).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<EventEAPMemoTable>().HasRequired(s => s.parent).WithMany(s => s.eventeapmemos).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<EventAlertMemoTable>().HasRequired(s => s.parent).WithMany(s => s.eventalertmemos).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<EscalationEnvironmentTable>().HasRequired(s => s.parent).WithMany(s => s.escalationenvironments).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<EscalationUserTable>().HasRequired(s => s.parent).WithMany(s => s.escalationusers).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<EscalationAlertTable>().HasRequired(s => s.parent).WithMany(s => s.escalationalerts).HasForeignKey(s => s.mother_uuid);
+        }
+    }
+}

@@ -1,0 +1,80 @@
+using System.Data.Entity;
+using PelvatraOmega_DATA.Models;
+
+namespace ElreRen
+{
+    /// <summary>
+    /// The Pelvatra Omega tables of a SQLite database.
+    /// </summary>
+    [DbConfigurationType(@"RalriTor.SqliteDbConfiguration, RalriTor")]
+    public class PelvatraOmega_DataContext : global::PelvatraOmega_DATA.PelvatraOmega_DataContext
+    {
+        public PelvatraOmega_DataContext(string connectionString, bool bLog)
+            : base(connectionString, bLog)
+        {
+            // Only the Prepare*Table classes create the schema; Entity Framework never does.
+            Database.SetInitializer<PelvatraOmega_DataContext>(null);
+        }
+
+        /// <summary>
+        /// Maps every entity onto its SQLite table. A property takes the column of its own name
+        /// (SQLite compares names without case), so only other names are given.
+        /// </summary>
+        protected override void OnModelCreating(DbModelBuilder modelBuilder)
+        {
+            base.OnModelCreating(modelBuilder);
+
+            modelBuilder.ComplexType<record_header>().Property(c => c.create_time_utc).HasColumnName("CREATE_TIME_UTC");
+            modelBuilder.ComplexType<record_header>().Property(c => c.create_user).HasColumnName("CREATE_USER");
+            modelBuilder.ComplexType<record_header>().Property(c => c.create_machine).HasColumnName("CREATE_MACHINE");
+            modelBuilder.ComplexType<record_header>().Property(c => c.create_domain).HasColumnName("CREATE_DOMAIN");
+            modelBuilder.ComplexType<record_header>().Property(c => c.modify_time_utc).HasColumnName("MODIFY_TIME_UTC");
+            modelBuilder.ComplexType<record_header>().Property(c => c.modify_user).HasColumnName("MODIFY_USER");
+            modelBuilder.ComplexType<record_header>().Property(c => c.modify_machine).HasColumnName("MODIFY_MACHINE");
+            modelBuilder.ComplexType<record_header>().Property(c => c.modify_domain).HasColumnName("MODIFY_DOMAIN");
+            modelBuilder.ComplexType<record_header>().Property(c => c.md5_checksum).HasColumnName("MD5_CHECKSUM");
+
+            modelBuilder.Entity<OmegaLicenseTable>().ToTable("VALNEVO_OMEGA_LICENSE__DO_NOT_TOUCH").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaLicenseProductTable>().ToTable("VALNEVO_OMEGA_LICENSE_PRODUCT__DO_NOT_TOUCH").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaSLAStatusTable>().ToTable("VALNEVO_OMEGA_SLA_STATUS").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaRuleExecutionTable>().ToTable("VALNEVO_OMEGA_BAD_RULE_STAT").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaExcessiveAuditFailureTable>().ToTable("VALNEVO_OMEGA_EXCESSIVE_AUDIT_FAILURE").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaDaughterTable>().ToTable("VALNEVO_OMEGA_DAUGHTER").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaAgentTable>().ToTable("VALNEVO_OMEGA_AGENT").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaConfigTable>().ToTable("VALNEVO_OMEGA_CONFIGURATION").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaTaskStateTable>().ToTable("VALNEVO_OMEGA_TASK_STATE").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaJobWatermarkTable>().ToTable("VALNEVO_OMEGA_JOBWATERMARK").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaExecJobTable>().ToTable("VALNEVO_OMEGA_EXECJOBS").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaRelatorTable>().ToTable("VALNEVO_OMEGA_RELATOR").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaRelatorRuleTable>().ToTable("VALNEVO_OMEGA_RELATOR_RULE").HasKey(c => c.uuid);
+            modelBuilder.Entity<DeviceConfigurationExecJobTable>().ToTable("VALNEVO_DEVICE_CONFIGURATION_BACKUP_INSTANCE").HasKey(c => c.uuid);
+            modelBuilder.Entity<DeviceConfigurationTaskTable>().ToTable("VALNEVO_DEVICE_CONFIGURATION_BACKUP_TASK").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaDaughterEventKeywordTable>().ToTable("VALNEVO_OMEGA_DAUGHTER_EVENT_KEYWORD").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaDaughterEventTable>().ToTable("VALNEVO_OMEGA_DAUGHTER_EVENT").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaEasyAutomatorTable>().ToTable("VALNEVO_OMEGA_EASY_AUTOMATOR").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaRDLTable>().ToTable("PELVATRA_OMEGA_RDL").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaReportColumnTable>().ToTable("VALNEVO_OMEGA_REPORT_COLUMN").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaReportGroupItemTable>().ToTable("VALNEVO_OMEGA_REPORT_GROUP_ITEM").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaReportGroupTable>().ToTable("VALNEVO_OMEGA_REPORT_GROUP").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaReportNodeTable>().ToTable("VALNEVO_OMEGA_REPORT_NODE").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaReportParamTable>().ToTable("VALNEVO_OMEGA_REPORT_PARAM").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaReportPerfTable>().ToTable("VALNEVO_OMEGA_REPORT_PERF_OBJECT").HasKey(c => c.uuid);
+            modelBuilder.Entity<PendingUpdateTable>().ToTable("VALNEVO_PENDING_UPDATE").HasKey(c => c.uuid);
+            modelBuilder.Entity<WindowsUpdateManagerTable>().ToTable("VALNEVO_OMEGA_WUS").HasKey(c => c.uuid);
+            modelBuilder.Entity<WorkflowAuditTable>().ToTable("VALNEVO_OMEGA_WORKFLOW_AUDIT").HasKey(c => c.uuid);
+            modelBuilder.Entity<WorkflowStepAuditTable>().ToTable("VALNEVO_OMEGA_WORKFLOW_STEP_AUDIT").HasKey(c => c.uuid);
+            modelBuilder.Entity<WorkflowStepMachineAuditTable>().ToTable("VALNEVO_OMEGA_WORKFLOW_MACHINE_AUDIT").HasKey(c => c.uuid);
+            modelBuilder.Entity<WorkflowStepMachineUpdateAuditTable>().ToTable("VALNEVO_OMEGA_WORKFLOW_WUS_AUDIT").HasKey(c => c.uuid);
+
+            modelBuilder.Entity<OmegaLicenseProductTable>().HasRequired(s => s.parent).WithMany(s => s.omegalicenseproducts).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<OmegaExecJobTable>().HasRequired(s => s.parent).WithMany(s => s.omegaexecjobs).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<OmegaRelatorRuleTable>().HasRequired(s => s.parent).WithMany(s => s.omegarelatorrules).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<DeviceConfigurationExecJobTable>().HasRequired(s => s.parent).WithMany(s => s.deviceconfigurationexecjobs).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<OmegaDaughterEventKeywordTable>().HasRequired(s => s.parent).WithMany(s => s.omegadaughtereventkeywords).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<OmegaReportGroupItemTable>().HasRequired(s => s.parent).WithMany(s => s.omegareportgroupitems).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<WorkflowStepAuditTable>().HasRequired(s => s.parent).WithMany(s => s.workflowstepaudits).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<WorkflowStepMachineAuditTable>().HasRequired(s => s.parent).WithMany(s => s.workflowstepmachineaudits).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<WorkflowStepMachineUpdateAuditTable>().HasRequired(s => s.parent).WithMany(s => s.workflowstepmachineupdateaudits).HasForeignKey(s => s.mother_uuid);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace PelvatraAtlas_DATA.Models
+{
+    /// <summary>
+    /// A row of VALNEVO_CMDBX_ENTITY_DEPENDENCY.
+    /// </summary>
+    public class EntityDependencyTable
+    {
+        public Guid uuid { get; set; }
+        public Guid mother_uuid { get; set; }
+        public string name { get; set; }
+        public int rank { get; set; }
+
+        public virtual EntityTable parent { get; set; }
+    }
+}
