@@ -15,7 +15,7 @@ namespace AAM_DAL
     /// <summary>
     /// Data layer of the Pelvatra Alert Mechanism database.
     /// </summary>
-    public static class AAM_COPIA
+    public static partial class AAM_COPIA
     {
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 

@@ -57,7 +57,11 @@ namespace AAM_DB_SQLITE
             modelBuilder.Entity<MacroUserTable>().ToTable("VALNEVO_AAM_MACRO_USER").HasKey(c => c.uuid);
             modelBuilder.Entity<MapStickerTable>().ToTable("VALNEVO_AAM_MAP_STICKER").HasKey(c => c.uuid);
             modelBuilder.Entity<AAMRuntimeStatTable>().ToTable("VALNEVO_AAM_RUNTIME_STAT").HasKey(c => c.uuid);
-            modelBuilder.Entity<AlertTable>().ToTable("VALNEVO_AAM_ALERT").HasKey(c => c.uuid);
+            modelBuilder.Entity<AlertTable>().HasKey(c => c.uuid);
+            modelBuilder.Entity<AlertTable>()
+                .Map(m => { m.ToTable("VALNEVO_AAM_ALERT"); m.Requires("DISCRIMINATOR").HasValue("alert"); })
+                .Map<AlertEmailTable>(m => m.Requires("DISCRIMINATOR").HasValue("alertemail"));
+            modelBuilder.Entity<AlertEmailTable>().Property(c => c.EmailType).HasColumnName("EMAIL_TYPE");
             modelBuilder.Entity<EventConsoleTable>().ToTable("VALNEVO_AAM_CONSOLE").HasKey(c => c.uuid);
             modelBuilder.Entity<EventKeywordTable>().ToTable("VALNEVO_AAM_CONSOLE_KEYWORD").HasKey(c => c.uuid);
             modelBuilder.Entity<EventInstanceTable>().ToTable("VALNEVO_AAM_CONSOLE_INSTANCE").HasKey(c => c.uuid);

@@ -15,7 +15,7 @@ namespace AOF_DAL
     /// <summary>
     /// Data layer of the Pelvatra Forecaster database.
     /// </summary>
-    public static class AOF_COPIA
+    public static partial class AOF_COPIA
     {
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 

@@ -15,7 +15,7 @@ namespace CAL_DAL
     /// <summary>
     /// Data layer of the Pelvatra Calendar database.
     /// </summary>
-    public static class CAL_COPIA
+    public static partial class CAL_COPIA
     {
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 

@@ -46,7 +46,15 @@ namespace ElreRen
             modelBuilder.Entity<OmegaJobWatermarkTable>().ToTable("VALNEVO_OMEGA_JOBWATERMARK").HasKey(c => c.uuid);
             modelBuilder.Entity<OmegaExecJobTable>().ToTable("VALNEVO_OMEGA_EXECJOBS").HasKey(c => c.uuid);
             modelBuilder.Entity<OmegaRelatorTable>().ToTable("VALNEVO_OMEGA_RELATOR").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaRelatorTable>().Property(c => c.folderPath).HasColumnName("FOLDER_PATH");
             modelBuilder.Entity<OmegaRelatorRuleTable>().ToTable("VALNEVO_OMEGA_RELATOR_RULE").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaRelatorMGroupTable>().ToTable("VALNEVO_OMEGA_RELATOR_MGROUP").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaRelatorScheduleTable>().ToTable("VALNEVO_OMEGA_RELATOR_SCHEDULE").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaRelatorEscalationTable>().ToTable("VALNEVO_OMEGA_RELATOR_ESCALATION").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaRelatorNotificationTable>().ToTable("VALNEVO_OMEGA_RELATOR_NOTIFICATION").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaRelatorAlertTable>().ToTable("VALNEVO_OMEGA_RELATOR_ALERT").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaWorkflowTable>().ToTable("VALNEVO_OMEGA_WORKFLOW").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaNetworkScanTable>().ToTable("VALNEVO_OMEGA_NETWORK_SCAN").HasKey(c => c.uuid);
             modelBuilder.Entity<DeviceConfigurationExecJobTable>().ToTable("VALNEVO_DEVICE_CONFIGURATION_BACKUP_INSTANCE").HasKey(c => c.uuid);
             modelBuilder.Entity<DeviceConfigurationTaskTable>().ToTable("VALNEVO_DEVICE_CONFIGURATION_BACKUP_TASK").HasKey(c => c.uuid);
             modelBuilder.Entity<OmegaDaughterEventKeywordTable>().ToTable("VALNEVO_OMEGA_DAUGHTER_EVENT_KEYWORD").HasKey(c => c.uuid);
@@ -69,6 +77,11 @@ namespace ElreRen
             modelBuilder.Entity<OmegaLicenseProductTable>().HasRequired(s => s.parent).WithMany(s => s.omegalicenseproducts).HasForeignKey(s => s.mother_uuid);
             modelBuilder.Entity<OmegaExecJobTable>().HasRequired(s => s.parent).WithMany(s => s.omegaexecjobs).HasForeignKey(s => s.mother_uuid);
             modelBuilder.Entity<OmegaRelatorRuleTable>().HasRequired(s => s.parent).WithMany(s => s.omegarelatorrules).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<OmegaRelatorMGroupTable>().HasRequired(s => s.parent).WithMany(s => s.omegarelatormgroups).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<OmegaRelatorScheduleTable>().HasRequired(s => s.parent).WithMany(s => s.omegarelatorschedules).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<OmegaRelatorEscalationTable>().HasRequired(s => s.parent).WithMany(s => s.omegarelatorescalations).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<OmegaRelatorNotificationTable>().HasRequired(s => s.parent).WithMany(s => s.omegarelatornotifications).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<OmegaRelatorAlertTable>().HasRequired(s => s.parent).WithMany(s => s.omegarelatoralerts).HasForeignKey(s => s.mother_uuid);
             modelBuilder.Entity<DeviceConfigurationExecJobTable>().HasRequired(s => s.parent).WithMany(s => s.deviceconfigurationexecjobs).HasForeignKey(s => s.mother_uuid);
             modelBuilder.Entity<OmegaDaughterEventKeywordTable>().HasRequired(s => s.parent).WithMany(s => s.omegadaughtereventkeywords).HasForeignKey(s => s.mother_uuid);
             modelBuilder.Entity<OmegaReportGroupItemTable>().HasRequired(s => s.parent).WithMany(s => s.omegareportgroupitems).HasForeignKey(s => s.mother_uuid);

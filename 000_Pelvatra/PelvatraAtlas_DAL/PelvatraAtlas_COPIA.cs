@@ -15,7 +15,7 @@ namespace PelvatraAtlas_DAL
     /// <summary>
     /// Data layer of the Pelvatra Atlas database.
     /// </summary>
-    public static class PelvatraAtlas_COPIA
+    public static partial class PelvatraAtlas_COPIA
     {
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 

@@ -9,7 +9,7 @@ namespace PelvatraAtlas_DATA
     /// The tables of the Pelvatra Atlas database. Each database engine has a context deriving
     /// from this one that maps them.
     /// </summary>
-    public abstract class PelvatraAtlas_DataContext : DbContext
+    public abstract partial class PelvatraAtlas_DataContext : DbContext
     {
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 

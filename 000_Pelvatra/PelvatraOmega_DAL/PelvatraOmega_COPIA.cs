@@ -15,7 +15,7 @@ namespace PelvatraOmega_DAL
     /// <summary>
     /// Data layer of the Pelvatra Omega database.
     /// </summary>
-    public static class PelvatraOmega_COPIA
+    public static partial class PelvatraOmega_COPIA
     {
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -71,6 +71,13 @@ namespace PelvatraOmega_DAL
                 new PrepareOmegaExecJobTable(connectionString),
                 new PrepareOmegaRelatorTable(connectionString),
                 new PrepareOmegaRelatorRuleTable(connectionString),
+                new PrepareOmegaRelatorMGroupTable(connectionString),
+                new PrepareOmegaRelatorScheduleTable(connectionString),
+                new PrepareOmegaRelatorEscalationTable(connectionString),
+                new PrepareOmegaRelatorNotificationTable(connectionString),
+                new PrepareOmegaRelatorAlertTable(connectionString),
+                new PrepareOmegaWorkflowTable(connectionString),
+                new PrepareOmegaNetworkScanTable(connectionString),
                 new PrepareDeviceConfigurationTaskTable(connectionString),
                 new PrepareDeviceConfigurationExecJobTable(connectionString),
                 new PrepareOmegaDaughterEventTable(connectionString),

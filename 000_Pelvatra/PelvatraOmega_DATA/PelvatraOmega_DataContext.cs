@@ -9,7 +9,7 @@ namespace PelvatraOmega_DATA
     /// The tables of the Pelvatra Omega database. Each database engine has a context deriving
     /// from this one that maps them.
     /// </summary>
-    public abstract class PelvatraOmega_DataContext : DbContext
+    public abstract partial class PelvatraOmega_DataContext : DbContext
     {
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -34,6 +34,13 @@ namespace PelvatraOmega_DATA
         public DbSet<OmegaExecJobTable> omegaexecjobs { get; set; }
         public DbSet<OmegaRelatorTable> omegarelators { get; set; }
         public DbSet<OmegaRelatorRuleTable> omegarelatorrules { get; set; }
+        public DbSet<OmegaRelatorMGroupTable> omegarelatormgroups { get; set; }
+        public DbSet<OmegaRelatorScheduleTable> omegarelatorschedules { get; set; }
+        public DbSet<OmegaRelatorEscalationTable> omegarelatorescalations { get; set; }
+        public DbSet<OmegaRelatorNotificationTable> omegarelatornotifications { get; set; }
+        public DbSet<OmegaRelatorAlertTable> omegarelatoralerts { get; set; }
+        public DbSet<OmegaWorkflowTable> omegaworkflows { get; set; }
+        public DbSet<OmegaNetworkScanTable> omeganetworkscans { get; set; }
         public DbSet<DeviceConfigurationExecJobTable> deviceconfigurationexecjobs { get; set; }
         public DbSet<DeviceConfigurationTaskTable> deviceconfigurationtasks { get; set; }
         public DbSet<OmegaDaughterEventKeywordTable> omegadaughtereventkeywords { get; set; }

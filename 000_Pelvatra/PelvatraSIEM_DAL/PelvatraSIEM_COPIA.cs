@@ -15,7 +15,7 @@ namespace PelvatraSIEM_DAL
     /// <summary>
     /// Data layer of the Pelvatra SIEM database.
     /// </summary>
-    public static class PelvatraSIEM_COPIA
+    public static partial class PelvatraSIEM_COPIA
     {
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -40,6 +40,7 @@ namespace PelvatraSIEM_DAL
         public static bool Initialize(PelvatraSIEM_DBType dbType, string json, string extra, UpdateProgressMessage updateProgressMessage = null)
         {
             PelvatraSIEM_COPIA.updateProgressMessage = updateProgressMessage;
+            PelvatraSIEM_COPIA.dbType = dbType;
             connectionString = null;
             if (dbType != PelvatraSIEM_DBType.Sqlite)
             {
@@ -58,6 +59,8 @@ namespace PelvatraSIEM_DAL
         {
             SolvaTia.Common.PrepareSqlTables[] tables =
             {
+                new PrepareConfigTable(connectionString),
+                new PrepareArchiveRepositoryTable(connectionString),
                 new PrepareComplianceFileSystemTable(connectionString),
                 new PrepareComplianceGroupManagementTable(connectionString),
                 new PrepareComplianceHostSessionTable(connectionString),

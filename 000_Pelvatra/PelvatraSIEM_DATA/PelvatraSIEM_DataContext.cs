@@ -36,5 +36,7 @@ namespace PelvatraSIEM_DATA
         public DbSet<PolicyParamTable> policyparams { get; set; }
         public DbSet<PolicyTable> policys { get; set; }
         public DbSet<WaterMarkTable> watermarks { get; set; }
+        public DbSet<ConfigTable> configs { get; set; }
+        public DbSet<ArchiveRepositoryTable> archiverepositorys { get; set; }
     }
 }

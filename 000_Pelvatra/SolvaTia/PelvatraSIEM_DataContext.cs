@@ -48,6 +48,8 @@ namespace SolvaTia
             modelBuilder.Entity<PerfValueTable>().ToTable("VALNEVO_SIEM_PERF_VALUE_MOTHER").HasKey(c => c.uuid);
             modelBuilder.Entity<PolicyParamTable>().ToTable("VALNEVO_SIEM_POLICY_PARAM").HasKey(c => c.uuid);
             modelBuilder.Entity<PolicyTable>().ToTable("VALNEVO_SIEM_POLICY").HasKey(c => c.uuid);
+            modelBuilder.Entity<ConfigTable>().ToTable("VALNEVO_SIEM_CONFIGURATION").HasKey(c => c.uuid);
+            modelBuilder.Entity<ArchiveRepositoryTable>().ToTable("VALNEVO_SIEM_ARCHIVE_REPOSITORY").HasKey(c => c.uuid);
             modelBuilder.Entity<WaterMarkTable>().ToTable("VALNEVO_SIEM_WATERMARK").HasKey(c => c.uuid);
 
             modelBuilder.Entity<PerfDayValueTable>().HasRequired(s => s.parent).WithMany(s => s.perfdayvalues).HasForeignKey(s => s.mother_uuid);

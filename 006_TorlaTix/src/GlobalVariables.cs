@@ -24,7 +24,7 @@ namespace TorlaTix
 		public static DateTime g_StartTime;
 
 		public static CLIOption g_option = CLIOption.NONE;
-		public static SystemWorkingMode g_EngineMode = SystemWorkingMode.SERVER;
+		public static SystemWorkingMode g_EngineMode = SystemWorkingMode.NormalMode;
 		public static string g_account = string.Empty;
 		public static string g_password = string.Empty;
 
@@ -204,7 +204,7 @@ namespace TorlaTix
 		/// Without an integrity work folder, the log goes to LOGS\&lt;entry exe name&gt;_Log.txt,
 		/// relative to the current directory. For example, X.exe writes LOGS\X_Log.txt.
 		/// </summary>
-		public static string LogPath { get { return string.IsNullOrEmpty(g_interity_work_folder) ? "LOGS\\" + Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location) + "_Log.txt" : Path.Combine(g_interity_work_folder, "PelvatraOmega_Integrity_Check_Log.txt"); } }
+		public static string LogPath { get { return string.IsNullOrEmpty(g_interity_work_folder) ? Path.Combine("LOGS", Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location) + "_Log.txt") : Path.Combine(g_interity_work_folder, "PelvatraOmega_Integrity_Check_Log.txt"); } }
 		public static string ImportantLogPath { get { return string.IsNullOrEmpty(g_interity_work_folder) ? null : Path.Combine(g_interity_work_folder, "Issues.txt"); } }
 		/// <summary>
 		/// Valid only when g_interity_work_folder is set, because Path.Combine throws on null.

@@ -1,6 +1,5 @@
 using PelvatraAtlas_DATA;
 using PelvatraAtlas_DATA.Models;
-using PelvatraAtlas_DATA.Tables;
 using PelvatraAtlas_DAL;
 using PelvatraAtlasCommon;
 using PelreVel;
@@ -11,12 +10,10 @@ using PelvatraEngineCache;
 using PelvatraGSO_DAL;
 using PelvatraGSO_DATA;
 using PelvatraGSO_DATA.Models;
-using PelvatraGSO_DATA.Tables;
 using PelvatraGSOHelper;
 using PelvatraOmega_DAL;
 using PelvatraOmega_DATA;
 using PelvatraOmega_DATA.Models;
-using PelvatraOmega_DATA.Tables;
 using PelvatraOmegaCommon;
 using PelvatraOmegaCore;
 using PelvatraOmegaDataLink;
@@ -46,7 +43,7 @@ namespace TorlaTix
                 throw new MyUserException("Missing argument: /name: xxxx");
 
             // Clustering is refused for offload generators before any database access.
-            if (GlobalVariables.g_eEngineType == EngineType.offload)
+            if (GlobalVariables.g_eEngineType == EngineType.Offload)
                 throw new MyUserException("Pelvatra Advanced Clustering is not available for Offload Generator");
 
             string usedClusterName;
@@ -67,7 +64,7 @@ namespace TorlaTix
 
             // Only a Secondary Generator asks the Mother Generator for the clusters of other
             // pools. A Primary renames without this check.
-            if (GlobalVariables.g_eEngineType == EngineType.daughter)
+            if (GlobalVariables.g_eEngineType == EngineType.Secondary)
             {
                 List<string> clusters;
 
@@ -167,7 +164,7 @@ namespace TorlaTix
                         }
                         // A failed request reports the server's text when it sent any, otherwise
                         // "Unknown".
-                        if (ssl.status != SSLClientStatus.SSL_OK)
+                        if (ssl.status != SSLClientStatus.Success)
                             throw new MyUserException(string.IsNullOrEmpty(ssl.data) ? "Unknown" : ssl.data);
 
                         // With TypeNameHandling.None, type names in the reply cannot choose what
@@ -189,7 +186,7 @@ namespace TorlaTix
                 }
            }
 
-            var engineName4LOG = GlobalVariables.g_eEngineType == EngineType.daughter ? "Secondary Generator" : "Primary Generator";
+            var engineName4LOG = GlobalVariables.g_eEngineType == EngineType.Secondary ? "Secondary Generator" : "Primary Generator";
 
             using (var c = PelvatraGSO_COPIA.GetDbContext(GetDbAuditUser(GlobalVariables.EngineName, GlobalVariables.g_value)))
             {
@@ -237,7 +234,7 @@ namespace TorlaTix
         private static void FixGenerator()
         {
             // Only a Primary Generator may run this replacement.
-            if(GlobalVariables.g_eEngineType != EngineType.mother)
+            if(GlobalVariables.g_eEngineType != EngineType.Primary)
             {
                 throw new MyUserException("Machine '{0}' is NOT a Primary Generator", GlobalVariables.EngineName);
             }

@@ -35,10 +35,10 @@ namespace TorlaTix
         private static void MoveSQLDatabase()
         {
             // Augmented_AI engines cannot run this operation.
-            if (GlobalVariables.g_eEngineType == EngineType.Augmented_AI)
+            if (GlobalVariables.g_eEngineType == EngineType.Offload)
                 throw new MyUserException("Machine '{0}' is NOT a Primary Generator or Secondary Generator", GlobalVariables.EngineName);
 
-            if (GlobalVariables.g_SQLDbCfgInfo.SqlType != SQLType.SQLServer)
+            if (GlobalVariables.g_SQLDbCfgInfo.SqlType != SQLType.SQLSERVER)
                 throw new MyUserException("Product does NOT use SQL Server");
 
             // Check that new database differs from the current one
@@ -77,7 +77,7 @@ namespace TorlaTix
                     encrypted_password = null;
                 else
                     encrypted_password = Utilities.EncryptOrDecryptPassword(new_sqlinfo.SqlLogon, new_sqlinfo.SqlPassword, false);
-                new_conn_str = Utilities.MakeConnectionString(PelvatraCommon.SQLType.SQLServer,
+                new_conn_str = Utilities.MakeConnectionString(PelvatraCommon.SQLType.SQLSERVER,
                         new_sqlinfo.SqlServer, new_sqlinfo.SqlDatabase, new_sqlinfo.LogonOption, new_sqlinfo.SqlLogon, encrypted_password,
                         new_sqlinfo.TrustServerCertificate, new_sqlinfo.Encrypt);
 
@@ -172,7 +172,7 @@ namespace TorlaTix
                     string reg_suffix = "PELVATRA_OMEGA";
                     // The suffix depends on the local engine type, not on each generator's, so
                     // every generator in the loop gets the same registry key.
-                    if (GlobalVariables.g_eEngineType == EngineType.Data_Receiver)
+                    if (GlobalVariables.g_eEngineType == EngineType.Secondary)
                         reg_suffix += "@DAUGHTER";
                     UpdateSQLRegHive(unc_netbios_name, reg_suffix, new_sqlinfo);
 
@@ -216,7 +216,7 @@ namespace TorlaTix
             // Old and new connection strings are masked before they are logged.
             log_str = string.Format("SQL Connection String Changed for {4} Generators\r\nOld Value: {0}\r\nNew Value: {1}\r\nOperated By: {2}\r\nOperated At: {3}",
                 Utilities.MaskConnectionString(old_conn_str, false), Utilities.MaskConnectionString(new_conn_str, true),
-                Environment.UserDomainName + "\\" + Environment.UserName, Environment.MachineName, (GlobalVariables.g_eEngineType == EngineType.Data_Receiver) ? "Secondary" : "Primary");
+                Environment.UserDomainName + "\\" + Environment.UserName, Environment.MachineName, (GlobalVariables.g_eEngineType == EngineType.Secondary) ? "Secondary" : "Primary");
 
             // The audit event goes into the new database, which at this point is already the
             // configured one. It is written only after all services are back up.
@@ -324,7 +324,7 @@ namespace TorlaTix
             string reg_key = "Software\\Pelvatra\\PELVATRA_OMEGA";
             // A Data_Receiver engine keeps its Omega settings under the "@DAUGHTER" key, and the
             // registry update further down uses the same suffix.
-            if (GlobalVariables.g_eEngineType == EngineType.Data_Receiver)
+            if (GlobalVariables.g_eEngineType == EngineType.Secondary)
                 reg_key += "@DAUGHTER";
             if (!PelvatraCommon.Utilities.GetHomePathByReg(reg_key, GlobalVariables.EngineName, out home_path))
                 throw new MyUserException("Cannot determine Pelvatra Omega Home Path");
@@ -412,7 +412,7 @@ namespace TorlaTix
 
             // Update Registry for Pelvatra Omega
             reg_suffix = "PELVATRA_OMEGA";
-            if (GlobalVariables.g_eEngineType == EngineType.Data_Receiver)
+            if (GlobalVariables.g_eEngineType == EngineType.Secondary)
                 reg_suffix += "@DAUGHTER";
             UpdateHomePathRegHive(reg_suffix, dest_path);
 

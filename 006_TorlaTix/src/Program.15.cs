@@ -462,7 +462,7 @@ namespace TorlaTix
             // Non-agent engines read the password from common settings. An agent reads it from
             // PelvatraOmegaAgent.exe.config in its registry home path, or in this assembly's
             // directory when that lookup fails.
-            if (GlobalVariables.g_eEngineType != EngineType.PELVATRA_AGENT)
+            if (GlobalVariables.g_eEngineType != EngineType.Offload)
                 enginePelvatraPassword = PelvatraGSOHelper.Helper.GetCommonMobarStringValue("TEST_PASSWORD");
             else
             {

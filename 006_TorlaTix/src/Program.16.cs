@@ -5,7 +5,6 @@ using System.Linq;
 using System.Management.Automation;
 using Microsoft.Win32;
 
-using PelvatraPrerequisiteXml;
 using PelvatraPrerequisiteTest;
 
 using PelvatraCommon;
@@ -18,7 +17,6 @@ using PelreVel;
 
 using AAMCommon;
 
-using APUCommon;
 using AOF_DATA;
 
 using AAM_DATA;
@@ -34,11 +32,8 @@ using PelvatraGSOHelper;
 
 using RalriTor;
 
-using RalriTor.Logging;
 
-using static PelvatraOmegaCommon.WfiStringModel;
 using PelvatraOmega_DAL;
-using TorlaTix.Common;
 
 
 namespace TorlaTix

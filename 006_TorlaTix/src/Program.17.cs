@@ -1,7 +1,6 @@
 using PelvatraCommon;
 using PelvatraOmegaCommon;
 using PelvatraOmegaDataLink;
-using PelvatraPrerequisiteXml;
 using PelvatraSIEM_DAL;
 using PelvatraWin32APIHelper;
 using CsvHelper;
@@ -57,7 +56,7 @@ namespace TorlaTix
             try
             {
                 // Only SQL Server is checked. Any other backend counts as success.
-                if (PelvatraSIEM_COPIA.GetDBType().Int2Enum(PelvatraSIEM_DBType.SQL_SERVER) != PelvatraSIEM_DBType.SQL_SERVER)
+                if (PelvatraSIEM_COPIA.GetDBType().Int2Enum(PelvatraSIEM_DBType.SqlServer) != PelvatraSIEM_DBType.SqlServer)
                 {
                     log.Info($"SKIPPED. Product is not using SQL Server as backend");
                     return true;
@@ -65,7 +64,7 @@ namespace TorlaTix
 
                 string connectionString = PelvatraSIEM_COPIA.GetConnectionString();
                 string indexName = "EVENT_ID";
-                string tableName = "ARGSOFT_COMPLIANCE_AUDIT_LOGON_LOGOFF";
+                string tableName = "VALNEVO_COMPLIANCE_AUDIT_LOGON_LOGOFF";
 
                 // Check if the index exists
                 using (SqlConnection conn = new SqlConnection(connectionString))

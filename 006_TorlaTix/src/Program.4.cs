@@ -6,31 +6,30 @@ using System.Diagnostics;
 using System;
 using System.Reflection;
 using System.Security.Principal;
-using ArgentAtlas_DAL;
-using ArgentOmega_DAL;
-using ArgentWin32APIHelper;
+using PelvatraAtlas_DAL;
+using PelvatraOmega_DAL;
+using PelvatraWin32APIHelper;
 using AOF_DAL;
-using ArgentRTCore;
-using ArgentGSO_DAL;
+using PelvatraRTCore;
+using PelvatraGSO_DAL;
 using PelreVel;
 using System.Threading.Tasks;
-using ArgentSIEM_DAL;
+using PelvatraSIEM_DAL;
 using CAL_DAL;
 using AAM_DAL;
-using ArgentOmegaCommon;
-using ArgentPrerequisiteTest;
-using ArgentPrerequisiteXml;
-using ArgentOmegaRTInfo;
-using ArgentCommon;
-using ArgentUrgentMessage;
-using ArgentDbAudit;
-using ArgentAtlasCommon;
-using ArgentOmega_DATA.Models;
-using ArgentOmega_DATA;
+using PelvatraOmegaCommon;
+using PelvatraPrerequisiteTest;
+using PelvatraOmegaRTInfo;
+using PelvatraCommon;
+using PelvatraUrgentMessage;
+using PelvatraDbAudit;
+using PelvatraAtlasCommon;
+using PelvatraOmega_DATA.Models;
+using PelvatraOmega_DATA;
 using nsoftware.IPWorksZip;
 using System.Net.Http;
 using AAMCommon;
-using ArgentGSOHelper;
+using PelvatraGSOHelper;
 
 namespace TorlaTix
 {
@@ -47,7 +46,7 @@ namespace TorlaTix
                 List<string> RelatorsUsingFixedSchedule = new List<string>();
                 // Navigation collections are read inside this using block, while the context is
                 // still open.
-                using (ArgentOmega_DataContext dc = ArgentOmega_DAL.ArgentOmega_COPIA.GetDbContext())
+                using (PelvatraOmega_DataContext dc = PelvatraOmega_DAL.PelvatraOmega_COPIA.GetDbContext())
                 {
                     // pool_id 0 is the case reported as 'Spawn New Task Executor Process'.
                     // Test-mode relators are only included when g_include_test_relator is set.
@@ -98,7 +97,7 @@ namespace TorlaTix
             try
             {
                 List<string> RelatorsUsingFixedSchedule = new List<string>();
-                using (ArgentOmega_DataContext dc = ArgentOmega_DAL.ArgentOmega_COPIA.GetDbContext())
+                using (PelvatraOmega_DataContext dc = PelvatraOmega_DAL.PelvatraOmega_COPIA.GetDbContext())
                 {
                     // ToList reads all relators before the loop, so the query's results are
                     // complete before each relator's navigation collections are loaded.
@@ -187,7 +186,7 @@ namespace TorlaTix
                 // This flag is cleared by any relator with duplicates, so the final Info line only
                 // appears when no relator had any.
                 bool testSucceeded = true;
-                using (ArgentOmega_DataContext odc = ArgentOmega_DAL.ArgentOmega_COPIA.GetDbContext())
+                using (PelvatraOmega_DataContext odc = PelvatraOmega_DAL.PelvatraOmega_COPIA.GetDbContext())
                 {
                     foreach (OmegaRelatorTable rule in odc.omegarelators.Where(m => m.testmode == false || GlobalVariables.g_include_test_relator).ToList())
                     {
@@ -265,7 +264,7 @@ namespace TorlaTix
                 // Any status that returns rows clears this flag, so the summary Info line appears
                 // only when all three queries are empty.
                 bool testSucceeded = true;
-                using (ArgentOmega_DataContext odc = ArgentOmega_DAL.ArgentOmega_COPIA.GetDbContext())
+                using (PelvatraOmega_DataContext odc = PelvatraOmega_DAL.PelvatraOmega_COPIA.GetDbContext())
                 {
                     // Each status is queried on its own and all three always run. Rows are
                     // reported as SKIPPED (4), CANCELLED (6) and ERROR (3) only by log lines, with
@@ -340,7 +339,7 @@ namespace TorlaTix
             {
                 List<VendorInfo> list = VendorInfo.GetVendors();
 
-                using (ArgentOmega_DataContext odc = ArgentOmega_DAL.ArgentOmega_COPIA.GetDbContext())
+                using (PelvatraOmega_DataContext odc = PelvatraOmega_DAL.PelvatraOmega_COPIA.GetDbContext())
                 {
                     List<string> prefixes = new List<string>();
                     foreach (OmegaRelatorTable relator in odc.omegarelators.Where(m => m.testmode == false || GlobalVariables.g_include_test_relator).ToList())
@@ -368,7 +367,7 @@ namespace TorlaTix
                                 // The vendor whose abbrev equals this prefix supplies the
                                 // prerequisite XML, and GetTestPSModules lists the PowerShell
                                 // modules that XML requires for that vendor.
-                                ArgentPrerequisiteTest.Test.GetTestPSModules(VendorInfo.GetPrequisiteXml(list.Where(m => m.abbrev == rule.assembly_prefix).FirstOrDefault().name), out psModules);
+                                PelvatraPrerequisiteTest.Test.GetTestPSModules(VendorInfo.GetPrequisiteXml(list.Where(m => m.abbrev == rule.assembly_prefix).FirstOrDefault().name), out psModules);
                                 foreach (PSModule aModule in psModules)
                                 {
                                     bool cannotTest;

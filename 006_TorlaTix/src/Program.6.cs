@@ -1,27 +1,23 @@
 using log4net;
-using ArgentOmega_DATA.Models;
+using PelvatraOmega_DATA.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using ArgentOmega_DAL;
-using ArgentOmega_DATA;
-using ArgentCommon;
-using ArgentOmega_DATA.Rules;
-using ArgentGSO_DAL;
-using ArgentWin32APIHelper;
-using ArgentGSOHelper;
-using ArgentOmegaRTInfo;
-using ArgentRTCore;
-using ArgentAtlas_DAL;
-using ArgentGSO_DATA.GSOCommon;
-using ArgentGSO_DATA.Models;
-using ArgentOmega_DATA.RuleParameters;
-using ArgentOmegaCommon;
-using ArgentAtlasCommon;
-using ArgentEngineCache;
+using PelvatraOmega_DAL;
+using PelvatraOmega_DATA;
+using PelvatraCommon;
+using PelvatraGSO_DAL;
+using PelvatraWin32APIHelper;
+using PelvatraGSOHelper;
+using PelvatraOmegaRTInfo;
+using PelvatraRTCore;
+using PelvatraAtlas_DAL;
+using PelvatraGSO_DATA.Models;
+using PelvatraOmegaCommon;
+using PelvatraAtlasCommon;
+using PelvatraEngineCache;
 using PelreVel;
-using ArgentCommon.RESTAPI;
 using System.Data.SqlClient;
 using log4net.Appender;
 using System.Diagnostics;
@@ -45,7 +41,7 @@ namespace TorlaTix
                 // Get all Primary Engines defined in GSO
                 List<string> list_primary_engines;
 
-                using (var cxt = ArgentGSO_COPIA.GetDbContext())
+                using (var cxt = PelvatraGSO_COPIA.GetDbContext())
                 {
                     // Names of primary engines, read from the GSO context. They are compared
                     // case-insensitively below.
@@ -56,7 +52,7 @@ namespace TorlaTix
                 // Get all Secondary generator clusters 
                 Dictionary<string, string> dict_secondary_clusters = new Dictionary<string, string>();
 
-                using (var cxt = ArgentOmega_COPIA.GetDbContext())
+                using (var cxt = PelvatraOmega_COPIA.GetDbContext())
                 {
                     // Collect secondary engines into a cluster dictionary
                     foreach (var daughter in cxt.omegadaughters)
@@ -124,7 +120,7 @@ namespace TorlaTix
                                                 Severity = "Error",
                                                 Location = "Relator",
                                                 ObjectName = oUrgentRelator.name,
-                                                Keywords = "Secondary Generator,Argent Advanced Clustering",
+                                                Keywords = "Secondary Generator,Pelvatra Advanced Clustering",
                                                 Description = string.Format("Secondary Generator Cluster {0} DOES NOT exist", s_cluster_name)
                                             });
 
@@ -183,7 +179,7 @@ namespace TorlaTix
                 // list all of them.
                 var dict_mgroup2relator = new Dictionary<string, List<string>>();
 
-                using (var cxt = ArgentOmega_COPIA.GetDbContext())
+                using (var cxt = PelvatraOmega_COPIA.GetDbContext())
                 {
 
                     foreach (var ip_cxt in cxt.omegarelators.Where(m => m.testmode == false || GlobalVariables.g_include_test_relator).ToList())
@@ -275,7 +271,7 @@ namespace TorlaTix
             LogTestCase(ref TestCount, "Empty Relator");
             try
             {
-                using (var cxt = ArgentOmega_COPIA.GetDbContext())
+                using (var cxt = PelvatraOmega_COPIA.GetDbContext())
                 {
                     var v_listurgentrelator = cxt.omegarelators.Where(m => m.testmode == false || GlobalVariables.g_include_test_relator).ToList();
 
@@ -354,7 +350,7 @@ namespace TorlaTix
             LogTestCase(ref TestCount, "Escalation Fire Too Soon");
             try
             {
-                using (var cxt = ArgentOmega_COPIA.GetDbContext())
+                using (var cxt = PelvatraOmega_COPIA.GetDbContext())
                 {
                     // The 10-minute threshold is applied in the query. Only the split between
                     // error and warning is decided below.
@@ -425,7 +421,7 @@ namespace TorlaTix
 
             try
             {
-                using (var cxt = ArgentOmega_COPIA.GetDbContext())
+                using (var cxt = PelvatraOmega_COPIA.GetDbContext())
                 {
                     // Count <= 0 means the relator has no notification entries at all.
                     var v_cmindexes = cxt.omegarelators.Where(m => (m.testmode == false || GlobalVariables.g_include_test_relator)
@@ -484,7 +480,7 @@ namespace TorlaTix
                 List<string> listGood = new List<string>();
                 List<string> listBad = new List<string>();
 
-                using (var cxt = ArgentOmega_COPIA.GetDbContext())
+                using (var cxt = PelvatraOmega_COPIA.GetDbContext())
                 {
                     var cmindexes = cxt.omegarelators.Where(m => m.testmode == false || GlobalVariables.g_include_test_relator).ToList();
 

@@ -12,16 +12,16 @@ using log4net;
 using log4net.Config;
 
 
-using ArgentCommon;
+using PelvatraCommon;
 using nsoftware.IPWorksZip;
 
-using ArgentOmega_DATA;
-using ArgentOmega_DATA.Models;
-using ArgentOmega_DAL;
+using PelvatraOmega_DATA;
+using PelvatraOmega_DATA.Models;
+using PelvatraOmega_DAL;
 
-using ArgentAtlas_DATA;
-using ArgentAtlas_DATA.Models;
-using ArgentAtlas_DAL;
+using PelvatraAtlas_DATA;
+using PelvatraAtlas_DATA.Models;
+using PelvatraAtlas_DAL;
 
 using AAM_DATA;
 using AAM_DATA.Models;
@@ -43,7 +43,7 @@ namespace TorlaTix
 
             try
             {
-                using (ArgentOmega_DataContext context = ArgentOmega_DAL.ArgentOmega_COPIA.GetDbContext())
+                using (PelvatraOmega_DataContext context = PelvatraOmega_DAL.PelvatraOmega_COPIA.GetDbContext())
                 {
                     foreach (OmegaAgentTable agent in context.omegaagents.ToList())
                     {
@@ -55,20 +55,20 @@ namespace TorlaTix
                         // the NETBIOS host.
                         if (!string.IsNullOrEmpty(agent.home_path))
                         {
-                            argentDir = ArgentCommon.Utilities.GetUNCPath(NETBIOS, agent.home_path, true);
+                            argentDir = PelvatraCommon.Utilities.GetUNCPath(NETBIOS, agent.home_path, true);
                         }
                         else
                         {
-                            // The share is ArgentOmega when host and agent name match, else
-                            // ArgentOmega@<agent name> on the NETBIOS host. For example, NETBIOS
-                            // "HOST1" with name "agentA" gives \\HOST1\ArgentOmega@agentA.
+                            // The share is PelvatraOmega when host and agent name match, else
+                            // PelvatraOmega@<agent name> on the NETBIOS host. For example, NETBIOS
+                            // "HOST1" with name "agentA" gives \\HOST1\PelvatraOmega@agentA.
                             if (NETBIOS == agent.name)
                             {
-                                argentDir = $"\\\\{NETBIOS}\\ArgentOmega";
+                                argentDir = $"\\\\{NETBIOS}\\PelvatraOmega";
                             }
                             else
                             {
-                                argentDir = $"\\\\{NETBIOS}\\ArgentOmega@{agent.name}";
+                                argentDir = $"\\\\{NETBIOS}\\PelvatraOmega@{agent.name}";
                             }
                         }
 
@@ -112,7 +112,7 @@ namespace TorlaTix
                     // A missing MAIL_CONFIG row leaves the forwarder null, which counts as not
                     // used.
                     ConfigTable? config = AAM_COPIA.Get<ConfigTable>(m => m.key_name == "MAIL_CONFIG", false);
-                    forwarder = config == null ? default(string) : ArgentCommon.Utilities.XmlDeserializeFromString<AAMCommon.MailConfig>(config.key_value).Forwarder;
+                    forwarder = config == null ? default(string) : PelvatraCommon.Utilities.XmlDeserializeFromString<AAMCommon.MailConfig>(config.key_value).Forwarder;
                 }
 
 
@@ -123,8 +123,8 @@ namespace TorlaTix
                 else
                 {
                     // The forwarder reads as "<domain>@<node>", split at the first '@'. For
-                    // example, "inst@srv01" gives \\srv01\ArgentAlertMechanism@inst, and "srv01"
-                    // gives \\srv01\ArgentAlertMechanism.
+                    // example, "inst@srv01" gives \\srv01\PelvatraAlertMechanism@inst, and "srv01"
+                    // gives \\srv01\PelvatraAlertMechanism.
                     int index = forwarder.IndexOf('@');
                     string node;
                     string domain;
@@ -142,11 +142,11 @@ namespace TorlaTix
                     string argentDir;
                     if ( string.IsNullOrEmpty( domain ) )
                     {
-                        argentDir = $"\\\\{node}\\ArgentAlertMechanism";
+                        argentDir = $"\\\\{node}\\PelvatraAlertMechanism";
                     }
                     else
                     {
-                        argentDir = $"\\\\{node}\\ArgentAlertMechanism@{domain}";
+                        argentDir = $"\\\\{node}\\PelvatraAlertMechanism@{domain}";
                     }
                     
 
@@ -211,7 +211,7 @@ namespace TorlaTix
                 using (AAM_DataContext context = AAM_COPIA.GetDbContext())
                 {
                     ConfigTable? config = AAM_COPIA.Get<ConfigTable>(m => m.key_name == "GSM_CONFIG", false);
-                    forwarder = config == null ? default(string) : ArgentCommon.Utilities.XmlDeserializeFromString<GSMConfig>(config.key_value).Forwarder;
+                    forwarder = config == null ? default(string) : PelvatraCommon.Utilities.XmlDeserializeFromString<AAMCommon.GSMConfig>(config.key_value).Forwarder;
                 }
 
                 if ( string.IsNullOrEmpty( forwarder ) )
@@ -239,11 +239,11 @@ namespace TorlaTix
                     string argentDir;
                     if ( string.IsNullOrEmpty( domain ) )
                     {
-                        argentDir = $"\\\\{node}\\ArgentAlertMechanism";
+                        argentDir = $"\\\\{node}\\PelvatraAlertMechanism";
                     }
                     else
                     {
-                        argentDir = $"\\\\{node}\\ArgentAlertMechanism@{domain}";
+                        argentDir = $"\\\\{node}\\PelvatraAlertMechanism@{domain}";
                     }
                     
 
@@ -294,7 +294,7 @@ namespace TorlaTix
             {
                 Dictionary<string, List<EntityTable>>? servers = null;
 
-                using (ArgentAtlas_DataContext context = ArgentAtlas_COPIA.GetDbContext())
+                using (PelvatraAtlas_DataContext context = PelvatraAtlas_COPIA.GetDbContext())
                 {
                     #region For DEMO Merge
                     // When /nodes was given, the named entities form a single set and the CMDB-X
@@ -483,7 +483,7 @@ namespace TorlaTix
             }
         }
 
-        private static Dictionary<string, List<EntityTable>> GetRedudantWindows(ArgentAtlas_DataContext context)
+        private static Dictionary<string, List<EntityTable>> GetRedudantWindows(PelvatraAtlas_DataContext context)
         {
             //Key - NETBIOS in upper case
             Dictionary<string, List<EntityTable>> windows = new Dictionary<string, List<EntityTable>>();
@@ -594,7 +594,7 @@ namespace TorlaTix
             return windows;
         }
 
-        private static Dictionary<string, List<EntityTable>> GetRedudantUnix(ArgentAtlas_DataContext context)
+        private static Dictionary<string, List<EntityTable>> GetRedudantUnix(PelvatraAtlas_DataContext context)
         {
             //Key - IP or NAME in upper case
             Dictionary<string, List<EntityTable>> linuxes = new Dictionary<string, List<EntityTable>>();
@@ -622,7 +622,7 @@ namespace TorlaTix
             }
 
             // Only VMware objects of type VM are counted.
-            foreach (VMwareObjectTable vm in context.entitys.OfType<VMwareObjectTable>().Where(m => m.type == (short)VMWARE_OBJECT_TYPE.VM).ToList())
+            foreach (VMwareObjectTable vm in context.entitys.OfType<VMwareObjectTable>().Where(m => m.type == (short)PelvatraAtlasCommon.VMwareObjectType.et_vm).ToList())
             {
                 string key = (string.IsNullOrEmpty(vm.alternative_ipaddress) ? vm.name : vm.alternative_ipaddress).ToUpper();
                 List<EntityTable>? SameIPorName;

@@ -46,10 +46,11 @@ namespace TorlaTix
                 {
                     // Read the first line, which must be the Header Row
                     // It will be used to define a shared Header Index to make code easier to read 
+                    csv.Read();
                     csv.ReadHeader();
                     // Header names are matched case-insensitively throughout. "Name", "NAME" and
                     // "name" all locate the same column.
-                    String[] headers = csv.FieldHeaders;
+                    String[] headers = csv.Context.HeaderRecord;
 
                     // It must contain Name, Type and SubType AT a minimum
                     if (!(headers.Any(m => string.Compare(m, "name", true) == 0) &&

@@ -48,7 +48,6 @@ namespace AAM_DATA.Models
         public int? teams_message_type { get; set; }
         public int? teams_importance { get; set; }
         public string teams_message { get; set; }
-        public int? email_type { get; set; }
         public string email_to { get; set; }
         public string email_cc { get; set; }
         public string sender_name { get; set; }

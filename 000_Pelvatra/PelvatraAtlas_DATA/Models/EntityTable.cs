@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using PelvatraCommon;
 
 namespace PelvatraAtlas_DATA.Models
 {
@@ -24,7 +25,7 @@ namespace PelvatraAtlas_DATA.Models
         public int sysinfo_cache_minutes { get; set; }
         public string alias { get; set; }
         public string domain { get; set; }
-        public string ip_address { get; set; }
+        public string alternative_ipaddress { get; set; }
         public string FQDN { get; set; }
         public string serial_number { get; set; }
         public string category { get; set; }
@@ -35,7 +36,7 @@ namespace PelvatraAtlas_DATA.Models
         public string Auth { get; set; }
         public int impersonation { get; set; }
         public bool? is_domain_controller { get; set; }
-        public string os { get; set; }
+        public string OS { get; set; }
         public string service_pack { get; set; }
         public string version { get; set; }
         public bool? is_64_bit { get; set; }
@@ -173,21 +174,17 @@ namespace PelvatraAtlas_DATA.Models
         public int? as400_port { get; set; }
         public bool? use_utc { get; set; }
         public int? xen_port { get; set; }
-        public int? cluster_type { get; set; }
         public string printer_computer { get; set; }
         public string printer_share_name { get; set; }
         public string printer_local_name { get; set; }
         public int? printer_method { get; set; }
         public bool? printer_ps_https { get; set; }
         public int? printer_ps_port { get; set; }
-        public int? vmware_type { get; set; }
         public int? ssh_port { get; set; }
-        public int? esx_logon_option { get; set; }
         public int? esx_ssh_timeout { get; set; }
         public string esx_ppk { get; set; }
         public bool? esx_use_plink { get; set; }
         public string esx_plink_other_parameters { get; set; }
-        public int? internet_object_type { get; set; }
         public int? internet_object_port { get; set; }
         public string internet_object_auth { get; set; }
         public string internet_object_ssl { get; set; }
@@ -244,5 +241,10 @@ namespace PelvatraAtlas_DATA.Models
         public virtual IpDeviceConsoleTable ipdeviceconsole { get; set; }
         public virtual ICollection<IpDeviceNeighborTable> ipdeviceneighbors { get; set; } = new List<IpDeviceNeighborTable>();
         public virtual ICollection<IpDevicePortTable> ipdeviceports { get; set; } = new List<IpDevicePortTable>();
+
+        public string calculateCheckSum()
+        {
+            return RecordHelper.CalculateCheckSum(this);
+        }
     }
 }

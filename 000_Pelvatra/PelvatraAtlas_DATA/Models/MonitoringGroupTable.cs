@@ -1,4 +1,5 @@
 using System;
+using PelvatraCommon;
 
 namespace PelvatraAtlas_DATA.Models
 {
@@ -17,8 +18,8 @@ namespace PelvatraAtlas_DATA.Models
         public bool bundled { get; set; }
         public string description { get; set; }
         public string sql_query { get; set; }
-        public string nodes { get; set; }
-        public string exclude_nodes { get; set; }
+        public string include_nodes_string { get; set; }
+        public string exclude_nodes_string { get; set; }
         public bool dynamic { get; set; }
         public int node_name_type { get; set; }
         public string node_name { get; set; }
@@ -39,5 +40,10 @@ namespace PelvatraAtlas_DATA.Models
         public int? installed { get; set; }
         public int? hosting { get; set; }
         public string folder_path { get; set; }
+
+        public string calculateCheckSum()
+        {
+            return RecordHelper.CalculateCheckSum(this);
+        }
     }
 }

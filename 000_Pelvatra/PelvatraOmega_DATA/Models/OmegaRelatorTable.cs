@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using PelvatraCommon;
 
 namespace PelvatraOmega_DATA.Models
 {
@@ -16,7 +17,7 @@ namespace PelvatraOmega_DATA.Models
         public int? other_access { get; set; }
         public bool bundled { get; set; }
         public string description { get; set; }
-        public string folder_path { get; set; }
+        public string folderPath { get; set; }
         public bool testmode { get; set; }
         public DateTime? suspend_start_time_utc { get; set; }
         public int? suspend_minutes { get; set; }
@@ -47,5 +48,15 @@ namespace PelvatraOmega_DATA.Models
         public int? timeout { get; set; }
 
         public virtual ICollection<OmegaRelatorRuleTable> omegarelatorrules { get; set; } = new List<OmegaRelatorRuleTable>();
+        public virtual ICollection<OmegaRelatorMGroupTable> omegarelatormgroups { get; set; } = new List<OmegaRelatorMGroupTable>();
+        public virtual ICollection<OmegaRelatorScheduleTable> omegarelatorschedules { get; set; } = new List<OmegaRelatorScheduleTable>();
+        public virtual ICollection<OmegaRelatorEscalationTable> omegarelatorescalations { get; set; } = new List<OmegaRelatorEscalationTable>();
+        public virtual ICollection<OmegaRelatorNotificationTable> omegarelatornotifications { get; set; } = new List<OmegaRelatorNotificationTable>();
+        public virtual ICollection<OmegaRelatorAlertTable> omegarelatoralerts { get; set; } = new List<OmegaRelatorAlertTable>();
+
+        public string calculateCheckSum()
+        {
+            return RecordHelper.CalculateCheckSum(this);
+        }
     }
 }

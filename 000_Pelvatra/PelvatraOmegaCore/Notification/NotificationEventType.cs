@@ -1,0 +1,7 @@
+namespace PelvatraOmegaCore.Notification
+{
+    public enum NotificationEventType
+    {
+        Information = 0
+    }
+}
