@@ -73,6 +73,26 @@ namespace ElreRen
             modelBuilder.Entity<WorkflowStepAuditTable>().ToTable("VALNEVO_OMEGA_WORKFLOW_STEP_AUDIT").HasKey(c => c.uuid);
             modelBuilder.Entity<WorkflowStepMachineAuditTable>().ToTable("VALNEVO_OMEGA_WORKFLOW_MACHINE_AUDIT").HasKey(c => c.uuid);
             modelBuilder.Entity<WorkflowStepMachineUpdateAuditTable>().ToTable("VALNEVO_OMEGA_WORKFLOW_WUS_AUDIT").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaBaselineRuleTable>().ToTable("VALNEVO_OMEGA_BASELINE_RULE").HasKey(c => c.uuid)
+                .Map<OmegaRuleSLATable>(m => { m.Requires("DISCRIMINATOR").HasValue("omegarulesla"); })
+                .Map<OmegaRuleRegTable>(m => { m.Requires("DISCRIMINATOR").HasValue("omegarulereg"); })
+                .Map<OmegaRulePrinterTable>(m => { m.Requires("DISCRIMINATOR").HasValue("omegaruleprinter"); })
+                .Map<OmegaRuleAS400StatusTable>(m => { m.Requires("DISCRIMINATOR").HasValue("omegaruleas400status"); })
+                .Map<OmegaRuleAS400PerfTable>(m => { m.Requires("DISCRIMINATOR").HasValue("omegaruleas400perf"); })
+                .Map<OmegaRuleSSLCertTable>(m => { m.Requires("DISCRIMINATOR").HasValue("omegarulesslcert"); })
+                .Map<OmegaRuleDownTable>(m => { m.Requires("DISCRIMINATOR").HasValue("omegaruledown"); })
+                .Map<OmegaRuleServiceTable>(m => { m.Requires("DISCRIMINATOR").HasValue("omegaruleservice"); })
+                .Map<OmegaRuleProcTable>(m => { m.Requires("DISCRIMINATOR").HasValue("omegaruleproc"); })
+                .Map<OmegaRuleAS400TextTable>(m => { m.Requires("DISCRIMINATOR").HasValue("omegaruleas400text"); })
+                .Map<OmegaRuleAS400MsgQTable>(m => { m.Requires("DISCRIMINATOR").HasValue("omegaruleas400msgq"); })
+                .Map<OmegaRuleWUSTable>(m => { m.Requires("DISCRIMINATOR").HasValue("omegarulewus"); })
+                .Map<OmegaRuleConnectTable>(m => { m.Requires("DISCRIMINATOR").HasValue("omegaruleconnect"); })
+                .Map<OmegaRuleFileTable>(m => { m.Requires("DISCRIMINATOR").HasValue("omegarulefile"); })
+                .Map<OmegaRuleCommandTable>(m => { m.Requires("DISCRIMINATOR").HasValue("omegarulecommand"); });
+            modelBuilder.Entity<OmegaRuleDownScriptTable>().ToTable("VALNEVO_OMEGA_BASELINE_RULE_DOWN_SCRIPT").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaRuleDownCascadeLogicTable>().ToTable("VALNEVO_OMEGA_BASELINE_RULE_DOWN_CASCADE_LOGIC").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaRuleOneServiceTable>().ToTable("VALNEVO_OMEGA_BASELINE_RULE_ONE_SERVICE").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaRuleOneProcTable>().ToTable("VALNEVO_OMEGA_BASELINE_RULE_ONE_PROC").HasKey(c => c.uuid);
 
             modelBuilder.Entity<OmegaLicenseProductTable>().HasRequired(s => s.parent).WithMany(s => s.omegalicenseproducts).HasForeignKey(s => s.mother_uuid);
             modelBuilder.Entity<OmegaExecJobTable>().HasRequired(s => s.parent).WithMany(s => s.omegaexecjobs).HasForeignKey(s => s.mother_uuid);
@@ -88,6 +108,10 @@ namespace ElreRen
             modelBuilder.Entity<WorkflowStepAuditTable>().HasRequired(s => s.parent).WithMany(s => s.workflowstepaudits).HasForeignKey(s => s.mother_uuid);
             modelBuilder.Entity<WorkflowStepMachineAuditTable>().HasRequired(s => s.parent).WithMany(s => s.workflowstepmachineaudits).HasForeignKey(s => s.mother_uuid);
             modelBuilder.Entity<WorkflowStepMachineUpdateAuditTable>().HasRequired(s => s.parent).WithMany(s => s.workflowstepmachineupdateaudits).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<OmegaRuleDownScriptTable>().HasRequired(s => s.parent).WithMany(s => s.omegaruledownscripts).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<OmegaRuleDownCascadeLogicTable>().HasRequired(s => s.parent).WithMany(s => s.omegaruledowncascadelogics).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<OmegaRuleOneServiceTable>().HasRequired(s => s.parent).WithMany(s => s.omegaruleoneservices).HasForeignKey(s => s.mother_uuid);
+            modelBuilder.Entity<OmegaRuleOneProcTable>().HasRequired(s => s.parent).WithMany(s => s.omegaruleoneprocs).HasForeignKey(s => s.mother_uuid);
         }
     }
 }

@@ -95,7 +95,12 @@ namespace PelvatraOmega_DAL
                 new PrepareWorkflowAuditTable(connectionString),
                 new PrepareWorkflowStepAuditTable(connectionString),
                 new PrepareWorkflowStepMachineAuditTable(connectionString),
-                new PrepareWorkflowStepMachineUpdateAuditTable(connectionString)
+                new PrepareWorkflowStepMachineUpdateAuditTable(connectionString),
+                new PrepareOmegaBaselineRuleTable(connectionString),
+                new PrepareOmegaRuleDownScriptTable(connectionString),
+                new PrepareOmegaRuleDownCascadeLogicTable(connectionString),
+                new PrepareOmegaRuleOneServiceTable(connectionString),
+                new PrepareOmegaRuleOneProcTable(connectionString)
             };
             foreach (ElreRen.Common.PrepareSqlTables table in tables)
             {

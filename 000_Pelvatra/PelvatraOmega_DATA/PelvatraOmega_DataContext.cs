@@ -59,5 +59,6 @@ namespace PelvatraOmega_DATA
         public DbSet<WorkflowStepAuditTable> workflowstepaudits { get; set; }
         public DbSet<WorkflowStepMachineAuditTable> workflowstepmachineaudits { get; set; }
         public DbSet<WorkflowStepMachineUpdateAuditTable> workflowstepmachineupdateaudits { get; set; }
+        public DbSet<OmegaBaselineRuleTable> omegabaselinerules { get; set; }
     }
 }

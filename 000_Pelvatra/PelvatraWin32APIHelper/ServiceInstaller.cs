@@ -17,6 +17,8 @@ namespace PelvatraWin32APIHelper
     public static class ServiceInstaller
     {
         private const uint SC_MANAGER_CONNECT = 0x0001;
+        private const uint SC_MANAGER_ENUMERATE_SERVICE = 0x0004;
+        private const uint SC_MANAGER_ALL_ACCESS = 0xF003F;
         private const uint SERVICE_QUERY_CONFIG = 0x0001;
         private const uint SERVICE_CHANGE_CONFIG = 0x0002;
         private const uint SERVICE_NO_CHANGE = 0xFFFFFFFF;
@@ -122,6 +124,21 @@ namespace PelvatraWin32APIHelper
                 if (bWait)
                     sc.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(timeoutSeconds));
             }
+        }
+
+        /// <summary>
+        /// Throws when the Service Control Manager of machine cannot be opened with full access
+        /// (bFullAccess) or with read access.
+        /// </summary>
+        public static void TestSCMAccess(string machine, bool bFullAccess)
+        {
+            if (!OperatingSystem.IsWindows())
+                throw new PlatformNotSupportedException("Windows Service Control Manager is not available on this machine");
+
+            IntPtr hSCManager = OpenSCManager(machine, null, bFullAccess ? SC_MANAGER_ALL_ACCESS : SC_MANAGER_CONNECT | SC_MANAGER_ENUMERATE_SERVICE);
+            if (hSCManager == IntPtr.Zero)
+                throw new Win32Exception(Marshal.GetLastWin32Error(), string.Format("Cannot open Service Control Manager at {0}", machine));
+            CloseServiceHandle(hSCManager);
         }
 
         private static T WithService<T>(string machine, string serviceName, uint access, Func<IntPtr, T> action)

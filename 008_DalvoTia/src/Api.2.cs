@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PelvatraCommonWebApiData;
+using PelvatraCommon;
 using RalriTor;
 using PelvatraOmega_DATA;
 using PelvatraOmega_DATA.Models;
-using PelvatraOmega_DATA.Queries;
 using PelvatraOmega_DAL;
 using PelvatraOmegaCommon;
 using PelvatraOmegaWebApiData;

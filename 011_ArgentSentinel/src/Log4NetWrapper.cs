@@ -5,6 +5,8 @@ using System.Linq;
 using System.Reflection;
 using log4net;
 using log4net.Appender;
+using PelvatraCommon;
+using TalvaNo;
 
 
 namespace ArgentSentinel

@@ -1,4 +1,4 @@
-using ArgentCommon;
+using PelvatraCommon;
 using nsoftware.IPWorks;
 using nsoftware.IPWorksSSH;
 using System;
@@ -15,7 +15,7 @@ namespace AldeZo
         public static bool TestIMAP(string machine, int? port, string logon, string password, string auth, string sslmode, ref int iTestCount, ref string reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             string strPrologue = string.Format("{0} - Test {1}: Access of IMAP Mail\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.WEBAPI_WO_SUBMITTED, strPrologue, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, strPrologue, false) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += strPrologue;
@@ -82,7 +82,7 @@ namespace AldeZo
         public static bool TestFTP(string machine, int? port, string logon, string password, string sslmode, ref int iTestCount, ref string reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             string strPrologue = string.Format("{0} - Test {1}: Access of FTP Server\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.WEBAPI_WO_SUBMITTED, strPrologue, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, strPrologue, false) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += strPrologue;
@@ -140,7 +140,7 @@ namespace AldeZo
         public static bool TestSFTP(string machine, int? port, string logon, string password, string auth, ref int iTestCount, ref string reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             string strPrologue = string.Format("{0} - Test {1}: Access of SFTP Server\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.WEBAPI_WO_SUBMITTED, strPrologue, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, strPrologue, false) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += strPrologue;
@@ -219,7 +219,7 @@ namespace AldeZo
             SKUEnabled = 0;
 
             string strPrologue = string.Format("{0} - Test {1}: Access of Azure Active Directory\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.WEBAPI_WO_SUBMITTED, strPrologue, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, strPrologue, false) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += strPrologue;
@@ -242,7 +242,7 @@ namespace AldeZo
             var moduleName = "AzureAD";
             string version = null;
             string errormessage = null;
-            if (!runspace.GetInstalledModuleInfo(moduleName, ref version, ref errormessage))
+            if (!runspace.GetInstalledModuleInfo(moduleName, out version, out _))
             {
                 reason += string.Format("{0} - *** SKIPPED *** PowerShell Module '{1}' is NOT installed\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), moduleName);
                 return false;
@@ -350,7 +350,7 @@ namespace AldeZo
         public static bool TestExchangeOnline(string machine, string applicationId, string thumbprint, string organization, string spUrl, ref int iTestCount, ref string reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             string strPrologue = string.Format("{0} - Test {1}: Access of Exchange Online\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.WEBAPI_WO_SUBMITTED, strPrologue, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, strPrologue, false) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += strPrologue;
@@ -381,7 +381,7 @@ namespace AldeZo
             var moduleName = "ExchangeOnlineManagement";
             string version = null;
             string errormessage = null;
-            if (!runspace.GetInstalledModuleInfo(moduleName, ref version, ref errormessage))
+            if (!runspace.GetInstalledModuleInfo(moduleName, out version, out _))
             {
                 reason += string.Format("{0} - *** SKIPPED *** PowerShell Module '{1}' is NOT installed\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), moduleName);
                 return false;

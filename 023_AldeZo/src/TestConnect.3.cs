@@ -10,7 +10,6 @@ using nsoftware.IPWorks;
 using log4net;
 
 using PelvatraCommon;
-using PelvatraUnixCommon;
 
 namespace AldeZo
 {
@@ -27,7 +26,7 @@ namespace AldeZo
             // number. The status callback returns true to ask for cancellation, and cancelling is
             // the only way this method throws.
             var sName = string.Format("{0} - Test {1}: Access of SharePoint Online\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.en_processed, sName, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, sName, false) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += sName;
@@ -161,7 +160,7 @@ namespace AldeZo
             // Same flow as the SharePoint test: number the test, offer cancellation, check inputs,
             // check the module, then connect and disconnect in one script.
             var sName = string.Format("{0} - Test {1}: Access of Microsoft Teams\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.en_processed, sName, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, sName, false) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += sName;
@@ -304,7 +303,7 @@ namespace AldeZo
         public static bool TestGeneric(string machine, Guid  objectUUID, string logon, string password, ref int iTestCount, ref string reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             var sName = string.Format("Generic");
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.en_processed, sName, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, sName, false) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += string.Format("{0} - Test {1}: Access of Generic Object\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
@@ -324,7 +323,7 @@ namespace AldeZo
         public static bool TestEAP(string machine, ref int iTestCount, ref string reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             var sName = string.Format("{0} - Test {1}: Access of Enterprise Application Object\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.en_processed, sName, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, sName, false) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += sName;
@@ -341,7 +340,7 @@ namespace AldeZo
         public static bool TestExchangeNotConfigured(ref int iTestCount, ref string reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             var sName = string.Format("{0} - Test {1}: Access of Exchange Server\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.en_processed, sName, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, sName, false) == true)
                 throw new MyUserException("User Cancelled");
             
             reason += sName;
@@ -372,7 +371,7 @@ namespace AldeZo
             iVersion = null;
 
             var sName = string.Format("{0} - Test {1}: Access of Exchange Server ({2})\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, sExchangeServer);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.en_processed, sName, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, sName, false) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += sName;
@@ -490,7 +489,7 @@ namespace AldeZo
         public static bool TestPSModuleInstalled(string module, ref int iTestCount, ref string reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
             var sName = string.Format("{0} - Test {1}: PowerShell Module '{2}'\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, module);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.en_processed, sName, false) == true)
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, sName, false) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += sName;

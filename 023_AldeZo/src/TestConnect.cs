@@ -8,12 +8,9 @@ using PelvatraCommon;
 using PelvatraAtlasCommon;
 using PelvatraPrerequisiteTest;
 
-using DataAccess.EntityHandlers;
-using DataAccess.Utilities;
 
 using System.Management;
 using System.Runtime.InteropServices;
-using System.Printing;
 using Microsoft.Win32;
 using System.Net.NetworkInformation;
 

@@ -1,7 +1,6 @@
 using log4net;
 using PelvatraOmegaCommon;
 using PelvatraCommon;
-using PelvatraCommonWebApiData;
 using RalriTor;
 using PelvatraDbAudit;
 using PelvatraOmegaforVMware_DATA.Models;

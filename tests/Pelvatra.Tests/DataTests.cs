@@ -21,6 +21,7 @@ using Xunit;
 
 namespace Pelvatra.Tests
 {
+    [Collection("Database")]
     public class DataTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "DataTests" + Guid.NewGuid().ToString("N"));
@@ -89,7 +90,7 @@ namespace Pelvatra.Tests
         [InlineData("AOF", 13)]
         [InlineData("CAL", 2)]
         [InlineData("Atlas", 28)]
-        [InlineData("Omega", 38)]
+        [InlineData("Omega", 43)]
         [InlineData("SIEM", 17)]
         [InlineData("SQLServer", 2)]
         [InlineData("ComplianceAutomator", 2)]
