@@ -323,7 +323,7 @@ namespace TorlaTix
                             break;
                         case RELATOR_OPER.REACTIVATE:
                             // A relator that is not suspended is left untouched.
-                            if (r.suspend_start_time_utc == null && r.suspend_minutes == 0)
+                            if (r.suspend_start_time_utc == null && r.suspend_minutes.GetValueOrDefault() == 0)
                                 continue;
                             r.suspend_start_time_utc = null;
                             r.suspend_minutes = 0;
