@@ -682,9 +682,12 @@ namespace TorlaTix
 
                 foreach (string key in linuxes.Keys.ToList())
                 {
-                    List<string> ipAddressList = ipMap[key];
-                    List<IpDeviceTable> SameIPAddresses = context.entitys.OfType<IpDeviceTable>().Where(m => ipAddressList.Contains(m.name) || ipAddressList.Contains(m.alternative_ipaddress)).ToList();
-                    linuxes[key].AddRange(SameIPAddresses);
+                    if (ipMap.ContainsKey(key))
+                    {
+                        List<string> ipAddressList = ipMap[key];
+                        List<IpDeviceTable> SameIPAddresses = context.entitys.OfType<IpDeviceTable>().Where(m => ipAddressList.Contains(m.name) || ipAddressList.Contains(m.alternative_ipaddress)).ToList();
+                        linuxes[key].AddRange(SameIPAddresses);
+                    }
                 }
             }
 

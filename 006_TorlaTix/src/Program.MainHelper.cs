@@ -452,6 +452,9 @@ namespace TorlaTix
             GlobalVariables.g_save_to_group = GetSwitch(switches, "group") ?? GlobalVariables.g_save_to_group;
             GlobalVariables.g_bRemoveFromMGroup = switches.ContainsKey("remove");
             GlobalVariables.g_CMDBX_Redundant_Include_IP = switches.ContainsKey("include_ip");
+            // /redundant without /nodes searches Windows machines unless /unix is given.
+            if (switches.ContainsKey("unix"))
+                GlobalVariables.g_node_type = NODE_TYPES.UNIX;
             if (switches.ContainsKey("merge"))
                 GlobalVariables.g_CMDBX_Redundant_Merge = true;
             else if (switches.ContainsKey("simulate"))
