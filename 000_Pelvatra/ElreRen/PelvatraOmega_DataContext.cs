@@ -55,6 +55,7 @@ namespace ElreRen
             modelBuilder.Entity<OmegaRelatorAlertTable>().ToTable("VALNEVO_OMEGA_RELATOR_ALERT").HasKey(c => c.uuid);
             modelBuilder.Entity<OmegaWorkflowTable>().ToTable("VALNEVO_OMEGA_WORKFLOW").HasKey(c => c.uuid);
             modelBuilder.Entity<OmegaNetworkScanTable>().ToTable("VALNEVO_OMEGA_NETWORK_SCAN").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaBaselineRuleTable>().ToTable("VALNEVO_OMEGA_BASELINE_RULE").HasKey(c => c.uuid);
             modelBuilder.Entity<DeviceConfigurationExecJobTable>().ToTable("VALNEVO_DEVICE_CONFIGURATION_BACKUP_INSTANCE").HasKey(c => c.uuid);
             modelBuilder.Entity<DeviceConfigurationTaskTable>().ToTable("VALNEVO_DEVICE_CONFIGURATION_BACKUP_TASK").HasKey(c => c.uuid);
             modelBuilder.Entity<OmegaDaughterEventKeywordTable>().ToTable("VALNEVO_OMEGA_DAUGHTER_EVENT_KEYWORD").HasKey(c => c.uuid);

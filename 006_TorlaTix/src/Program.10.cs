@@ -224,7 +224,7 @@ namespace TorlaTix
             }
 
             GlobalVariables.g_interity_work_folder = Path.Combine(Utilities.GetCurrentAssemblyDirectory(),
-                    @"INTEGRITY\" + GlobalVariables.g_integrity_timestamp);
+                    "INTEGRITY", GlobalVariables.g_integrity_timestamp);
             Directory.CreateDirectory(GlobalVariables.g_interity_work_folder);
 
             try

@@ -678,7 +678,7 @@ namespace TorlaTix
 
             try
             {
-                using (var dbcontext = PelvatraOmega_DAL.PelvatraOmega_COPIA.GetDbContext())
+                using (var dbcontext = AAM_DAL.AAM_COPIA.GetDbContext())
                 {
                     // STATUS = 0 is what this check counts as pending.
                     string strQuery = "SELECT COUNT(*) FROM VALNEVO_AAM_CONSOLE WHERE STATUS = 0";

@@ -658,7 +658,16 @@ namespace TorlaTix
                         structTIME_OF_DAY_INFO tod = new structTIME_OF_DAY_INFO();
                         IntPtr ptr = IntPtr.Zero;
 
-                        var ret = NetRemoteTOD(server, ref ptr);
+                        int ret;
+                        try
+                        {
+                            ret = NetRemoteTOD(server, ref ptr);
+                        }
+                        catch (DllNotFoundException)
+                        {
+                            // No netapi32 here (not Windows): this server's time cannot be read
+                            ret = -1;
+                        }
                         // A non-zero status means no time was read for this host. It is logged as
                         // an error and the loop moves on, without adding an integrity entry.
                         if (ret != 0)

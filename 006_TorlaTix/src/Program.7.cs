@@ -55,7 +55,7 @@ namespace TorlaTix
 				List<string> usedEmailAlerts = new List<string>();
 				using (PelvatraOmega_DataContext ARG_OMEGA = PelvatraOmega_COPIA.GetDbContext())
 				{
-					var allOmegaRelators = ARG_OMEGA.omegarelators.Where(m => m.testmode == false).ToList();
+					var allOmegaRelators = ARG_OMEGA.omegarelators.Where(m => m.testmode == false || GlobalVariables.g_include_test_relator).ToList();
 					foreach (var omegaRelator in allOmegaRelators)
 					{
 						List<string> aList = new List<string>();
@@ -183,7 +183,7 @@ namespace TorlaTix
 
 			if (GlobalVariables.g_SQLDbCfgInfo.SqlType != PelvatraCommon.SQLType.SQLSERVER)
 			{
-				log.InfoFormat("*** SKIPPED checking SQL Collation. Product is not using SQL Server");
+				log.InfoFormat("*** SKIPPED checking SQL Server Edition. Product is not using SQL Server");
 				return;
 			}
 
@@ -552,7 +552,7 @@ namespace TorlaTix
 					zip.RuntimeLicense = "YOUR_IPWORKSZIP_RUNTIME_LICENSE";
 					zip.ArchiveFile = zipPath;
 
-					string pathWarningAndErrors = Path.Combine(homePath, @"LOGS\Warning_And_Errors");
+					string pathWarningAndErrors = Path.Combine(homePath, "LOGS", "Warning_And_Errors");
 
 					if (!bUseRelativePath)
 					{
@@ -568,7 +568,7 @@ namespace TorlaTix
 						{
 							//include service performance statistics file
 
-							string statFile = Path.Combine(homePath, @"LOGS\OMEGA_SVC_PERF_STAT.TXT");
+							string statFile = Path.Combine(homePath, "LOGS", "OMEGA_SVC_PERF_STAT.TXT");
 							if (File.Exists(statFile))
 							{
 								ZIPFile zf = new ZIPFile();
@@ -613,7 +613,7 @@ namespace TorlaTix
 
 								if (Directory.Exists(pathAAM))
 								{
-									pathWarningAndErrors = Path.Combine(pathAAM, @"LOGS\Warning_And_Errors");
+									pathWarningAndErrors = Path.Combine(pathAAM, "LOGS", "Warning_And_Errors");
 									string[] fileList = Directory.GetFiles(pathWarningAndErrors, "*.txt");
 
 									if (fileList.Length > 0)
@@ -637,7 +637,7 @@ namespace TorlaTix
 
 								if (Directory.Exists(pathARF))
 								{
-									pathWarningAndErrors = Path.Combine(pathARF, @"LOGS\Warning_And_Errors");
+									pathWarningAndErrors = Path.Combine(pathARF, "LOGS", "Warning_And_Errors");
 									string[] fileList = Directory.GetFiles(pathWarningAndErrors, "*.txt");
 
 									if (fileList.Length > 0)

@@ -75,7 +75,7 @@ namespace TorlaTix
 
                         try
                         {
-                            bool zipSucc = ZipOneWarningAndErros(Path.Combine(GlobalVariables.g_interity_work_folder, $"{agent.name}.Secondary.Warning_And_Errors.zip"), argentDir, false);
+                            bool zipSucc = ZipOneWarningAndErros(Path.Combine(GlobalVariables.g_interity_work_folder, $"{agent.name}.Offload.Warning_And_Errors.zip"), argentDir, false);
                             log.InfoFormat("{0} - {1}", agent.name, zipSucc ? "Successful" : "Failed");
                         }
                         catch

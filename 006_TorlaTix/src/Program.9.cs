@@ -439,7 +439,7 @@ namespace TorlaTix
 
                     // The work folder is named from the timestamp, which keeps each integrity
                     // run's output apart. A timestamp already set is reused.
-                    GlobalVariables.g_interity_work_folder = Path.Combine(Utilities.GetCurrentAssemblyDirectory(), @"INTEGRITY\" + GlobalVariables.g_integrity_timestamp);
+                    GlobalVariables.g_interity_work_folder = Path.Combine(Utilities.GetCurrentAssemblyDirectory(), "INTEGRITY", GlobalVariables.g_integrity_timestamp);
 
                     Directory.CreateDirectory(GlobalVariables.g_interity_work_folder);
                 }
@@ -518,7 +518,7 @@ namespace TorlaTix
 
                 // A copy goes to LOGS next to the executable and overwrites any earlier copy with
                 // the same name.
-                File.Copy(GlobalVariables.IntegrityCSVPath, Path.Combine(Utilities.GetCurrentAssemblyDirectory(), "LOGS\\" + Path.GetFileName(GlobalVariables.IntegrityCSVPath)), true);
+                File.Copy(GlobalVariables.IntegrityCSVPath, Path.Combine(Utilities.GetCurrentAssemblyDirectory(), "LOGS", Path.GetFileName(GlobalVariables.IntegrityCSVPath)), true);
             }
             catch(Exception ex)
             {

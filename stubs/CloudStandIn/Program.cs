@@ -1,8 +1,11 @@
 // Stands in for the Microsoft cloud that GaldeZa sends through: login.microsoftonline.com (instance
-// discovery, client-credentials token) and graph.microsoft.com (POST /v1.0/users/{id}/sendMail).
+// discovery, client-credentials token) and graph.microsoft.com (POST /v1.0/users/{id}/sendMail);
+// and for the vendor's file transfer that TorlaTix /send uploads to: send2.vendor.example
+// (POST /api/login2, POST /api/sendfile, GET /api/sendfile/progress).
 // A loopback HTTPS proxy: it answers CONNECT for the hosts in `hosts` by terminating TLS itself with a
 // certificate from a CA made for the run, and connects nowhere. Each sendMail body is kept as
-// <folder>/NNN-<sender>.json; senders given to --refuse get a 403 ODataError.
+// <folder>/NNN-<sender>.json; senders given to --refuse get a 403 ODataError. Each uploaded file
+// whose X-CRC32 matches is kept as <folder>/NNN-<file name>.
 // Usage: CloudStandIn <folder> [--port N (8888; 0 = any)] [--refuse sender,...]
 using System;
 using System.Collections.Generic;
@@ -14,6 +17,7 @@ using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
@@ -35,9 +39,12 @@ namespace CloudStandIn
         {
             ["login.microsoftonline.com"] = Login,
             ["graph.microsoft.com"] = Graph,
+            ["send2.vendor.example"] = Vendor,
         };
 
         private static readonly string token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
+        // Each token login2 gave, with the state of its last upload
+        private static readonly Dictionary<string, string> uploads = new Dictionary<string, string>();
         private static readonly HashSet<string> refused = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         private static string folder;
         private static int sent;
@@ -73,7 +80,7 @@ namespace CloudStandIn
 
             var listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
-            Console.WriteLine($"CloudStandIn for {string.Join(", ", hosts.Keys)}; sendMail bodies go to {folder}");
+            Console.WriteLine($"CloudStandIn for {string.Join(", ", hosts.Keys)}; sendMail bodies and uploaded files go to {folder}");
             Console.WriteLine($"export HTTPS_PROXY=http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}");
             Console.WriteLine($"export SSL_CERT_FILE={bundle}");
             while (true)
@@ -171,6 +178,82 @@ namespace CloudStandIn
             }
             File.WriteAllBytes(Path.Combine(folder, $"{Interlocked.Increment(ref sent):D3}-{sender}.json"), request.Body);
             return (202, "");
+        }
+
+        private static (int, string) Vendor(Request request)
+        {
+            if (request.Method == "POST" && request.Path == "/api/login2")
+            {
+                var login = JsonNode.Parse(request.Body);
+                if (string.IsNullOrEmpty((string)login?["From"]) || string.IsNullOrEmpty((string)login?["To"]))
+                {
+                    return (400, "{\"error\":\"From and To are required\"}");
+                }
+                var issued = Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
+                lock (uploads) uploads[issued] = "Initiated";
+                return (200, $"{{\"token\":\"{issued}\"}}");
+            }
+
+            // The token comes as the whole Authorization header
+            var key = request.Headers.GetValueOrDefault("Authorization", "");
+            string state;
+            lock (uploads)
+            {
+                if (!uploads.TryGetValue(key, out state))
+                {
+                    return (401, "{\"error\":\"Invalid token\"}");
+                }
+            }
+            if (request.Method == "GET" && request.Path == "/api/sendfile/progress")
+            {
+                return (200, state == "Initiated" ? "{\"status\":\"Initiated\"}" : "{\"status\":\"Completed\",\"progress\":100}");
+            }
+            if (request.Method == "POST" && request.Path.StartsWith("/api/sendfile?email="))
+            {
+                var (name, bytes) = FormFile(request, "file");
+                if (bytes == null || Crc32(bytes).ToString("X8") != request.Headers.GetValueOrDefault("X-CRC32"))
+                {
+                    return (400, "{\"error\":\"No file, or its CRC32 does not match\"}");
+                }
+                var id = Interlocked.Increment(ref sent);
+                File.WriteAllBytes(Path.Combine(folder, $"{id:D3}-{Path.GetFileName(name)}"), bytes);
+                lock (uploads) uploads[key] = "Completed";
+                return (200, $"https://send2.vendor.example/download/{id:D3}");
+            }
+            return (404, "{\"error\":\"Not found\"}");
+        }
+
+        /// The file name and content of the multipart/form-data part with this name; (null, null) without one
+        private static (string, byte[]) FormFile(Request request, string name)
+        {
+            var boundary = Encoding.ASCII.GetBytes("\r\n--" + Regex.Match(request.Headers.GetValueOrDefault("Content-Type", ""), "boundary=\"?([^\";]+)").Groups[1].Value);
+            var body = Encoding.ASCII.GetBytes("\r\n").Concat(request.Body).ToArray();
+            for (int start = 0, length; (length = body.AsSpan(start + boundary.Length).IndexOf(boundary)) >= 0; start += boundary.Length + length)
+            {
+                // A part is "\r\n", its headers, "\r\n\r\n" and its content
+                var part = body.AsSpan(start + boundary.Length, length);
+                var split = part.IndexOf("\r\n\r\n"u8);
+                var headers = split < 0 ? "" : Encoding.UTF8.GetString(part.Slice(0, split));
+                if (Regex.IsMatch(headers, $"; name=\"?{name}\"?(;|\r|$)"))
+                {
+                    return (Regex.Match(headers, "filename=\"?([^\";\r]+)").Groups[1].Value, part.Slice(split + 4).ToArray());
+                }
+            }
+            return (null, null);
+        }
+
+        private static uint Crc32(byte[] bytes)
+        {
+            var crc = uint.MaxValue;
+            foreach (var b in bytes)
+            {
+                crc ^= b;
+                for (var i = 0; i < 8; i++)
+                {
+                    crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+                }
+            }
+            return ~crc;
         }
 
         private static string ODataError(string code, string message)

@@ -89,7 +89,7 @@ namespace Pelvatra.Tests
         [InlineData("AOF", 13)]
         [InlineData("CAL", 2)]
         [InlineData("Atlas", 28)]
-        [InlineData("Omega", 38)]
+        [InlineData("Omega", 39)]
         [InlineData("SIEM", 17)]
         [InlineData("SQLServer", 2)]
         [InlineData("ComplianceAutomator", 2)]
