@@ -79,7 +79,12 @@ namespace AAM_DAL
                 new PrepareEventAlertMemoTable(connectionString),
                 new PrepareEscalationEnvironmentTable(connectionString),
                 new PrepareEscalationUserTable(connectionString),
-                new PrepareEscalationAlertTable(connectionString)
+                new PrepareEscalationAlertTable(connectionString),
+                new PrepareNamedDefinitionTable(connectionString, "VALNEVO_AAM_MAP"),
+                new PrepareNamedDefinitionTable(connectionString, "VALNEVO_AAM_MACRO_ALERT"),
+                new PrepareNamedDefinitionTable(connectionString, "VALNEVO_AAM_MACRO_EMAIL"),
+                new PrepareNamedDefinitionTable(connectionString, "VALNEVO_AAM_MACRO_SERVICE"),
+                new PrepareNamedDefinitionTable(connectionString, "VALNEVO_AAM_MACRO_SMS")
             };
             foreach (AAM_DB_SQLITE.Common.PrepareSqlTables table in tables)
             {

@@ -73,6 +73,7 @@ namespace ElreRen
             modelBuilder.Entity<WorkflowStepAuditTable>().ToTable("VALNEVO_OMEGA_WORKFLOW_STEP_AUDIT").HasKey(c => c.uuid);
             modelBuilder.Entity<WorkflowStepMachineAuditTable>().ToTable("VALNEVO_OMEGA_WORKFLOW_MACHINE_AUDIT").HasKey(c => c.uuid);
             modelBuilder.Entity<WorkflowStepMachineUpdateAuditTable>().ToTable("VALNEVO_OMEGA_WORKFLOW_WUS_AUDIT").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaRuleTable>().ToTable("VALNEVO_OMEGA_BASELINE_RULE").HasKey(c => c.uuid);
 
             modelBuilder.Entity<OmegaLicenseProductTable>().HasRequired(s => s.parent).WithMany(s => s.omegalicenseproducts).HasForeignKey(s => s.mother_uuid);
             modelBuilder.Entity<OmegaExecJobTable>().HasRequired(s => s.parent).WithMany(s => s.omegaexecjobs).HasForeignKey(s => s.mother_uuid);

@@ -58,7 +58,8 @@ namespace PelvatraGSO_DAL
                 new PrepareOmegaLocationPreferEngineTable(connectionString),
                 new PrepareCommonConfigTable(connectionString),
                 new PrepareOmegaUserEventTable(connectionString),
-                new PrepareDbAuditLogTable(connectionString)
+                new PrepareDbAuditLogTable(connectionString),
+                new PrepareOmegaContactTable(connectionString)
             };
             foreach (PelvatraGSO_DB_SQLITE.Common.PrepareSqlTables table in tables)
             {

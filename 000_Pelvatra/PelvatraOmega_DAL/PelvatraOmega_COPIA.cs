@@ -95,7 +95,13 @@ namespace PelvatraOmega_DAL
                 new PrepareWorkflowAuditTable(connectionString),
                 new PrepareWorkflowStepAuditTable(connectionString),
                 new PrepareWorkflowStepMachineAuditTable(connectionString),
-                new PrepareWorkflowStepMachineUpdateAuditTable(connectionString)
+                new PrepareWorkflowStepMachineUpdateAuditTable(connectionString),
+                new PrepareOmegaRuleTable(connectionString, "VALNEVO_OMEGA_BASELINE_RULE"),
+                new PrepareOmegaRuleTable(connectionString, "VALNEVO_OMEGA_SNMP_RULE"),
+                new PrepareOmegaRuleTable(connectionString, "VALNEVO_OMEGA_ACTIVEDIRECTORY_RULE"),
+                new PrepareOmegaRuleTable(connectionString, "VALNEVO_OMEGA_SQLSERVER_RULE"),
+                new PrepareOmegaRuleTable(connectionString, "VALNEVO_OMEGA_ORACLE_RULE"),
+                new PrepareOmegaRuleTable(connectionString, "VALNEVO_OMEGA_COMPLIANCE_RULE")
             };
             foreach (ElreRen.Common.PrepareSqlTables table in tables)
             {

@@ -85,11 +85,11 @@ namespace Pelvatra.Tests
         }
 
         [Theory]
-        [InlineData("AAM", 22)]
+        [InlineData("AAM", 27)]
         [InlineData("AOF", 13)]
         [InlineData("CAL", 2)]
         [InlineData("Atlas", 28)]
-        [InlineData("Omega", 38)]
+        [InlineData("Omega", 44)]
         [InlineData("SIEM", 17)]
         [InlineData("SQLServer", 2)]
         [InlineData("ComplianceAutomator", 2)]
