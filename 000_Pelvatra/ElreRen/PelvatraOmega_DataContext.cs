@@ -93,6 +93,7 @@ namespace ElreRen
             modelBuilder.Entity<OmegaRuleDownCascadeLogicTable>().ToTable("VALNEVO_OMEGA_BASELINE_RULE_DOWN_CASCADE_LOGIC").HasKey(c => c.uuid);
             modelBuilder.Entity<OmegaRuleOneServiceTable>().ToTable("VALNEVO_OMEGA_BASELINE_RULE_ONE_SERVICE").HasKey(c => c.uuid);
             modelBuilder.Entity<OmegaRuleOneProcTable>().ToTable("VALNEVO_OMEGA_BASELINE_RULE_ONE_PROC").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaRuleTable>().ToTable("VALNEVO_OMEGA_SNMP_RULE").HasKey(c => c.uuid);
 
             modelBuilder.Entity<OmegaLicenseProductTable>().HasRequired(s => s.parent).WithMany(s => s.omegalicenseproducts).HasForeignKey(s => s.mother_uuid);
             modelBuilder.Entity<OmegaExecJobTable>().HasRequired(s => s.parent).WithMany(s => s.omegaexecjobs).HasForeignKey(s => s.mother_uuid);

@@ -100,7 +100,11 @@ namespace PelvatraOmega_DAL
                 new PrepareOmegaRuleDownScriptTable(connectionString),
                 new PrepareOmegaRuleDownCascadeLogicTable(connectionString),
                 new PrepareOmegaRuleOneServiceTable(connectionString),
-                new PrepareOmegaRuleOneProcTable(connectionString)
+                new PrepareOmegaRuleOneProcTable(connectionString),
+                new PrepareOmegaRuleTable(connectionString, "VALNEVO_OMEGA_SNMP_RULE"),
+                new PrepareOmegaRuleTable(connectionString, "VALNEVO_OMEGA_SQLSERVER_RULE"),
+                new PrepareOmegaRuleTable(connectionString, "VALNEVO_OMEGA_ORACLE_RULE"),
+                new PrepareOmegaRuleTable(connectionString, "VALNEVO_OMEGA_COMPLIANCE_RULE")
             };
             foreach (ElreRen.Common.PrepareSqlTables table in tables)
             {

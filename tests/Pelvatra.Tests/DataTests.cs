@@ -86,11 +86,11 @@ namespace Pelvatra.Tests
         }
 
         [Theory]
-        [InlineData("AAM", 22)]
+        [InlineData("AAM", 27)]
         [InlineData("AOF", 13)]
         [InlineData("CAL", 2)]
         [InlineData("Atlas", 28)]
-        [InlineData("Omega", 43)]
+        [InlineData("Omega", 47)]
         [InlineData("SIEM", 17)]
         [InlineData("SQLServer", 2)]
         [InlineData("ComplianceAutomator", 2)]

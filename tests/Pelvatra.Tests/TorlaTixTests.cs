@@ -60,6 +60,9 @@ namespace Pelvatra.Tests
             Assert.True(CAL_COPIA.CheckDatabase());
             Assert.True(PelvatraGSO_COPIA.CheckDatabase());
             Assert.True(AOF_COPIA.CheckDatabase());
+            // Setup also prepares each product's rule database in the Omega file.
+            Assert.True(PelvatraOmegaforActiveDirectory_DAL.PelvatraOmegaforActiveDirectory_COPIA.Initialize(PelvatraOmegaforActiveDirectory_DAL.PelvatraOmegaforActiveDirectory_DBType.Sqlite, PelvatraOmega_COPIA.GetSqliteJson(Path.Combine(Home, "PelvatraOmega.db")), null));
+            Assert.True(PelvatraOmegaforActiveDirectory_DAL.PelvatraOmegaforActiveDirectory_COPIA.CheckDatabase());
         }
 
         /// <summary>
