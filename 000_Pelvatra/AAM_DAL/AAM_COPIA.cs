@@ -80,7 +80,7 @@ namespace AAM_DAL
                 new PrepareEscalationEnvironmentTable(connectionString),
                 new PrepareEscalationUserTable(connectionString),
                 new PrepareEscalationAlertTable(connectionString),
-                new PrepareNamedDefinitionTable(connectionString, "VALNEVO_AAM_MAP"),
+                new PrepareMapTable(connectionString),
                 new PrepareNamedDefinitionTable(connectionString, "VALNEVO_AAM_MACRO_ALERT"),
                 new PrepareNamedDefinitionTable(connectionString, "VALNEVO_AAM_MACRO_EMAIL"),
                 new PrepareNamedDefinitionTable(connectionString, "VALNEVO_AAM_MACRO_SERVICE"),

@@ -32,6 +32,11 @@ namespace AAM_DATA
         public DbSet<MacroProgramItemTable> macroprogramitems { get; set; }
         public DbSet<MacroProgramTable> macroprograms { get; set; }
         public DbSet<MacroUserTable> macrousers { get; set; }
+        public DbSet<MacroAlertTable> macroalerts { get; set; }
+        public DbSet<MacroEmailTable> macroemails { get; set; }
+        public DbSet<MacroSMSTable> macrosmss { get; set; }
+        public DbSet<MacroServiceTable> macroservices { get; set; }
+        public DbSet<MapTable> maps { get; set; }
         public DbSet<MapStickerTable> mapstickers { get; set; }
         public DbSet<AAMRuntimeStatTable> aamruntimestats { get; set; }
         public DbSet<AlertTable> alerts { get; set; }

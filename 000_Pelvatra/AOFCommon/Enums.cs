@@ -18,4 +18,13 @@ namespace AOFCommon
         HOUR = 2,
         DAY = 3
     }
+
+    /// <summary>
+    /// How the Forecaster runs: inside Pelvatra Omega, or as its own standalone service.
+    /// </summary>
+    public enum AOFServiceType
+    {
+        AOFService = 0,
+        StandaloneAOFService = 1
+    }
 }

@@ -239,7 +239,9 @@ CREATE TABLE [VALNEVO_OMEGA_BASELINE_RULE](
 	[PARAMETERS] [ntext] NULL,
 	[PERF_VALUE] [bit] NULL,
 	[SCRIPT] [ntext] NULL,
-	[USE_PS_REMOTING] [bit] NULL
+	[USE_PS_REMOTING] [bit] NULL,
+	[BUNDLED] [bit] NOT NULL DEFAULT 0,
+	[ROWVERSION] [timestamp] NULL
 )
 ",
                 @"

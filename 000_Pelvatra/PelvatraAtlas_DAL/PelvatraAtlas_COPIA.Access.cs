@@ -1,4 +1,5 @@
 using PelvatraDbAudit;
+using PelvatraCommon;
 
 namespace PelvatraAtlas_DAL
 {
@@ -20,6 +21,14 @@ namespace PelvatraAtlas_DAL
             PelvatraAtlas_DATA.PelvatraAtlas_DataContext context = GetDbContext();
             context.AuditUser = auditUser;
             return context;
+        }
+
+        /// <summary>
+        /// Deletes every row of T.
+        /// </summary>
+        public static void ClearObjectDB<T>() where T : class
+        {
+            RecordHelper.Clear<T>(GetDbContext());
         }
     }
 }

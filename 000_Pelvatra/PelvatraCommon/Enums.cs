@@ -43,4 +43,24 @@ namespace PelvatraCommon
         [Description("Active Directory Integrated")]
         ActiveDirectoryIntegrated
     }
+
+    /// <summary>
+    /// Level of a message that a product's setup reports.
+    /// </summary>
+    public enum OmegaErrLevel
+    {
+        level_info,
+        Warn,
+        Error,
+        Fatal
+    }
+
+    /// <summary>
+    /// Whether a Pelvatra Omega logon account is a Windows user or group (USER_TYPE).
+    /// </summary>
+    public enum UserOrGroup
+    {
+        User = 0,
+        Group = 1
+    }
 }

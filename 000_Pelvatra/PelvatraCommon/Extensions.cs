@@ -71,5 +71,24 @@ namespace PelvatraCommon
 
             return defaultValue;
         }
+
+        /// <summary>
+        /// The enum member with the given value, else the enum's default.
+        /// </summary>
+        public static TEnum Int2Enum<TEnum>(this int value) where TEnum : struct, Enum
+        {
+            return value.Int2Enum(default(TEnum));
+        }
+    }
+
+    public static class StringExtensions
+    {
+        /// <summary>
+        /// Whether an operating system name (e.g. "Microsoft Windows 10 Pro") is not a server's.
+        /// </summary>
+        public static bool IsWorkstation(this string osName)
+        {
+            return osName.IndexOf("Server", StringComparison.OrdinalIgnoreCase) < 0;
+        }
     }
 }

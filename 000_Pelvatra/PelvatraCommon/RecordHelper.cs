@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Entity;
 using System.Globalization;
 using System.Linq;
@@ -71,6 +72,82 @@ namespace PelvatraCommon
             using (MD5 md5 = MD5.Create())
             {
                 return Convert.ToHexString(md5.ComputeHash(Encoding.UTF8.GetBytes(text.ToString())));
+            }
+        }
+
+        /// <summary>
+        /// Deletes every row of T, the context then disposed.
+        /// </summary>
+        public static void Clear<T>(DbContext context) where T : class
+        {
+            using (context)
+            {
+                context.Set<T>().RemoveRange(context.Set<T>().ToList());
+                context.SaveChanges();
+            }
+        }
+
+        /// <summary>
+        /// Adds a row and saves, the context then disposed. A row whose header was never stamped
+        /// is stamped now, with its checksum.
+        /// </summary>
+        public static void Add<T>(DbContext context, T record) where T : class
+        {
+            using (context)
+            {
+                object header = record.GetType().GetProperty("record_header")?.GetValue(record);
+                if (header != null && (DateTime)header.GetType().GetProperty("create_time_utc").GetValue(header) == default(DateTime))
+                {
+                    header.GetType().GetMethod("Initialize").Invoke(header, new object[] { true, null, false });
+                    header.GetType().GetProperty("md5_checksum").SetValue(header, CalculateCheckSum(record));
+                }
+                context.Set<T>().Add(record);
+                context.SaveChanges();
+            }
+        }
+
+        /// <summary>
+        /// Deletes the rows of T that match, the context then disposed.
+        /// </summary>
+        public static void Delete<T>(DbContext context, Expression<Func<T, bool>> predicate) where T : class
+        {
+            using (context)
+            {
+                context.Set<T>().RemoveRange(context.Set<T>().Where(predicate).ToList());
+                context.SaveChanges();
+            }
+        }
+
+        /// <summary>
+        /// The rows of T that match (all with no predicate), read before the context is disposed.
+        /// </summary>
+        public static List<T> Query<T>(DbContext context, Expression<Func<T, bool>> predicate) where T : class
+        {
+            using (context)
+            {
+                return predicate == null ? context.Set<T>().ToList() : context.Set<T>().Where(predicate).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Changes every row of T that matches through fnUpdate, stamps it as modified with its new
+        /// checksum and saves, the context then disposed.
+        /// </summary>
+        public static void Update<TContext, T>(TContext context, Action<TContext, T> fnUpdate, Expression<Func<T, bool>> predicate) where TContext : DbContext where T : class
+        {
+            using (context)
+            {
+                foreach (T record in context.Set<T>().Where(predicate).ToList())
+                {
+                    fnUpdate(context, record);
+                    object header = record.GetType().GetProperty("record_header")?.GetValue(record);
+                    if (header != null)
+                    {
+                        header.GetType().GetMethod("Initialize").Invoke(header, new object[] { false, null, false });
+                        header.GetType().GetProperty("md5_checksum").SetValue(header, CalculateCheckSum(record));
+                    }
+                }
+                context.SaveChanges();
             }
         }
 

@@ -14,7 +14,30 @@ namespace PelvatraEngineCache
     public enum SSLServerRequest
     {
         LogUserEvent,
-        getDaughterClusters
+        getDaughterClusters,
+        CheckOmegaMotor,
+        CheckOmegaEngine,
+        OmegaDaughterClusterList,
+        AlertMechanismEngineList,
+        DELETE_ENGINE
+    }
+
+    /// <summary>
+    /// Data of DELETE_ENGINE: the engine that leaves the Mother Generator.
+    /// </summary>
+    public class OmegaDeleteEngineInfo
+    {
+        public string engine { get; set; }
+        public bool is_SECONDARY_GENERATOR { get; set; }
+    }
+
+    /// <summary>
+    /// An engine of the Mother's list (AlertMechanismEngineList).
+    /// </summary>
+    public class ClusterEngineInfo
+    {
+        public string name { get; set; }
+        public string cluster { get; set; }
     }
 
     public enum SSLClientStatus

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using log4net;
@@ -50,18 +52,7 @@ namespace PelvatraGSO_DAL
         /// </summary>
         public static bool CheckDatabase()
         {
-            PelvatraGSO_DB_SQLITE.Common.PrepareSqlTables[] tables =
-            {
-                new PrepareOmegaMotorTable(connectionString),
-                new PrepareOmegaUserTable(connectionString),
-                new PrepareOmegaLocationTable(connectionString),
-                new PrepareOmegaLocationPreferEngineTable(connectionString),
-                new PrepareCommonConfigTable(connectionString),
-                new PrepareOmegaUserEventTable(connectionString),
-                new PrepareDbAuditLogTable(connectionString),
-                new PrepareOmegaContactTable(connectionString)
-            };
-            foreach (PelvatraGSO_DB_SQLITE.Common.PrepareSqlTables table in tables)
+            foreach (PelvatraGSO_DB_SQLITE.Common.PrepareSqlTables table in GetTables())
             {
                 if (!table.TestSqlTable(updateProgressMessage))
                 {
@@ -70,6 +61,36 @@ namespace PelvatraGSO_DAL
                 }
             }
             return true;
+        }
+
+        /// <summary>
+        /// CheckDatabase for the table of T alone. With bThrowOnError a failure throws.
+        /// </summary>
+        public static bool CheckObjectDB<T>(bool bThrowOnError = false)
+        {
+            PelvatraGSO_DB_SQLITE.Common.PrepareSqlTables table = GetTables().First(m => m.GetSchemaCheckObjectName() == typeof(T).Name);
+            if (table.TestSqlTable(updateProgressMessage))
+                return true;
+            if (bThrowOnError)
+                throw new MyUserException("Failed to create table '{0}'", table.FullSqlTable);
+            log.ErrorFormat("Failed to create table '{0}'", table.FullSqlTable);
+            return false;
+        }
+
+        private static PelvatraGSO_DB_SQLITE.Common.PrepareSqlTables[] GetTables()
+        {
+            return new PelvatraGSO_DB_SQLITE.Common.PrepareSqlTables[]
+            {
+                new PrepareOmegaMotorTable(connectionString),
+                new PrepareOmegaUserTable(connectionString),
+                new PrepareOmegaLocationTable(connectionString),
+                new PrepareOmegaLocationPreferEngineTable(connectionString),
+                new PrepareCommonConfigTable(connectionString),
+                new PrepareOmegaUserEventTable(connectionString),
+                new PrepareDbAuditLogTable(connectionString),
+                new PrepareOmegaGSOTable(connectionString),
+                new PrepareOmegaContactTable(connectionString)
+            };
         }
 
         /// <summary>
@@ -101,6 +122,74 @@ namespace PelvatraGSO_DAL
         public static T Get<T>(Expression<Func<T, bool>> predicate, bool bThrowIfNotFound = false) where T : class
         {
             return RecordHelper.Get(GetDbContext(), predicate, bThrowIfNotFound);
+        }
+
+        /// <summary>
+        /// Deletes every row of T.
+        /// </summary>
+        public static void ClearObjectDB<T>() where T : class
+        {
+            RecordHelper.Clear<T>(GetDbContext());
+        }
+
+        /// <summary>
+        /// Adds a row and saves; a new row's header is stamped.
+        /// </summary>
+        public static void Add<T>(T record) where T : class
+        {
+            RecordHelper.Add(GetDbContext(), record);
+        }
+
+        public static void Delete<T>(Expression<Func<T, bool>> predicate) where T : class
+        {
+            RecordHelper.Delete(GetDbContext(), predicate);
+        }
+
+        /// <summary>
+        /// The rows of T that match, all with no predicate.
+        /// </summary>
+        public static List<T> Query<T>(Expression<Func<T, bool>> predicate = null) where T : class
+        {
+            return RecordHelper.Query(GetDbContext(), predicate);
+        }
+
+        /// <summary>
+        /// Changes every row of T that matches through fnUpdate and saves, each stamped as
+        /// modified.
+        /// </summary>
+        public static void Update<T>(Action<PelvatraGSO_DATA.PelvatraGSO_DataContext, T> fnUpdate, Expression<Func<T, bool>> predicate) where T : class
+        {
+            RecordHelper.Update(GetDbContext(), fnUpdate, predicate);
+        }
+
+        public static void Update(Action<PelvatraGSO_DATA.PelvatraGSO_DataContext, PelvatraGSO_DATA.Models.OmegaMotorTable> fnUpdate,
+            Expression<Func<PelvatraGSO_DATA.Models.OmegaMotorTable, bool>> predicate)
+        {
+            Update<PelvatraGSO_DATA.Models.OmegaMotorTable>(fnUpdate, predicate);
+        }
+
+        /// <summary>
+        /// The settings that Initialize takes for a SQLite database file.
+        /// </summary>
+        public static string GetSqliteJson(string database, string schema = null)
+        {
+            return RalriTor.SQLITE.SqliteJson.GetJson(database, schema);
+        }
+
+        /// <summary>
+        /// The settings that Initialize takes for a SQL Server database.
+        /// </summary>
+        public static string GetSqlServerJson(string sqlServer, string sqlDatabase, string logonOption, string sqlLogon, string sqlPassword, bool trustServerCertificate, bool encrypt, string schema = null)
+        {
+            return PelvatraOmega_DAL.PelvatraOmega_COPIA.GetSqlServerJson(sqlServer, sqlDatabase, logonOption, sqlLogon, sqlPassword, trustServerCertificate, encrypt, schema);
+        }
+
+        /// <summary>
+        /// The settings that Initialize takes for a SQL Server Compact database file.
+        /// </summary>
+        public static string GetSqlServerCompactJson(string database, string schema = null)
+        {
+            return RalriTor.SQLITE.SqliteJson.GetJson(database, schema);
         }
     }
 }

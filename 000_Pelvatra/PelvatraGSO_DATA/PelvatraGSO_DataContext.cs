@@ -25,6 +25,8 @@ namespace PelvatraGSO_DATA
         }
 
         public DbSet<OmegaMotorTable> omegamotors { get; set; }
+        public DbSet<OmegaGSOTable> omegagsos { get; set; }
+        public DbSet<OmegaContactTable> omegacontacts { get; set; }
         public DbSet<OmegaUserTable> omegausers { get; set; }
         public DbSet<OmegaLocationTable> omegalocations { get; set; }
         public DbSet<OmegaLocationPreferEngineTable> omegalocationpreferengines { get; set; }

@@ -36,6 +36,8 @@ namespace PelvatraGSO_DB_SQLITE
             modelBuilder.ComplexType<record_header>().Property(c => c.md5_checksum).HasColumnName("MD5_CHECKSUM");
 
             modelBuilder.Entity<OmegaMotorTable>().ToTable("VALNEVO_OMEGA_ENGINE").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaGSOTable>().ToTable("VALNEVO_OMEGA_GSO").HasKey(c => c.uuid);
+            modelBuilder.Entity<OmegaContactTable>().ToTable("VALNEVO_OMEGA_CONTACT").HasKey(c => c.uuid);
             modelBuilder.Entity<OmegaUserTable>().ToTable("VALNEVO_OMEGA_USER").HasKey(c => c.uuid);
             modelBuilder.Entity<OmegaLocationTable>().ToTable("VALNEVO_OMEGA_LOCATION").HasKey(c => c.uuid);
             modelBuilder.Entity<OmegaLocationPreferEngineTable>().ToTable("VALNEVO_OMEGA_LOCATION_PREFER_ENGINE").HasKey(c => c.uuid);

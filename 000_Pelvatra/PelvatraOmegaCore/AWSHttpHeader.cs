@@ -17,6 +17,14 @@ namespace PelvatraOmegaCore
         }
     }
 
+    /// <summary>
+    /// Body of a web API error.
+    /// </summary>
+    public class SimpleHttpResponse
+    {
+        public string Message { get; set; }
+    }
+
     public static class HttpResponseExtensions
     {
         /// <summary>

@@ -3,6 +3,7 @@ using System.Linq.Expressions;
 using Newtonsoft.Json;
 using PelvatraCommon;
 using PelvatraDbAudit;
+using System.Collections.Generic;
 
 namespace PelvatraOmega_DAL
 {
@@ -56,6 +57,43 @@ namespace PelvatraOmega_DAL
         public static T Get<T>(Expression<Func<T, bool>> predicate, bool bThrowIfNotFound = false) where T : class
         {
             return RecordHelper.Get(GetDbContext(), predicate, bThrowIfNotFound);
+        }
+
+        /// <summary>
+        /// Deletes every row of T.
+        /// </summary>
+        public static void ClearObjectDB<T>() where T : class
+        {
+            RecordHelper.Clear<T>(GetDbContext());
+        }
+
+        /// <summary>
+        /// Adds a row and saves; a new row's header is stamped.
+        /// </summary>
+        public static void Add<T>(T record) where T : class
+        {
+            RecordHelper.Add(GetDbContext(), record);
+        }
+
+        public static void Delete<T>(Expression<Func<T, bool>> predicate) where T : class
+        {
+            RecordHelper.Delete(GetDbContext(), predicate);
+        }
+
+        /// <summary>
+        /// The rows of T that match, all with no predicate.
+        /// </summary>
+        public static List<T> Query<T>(Expression<Func<T, bool>> predicate = null) where T : class
+        {
+            return RecordHelper.Query(GetDbContext(), predicate);
+        }
+
+        /// <summary>
+        /// The settings that Initialize takes for a SQL Server Compact database file.
+        /// </summary>
+        public static string GetSqlServerCompactJson(string database, string schema = null)
+        {
+            return RalriTor.SQLITE.SqliteJson.GetJson(database, schema);
         }
     }
 }

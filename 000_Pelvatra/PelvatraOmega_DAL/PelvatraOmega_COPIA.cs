@@ -78,6 +78,7 @@ namespace PelvatraOmega_DAL
                 new PrepareOmegaRelatorAlertTable(connectionString),
                 new PrepareOmegaWorkflowTable(connectionString),
                 new PrepareOmegaNetworkScanTable(connectionString),
+                new PrepareOmegaReportTable(connectionString),
                 new PrepareDeviceConfigurationTaskTable(connectionString),
                 new PrepareDeviceConfigurationExecJobTable(connectionString),
                 new PrepareOmegaDaughterEventTable(connectionString),

@@ -41,6 +41,7 @@ namespace PelvatraOmega_DATA
         public DbSet<OmegaRelatorAlertTable> omegarelatoralerts { get; set; }
         public DbSet<OmegaWorkflowTable> omegaworkflows { get; set; }
         public DbSet<OmegaNetworkScanTable> omeganetworkscans { get; set; }
+        public DbSet<OmegaReportTable> omegareports { get; set; }
         public DbSet<DeviceConfigurationExecJobTable> deviceconfigurationexecjobs { get; set; }
         public DbSet<DeviceConfigurationTaskTable> deviceconfigurationtasks { get; set; }
         public DbSet<OmegaDaughterEventKeywordTable> omegadaughtereventkeywords { get; set; }

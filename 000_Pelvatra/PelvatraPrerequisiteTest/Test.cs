@@ -4,11 +4,54 @@ using System.Linq;
 using System.Management.Automation;
 using System.Xml.Linq;
 using PelvatraCommon;
+using PelvatraPrerequisiteXml;
 
 namespace PelvatraPrerequisiteTest
 {
+    public enum TestStatus
+    {
+        passed,
+        failed,
+        no_need,
+        unkonw,
+        empty_set
+    }
+
+    public class OneTestStatus
+    {
+        public TestStatus status { get; set; }
+        public string Description { get; set; }
+    }
+
     public static class Test
     {
+        /// <summary>
+        /// Runs every prerequisite of a product's prerequisite XML into result. False when one
+        /// failed; a prerequisite that could not be tested is unknown, one of an unknown kind too.
+        /// </summary>
+        public static bool TestPrerequisites(string prerequisiteXml, ref Dictionary<Prerequiste, OneTestStatus> result, bool includeVersionTest)
+        {
+            result = new Dictionary<Prerequiste, OneTestStatus>();
+            foreach (XElement element in XDocument.Parse(prerequisiteXml).Root.Elements())
+            {
+                Prerequiste prerequisite = Prerequiste.Parse(element);
+                OneTestStatus status = new OneTestStatus { status = TestStatus.unkonw };
+                if (prerequisite.Type == "psmodule")
+                {
+                    PSModule module = new PSModule { ModuleName = prerequisite.Name, Version = string.IsNullOrEmpty(prerequisite.Version) ? null : new Version(prerequisite.Version) };
+                    string output;
+                    bool cannotTest;
+                    bool passed = module.Test(includeVersionTest, out output, out cannotTest);
+                    status.status = cannotTest ? TestStatus.unkonw : passed ? TestStatus.passed : TestStatus.failed;
+                    status.Description = output;
+                }
+                else
+                    status.Description = string.Format("Unknown prerequisite '{0}'", prerequisite.Type);
+                result.Add(prerequisite, status);
+            }
+            return !result.Values.Any(m => m.status == TestStatus.failed);
+        }
+
         /// <summary>
         /// The PowerShell modules a prerequisite XML requires: its psmodule elements, each with a
         /// name and an optional minimum version.

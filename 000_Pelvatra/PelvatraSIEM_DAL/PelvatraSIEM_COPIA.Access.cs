@@ -36,5 +36,29 @@ namespace PelvatraSIEM_DAL
         {
             return RecordHelper.Get(GetDbContext(), predicate, bThrowIfNotFound);
         }
+
+        /// <summary>
+        /// Deletes every row of T.
+        /// </summary>
+        public static void ClearObjectDB<T>() where T : class
+        {
+            RecordHelper.Clear<T>(GetDbContext());
+        }
+
+        /// <summary>
+        /// Adds a row and saves; a new row's header is stamped.
+        /// </summary>
+        public static void Add<T>(T record) where T : class
+        {
+            RecordHelper.Add(GetDbContext(), record);
+        }
+
+        /// <summary>
+        /// The settings that Initialize takes for a SQL Server Compact database file.
+        /// </summary>
+        public static string GetSqlServerCompactJson(string database, string schema = null)
+        {
+            return RalriTor.SQLITE.SqliteJson.GetJson(database, schema);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.ServiceProcess;
 
@@ -8,6 +9,10 @@ namespace PelvatraWin32APIHelper
     public class ServiceInfo
     {
         public string startName;
+        /// <summary>
+        /// The service's program, without quotes or arguments.
+        /// </summary>
+        public string binaryPathName;
     }
 
     /// <summary>
@@ -22,6 +27,16 @@ namespace PelvatraWin32APIHelper
         private const uint SERVICE_QUERY_CONFIG = 0x0001;
         private const uint SERVICE_CHANGE_CONFIG = 0x0002;
         private const uint SERVICE_NO_CHANGE = 0xFFFFFFFF;
+        private const uint SC_MANAGER_CREATE_SERVICE = 0x0002;
+        private const uint SERVICE_ALL_ACCESS = 0xF01FF;
+        private const uint DELETE = 0x10000;
+        private const uint SERVICE_WIN32_OWN_PROCESS = 0x10;
+        private const uint SERVICE_AUTO_START = 0x2;
+        private const uint SERVICE_ERROR_NORMAL = 0x1;
+        private const int SERVICE_CONFIG_DESCRIPTION = 1;
+        private const int SERVICE_CONFIG_FAILURE_ACTIONS = 2;
+        private const int SERVICE_CONFIG_DELAYED_AUTO_START_INFO = 3;
+        private const int SC_ACTION_RESTART = 1;
 
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
         private struct QUERY_SERVICE_CONFIG
@@ -53,6 +68,26 @@ namespace PelvatraWin32APIHelper
         [DllImport("advapi32.dll", SetLastError = true)]
         private static extern bool CloseServiceHandle(IntPtr hSCObject);
 
+        [DllImport("advapi32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
+        private static extern IntPtr CreateService(IntPtr hSCManager, string serviceName, string displayName, uint desiredAccess, uint serviceType, uint startType,
+            uint errorControl, string binaryPathName, string loadOrderGroup, IntPtr tagId, string dependencies, string serviceStartName, string password);
+
+        [DllImport("advapi32.dll", SetLastError = true)]
+        private static extern bool DeleteService(IntPtr hService);
+
+        [DllImport("advapi32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
+        private static extern bool ChangeServiceConfig2(IntPtr hService, int infoLevel, IntPtr info);
+
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        private struct SERVICE_FAILURE_ACTIONS
+        {
+            public int dwResetPeriod;
+            public string lpRebootMsg;
+            public string lpCommand;
+            public int cActions;
+            public IntPtr lpsaActions;
+        }
+
         public static ServiceInfo GetServiceInfo(string machine, string serviceName)
         {
             return WithService(machine, serviceName, SERVICE_QUERY_CONFIG, (hService) =>
@@ -66,7 +101,9 @@ namespace PelvatraWin32APIHelper
                         throw new Win32Exception(Marshal.GetLastWin32Error(), string.Format("Cannot read configuration of Windows service '{0}' at {1}", serviceName, machine));
 
                     QUERY_SERVICE_CONFIG config = Marshal.PtrToStructure<QUERY_SERVICE_CONFIG>(buffer);
-                    return new ServiceInfo { startName = config.lpServiceStartName };
+                    string path = config.lpBinaryPathName.Trim();
+                    path = path.StartsWith("\"") ? path.Substring(1, path.IndexOf('"', 1) - 1) : path;
+                    return new ServiceInfo { startName = config.lpServiceStartName, binaryPathName = path };
                 }
                 finally
                 {
@@ -139,6 +176,110 @@ namespace PelvatraWin32APIHelper
             if (hSCManager == IntPtr.Zero)
                 throw new Win32Exception(Marshal.GetLastWin32Error(), string.Format("Cannot open Service Control Manager at {0}", machine));
             CloseServiceHandle(hSCManager);
+        }
+
+        public static void StopService(string machine, string serviceName)
+        {
+            StopService(machine, serviceName, true);
+        }
+
+        public static void StartService(string machine, string serviceName)
+        {
+            StartService(machine, serviceName, true, 30);
+        }
+
+        /// <summary>
+        /// False when the machine has no such service, also when it has no Service Control Manager
+        /// at all.
+        /// </summary>
+        public static bool ServiceIsInstalled(string machine, string serviceName)
+        {
+            try
+            {
+                return ServiceController.GetServices(machine).Any(m => string.Compare(m.ServiceName, serviceName, true) == 0);
+            }
+            catch (PlatformNotSupportedException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Stops the service and deletes it; nothing when it is not installed.
+        /// </summary>
+        public static void Uninstall(string machine, string serviceName)
+        {
+            if (!ServiceIsInstalled(machine, serviceName))
+                return;
+
+            StopService(machine, serviceName, true);
+            WithService(machine, serviceName, DELETE, (hService) =>
+            {
+                if (!DeleteService(hService))
+                    throw new Win32Exception(Marshal.GetLastWin32Error(), string.Format("Cannot delete Windows service '{0}' at {1}", serviceName, machine));
+                return true;
+            });
+        }
+
+        /// <summary>
+        /// Creates an automatic service running as account (LocalSystem when null), restarted a
+        /// minute after each of its first restartCount failures, then starts it. With
+        /// confirmStart (or bWait) it returns once the service runs, or throws after
+        /// timeoutSeconds.
+        /// </summary>
+        public static void InstallAndStart(string machine, string serviceName, string displayName, string fileName, string description, string account, string password,
+            int restartCount, bool bDelayedAutoStart = false, bool bWait = true, int timeoutSeconds = 30, bool confirmStart = false)
+        {
+            if (!OperatingSystem.IsWindows())
+                throw new PlatformNotSupportedException("Windows Service Control Manager is not available on this machine");
+
+            IntPtr hSCManager = OpenSCManager(machine, null, SC_MANAGER_CONNECT | SC_MANAGER_CREATE_SERVICE);
+            if (hSCManager == IntPtr.Zero)
+                throw new Win32Exception(Marshal.GetLastWin32Error(), string.Format("Cannot open Service Control Manager at {0}", machine));
+            try
+            {
+                IntPtr hService = CreateService(hSCManager, serviceName, displayName, SERVICE_ALL_ACCESS, SERVICE_WIN32_OWN_PROCESS, SERVICE_AUTO_START,
+                    SERVICE_ERROR_NORMAL, "\"" + fileName + "\"", null, IntPtr.Zero, null, account, password);
+                if (hService == IntPtr.Zero)
+                    throw new Win32Exception(Marshal.GetLastWin32Error(), string.Format("Cannot create Windows service '{0}' at {1}", serviceName, machine));
+                try
+                {
+                    IntPtr text = Marshal.StringToHGlobalUni(description);
+                    IntPtr info = Marshal.AllocHGlobal(IntPtr.Size);
+                    Marshal.WriteIntPtr(info, text);
+                    ChangeServiceConfig2(hService, SERVICE_CONFIG_DESCRIPTION, info);
+                    Marshal.FreeHGlobal(info);
+                    Marshal.FreeHGlobal(text);
+
+                    int[] actions = Enumerable.Range(0, restartCount).SelectMany(m => new[] { SC_ACTION_RESTART, 60000 }).ToArray();
+                    IntPtr actionsPtr = Marshal.AllocHGlobal(Math.Max(1, actions.Length) * sizeof(int));
+                    Marshal.Copy(actions, 0, actionsPtr, actions.Length);
+                    SERVICE_FAILURE_ACTIONS failure = new SERVICE_FAILURE_ACTIONS { dwResetPeriod = 86400, cActions = restartCount, lpsaActions = actionsPtr };
+                    info = Marshal.AllocHGlobal(Marshal.SizeOf(failure));
+                    Marshal.StructureToPtr(failure, info, false);
+                    ChangeServiceConfig2(hService, SERVICE_CONFIG_FAILURE_ACTIONS, info);
+                    Marshal.FreeHGlobal(info);
+                    Marshal.FreeHGlobal(actionsPtr);
+
+                    if (bDelayedAutoStart)
+                    {
+                        info = Marshal.AllocHGlobal(sizeof(int));
+                        Marshal.WriteInt32(info, 1);
+                        ChangeServiceConfig2(hService, SERVICE_CONFIG_DELAYED_AUTO_START_INFO, info);
+                        Marshal.FreeHGlobal(info);
+                    }
+                }
+                finally
+                {
+                    CloseServiceHandle(hService);
+                }
+            }
+            finally
+            {
+                CloseServiceHandle(hSCManager);
+            }
+
+            StartService(machine, serviceName, bWait || confirmStart, timeoutSeconds);
         }
 
         private static T WithService<T>(string machine, string serviceName, uint access, Func<IntPtr, T> action)

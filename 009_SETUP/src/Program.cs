@@ -105,12 +105,12 @@ namespace SETUP
                     {
                         // Records the service type both in the shared state and locally. The local
                         // copy lets MainHelper tell an explicit type apart from the default.
-                        g_eOmegaServiceTypeSpecified = GlobalVariables.g_eOmegaServiceType = EngineType.DAUGHTER;
+                        g_eOmegaServiceTypeSpecified = GlobalVariables.g_eOmegaServiceType = EngineType.Secondary;
                     }
                     else if (arg.ToLower() == "/trusted" ||
                         arg.ToLower() == "/agent")
                     {
-                        g_eOmegaServiceTypeSpecified = GlobalVariables.g_eOmegaServiceType = EngineType.AGENT;
+                        g_eOmegaServiceTypeSpecified = GlobalVariables.g_eOmegaServiceType = EngineType.Offload;
                     }
                     else if (arg.ToLower() == "/nginx")
                         {
@@ -167,7 +167,7 @@ namespace SETUP
                     else if (arg.ToLower() == "/ssce")
                     {
                         g_bSqlTypeSpecified = true;
-                        GlobalVariables.g_SqlType = MySQLType.SSCE;
+                        GlobalVariables.g_SqlType = MySQLType.SqlServerCompact;
                     }
                     else if (arg.ToLower() == "/sqlite")
                     {
@@ -268,34 +268,34 @@ namespace SETUP
                             // service type. Mother keeps the generic index.
                             if (g_productSel == ComponentIndex.OMEGA)
                             {
-                                if (type == EngineType.DAUGHTER)
+                                if (type == EngineType.Secondary)
                                 {
                                     g_productSel = ComponentIndex.OMEGA_GENERATOR;
                                 }
-                                else if (type == EngineType.AGENT)
+                                else if (type == EngineType.Offload)
                                 {
                                     g_productSel = ComponentIndex.OMEGA_AGENT;
                                 }
                             }
                             else if (g_productSel == ComponentIndex.OMEGA_GENERATOR)
                             {
-                                if (type == EngineType.AGENT)
+                                if (type == EngineType.Offload)
                                 {
                                     log.Error("Select product name does not match argument '/OFFLOAD_GENERATOR'");
                                     return false;
                                 }
                                 // Choosing the variant by name also fixes the service type. A
                                 // conflicting type switch fails instead.
-                                GlobalVariables.g_eOmegaServiceType = EngineType.DAUGHTER;
+                                GlobalVariables.g_eOmegaServiceType = EngineType.Secondary;
                             }
                             else if (g_productSel == ComponentIndex.OMEGA_AGENT)
                             {
-                                if (type == EngineType.DAUGHTER)
+                                if (type == EngineType.Secondary)
                                 {
                                     log.Error("Select product name does not match argument '/daughter'");
                                     return false;
                                 }
-                                GlobalVariables.g_eOmegaServiceType = EngineType.AGENT;
+                                GlobalVariables.g_eOmegaServiceType = EngineType.Offload;
                             }
                             break;
                         case ComponentIndex.AAM:
@@ -308,7 +308,7 @@ namespace SETUP
                             }
                             break;
                         case ComponentIndex.AOF:
-                            if (GlobalVariables.g_bAAMInstalled)
+                            if (GlobalVariables.g_bAOFInstalled)
                             {
                                 log.WarnFormat("{0} already installed on Generator: {1}", "Pelvatra Forecaster", GlobalVariables.EngineName);
                                 return false;
@@ -321,14 +321,14 @@ namespace SETUP
                             {
                                 switch (GlobalVariables.g_eOmegaServiceType)
                                 {
-                                    case EngineType.MOTHER:
+                                    case EngineType.Primary:
                                     default:
                                         g_productSel = ComponentIndex.OMEGA;
                                         break;
-                                    case EngineType.DAUGHTER:
+                                    case EngineType.Secondary:
                                         g_productSel = ComponentIndex.OMEGA_GENERATOR;
                                         break;
-                                    case EngineType.AGENT:
+                                    case EngineType.Offload:
                                         g_productSel = ComponentIndex.OMEGA_AGENT;
                                         break;
                                 }
@@ -364,7 +364,7 @@ namespace SETUP
                             }
                             break;
                         case ComponentIndex.AOF:
-                            if (!GlobalVariables.g_bAAMInstalled)
+                            if (!GlobalVariables.g_bAOFInstalled)
                             {
                                 log.WarnFormat("{0} is not installed on Generator: {1}", "Pelvatra Forecaster", GlobalVariables.EngineName);
                                 return false;
@@ -422,7 +422,7 @@ namespace SETUP
                             }
                             break;
                         case ComponentIndex.AOF:
-                            if (!GlobalVariables.g_bAAMInstalled)
+                            if (!GlobalVariables.g_bAOFInstalled)
                             {
                                 g_opSelect = OperIndex.INSTALL;
                                 GlobalVariables.g_operation = SetupOper.INSTALL;
@@ -442,7 +442,7 @@ namespace SETUP
                                 GlobalVariables.g_operation = SetupOper.INSTALL;
                                 // Only a mother engine carries the alerting and forecasting parts.
                                 // Secondary and agent engines handle only the main service.
-                                if (GlobalVariables.g_eOmegaServiceType == EngineType.MOTHER)
+                                if (GlobalVariables.g_eOmegaServiceType == EngineType.Primary)
                                 {
                                     GlobalVariables.g_bDoAAM = !GlobalVariables.g_bAAMInstalled;
                                     GlobalVariables.g_bDoAOF = !GlobalVariables.g_bAOFInstalled;
@@ -458,7 +458,7 @@ namespace SETUP
                             {
                                 GlobalVariables.g_operation = SetupOper.UPGRADE;
                                 g_opSelect = OperIndex.UPGRADE;
-                                if (GlobalVariables.g_eOmegaServiceType == EngineType.MOTHER)
+                                if (GlobalVariables.g_eOmegaServiceType == EngineType.Primary)
                                 {
                                     GlobalVariables.g_bDoAAM = GlobalVariables.g_bAAMInstalled;
                                     GlobalVariables.g_bDoAOF = GlobalVariables.g_bAOFInstalled;
@@ -495,7 +495,7 @@ namespace SETUP
                 }
                 else
                 {
-                    OmegaSetupCore.TestSelectedLicense(GlobalVariables.g_LicenseFileName, ref productStatus, ref GlobalVariables.g_rt, ref GlobalVariables.g_rt_value, ref strMessage);
+                    OmegaSetupCore.TestSelectedLicense(GlobalVariables.g_LicenseFileName, ref productStatus, out GlobalVariables.g_rt, out GlobalVariables.g_rt_value, out strMessage);
                 }
             }
             catch (Exception exp)
@@ -559,7 +559,7 @@ namespace SETUP
 
             if (GlobalVariables.g_bUseLocalServiceAccount)
             {
-                return true;
+                return OmegaSetupCore.ConfigureInstallPath(GlobalVariables.g_InstallPath, ref err);
             }
             // A trailing '$' marks a group managed service account. It has no password, so the '$'
             // is removed here and added back only for the admin test below.
@@ -602,7 +602,7 @@ namespace SETUP
                 List<string> accounts = null;
                 // The password is checked by an actual logon test. gMSA accounts skip it because
                 // they have no password.
-                if (!PelvatraWin32APIHelper.TestLogonUser.TestPassword(GlobalVariables.g_ServiceAcct, GlobalVariables.g_ServicePassword, ref accounts, ref status))
+                if (!PelvatraWin32APIHelper.TestLogonUser.TestPassword(GlobalVariables.g_ServiceAcct, GlobalVariables.g_ServicePassword, out accounts, out status))
                 {
                     err = "Could not validate password for service account";
                     return false;
@@ -622,11 +622,11 @@ namespace SETUP
         {
             if (GlobalVariables.g_bDoOmega)
             {
-                return (GlobalVariables.g_eOmegaServiceType == EngineType.DAUGHTER || GlobalVariables.g_eOmegaServiceType == EngineType.AGENT);
+                return (GlobalVariables.g_eOmegaServiceType == EngineType.Secondary || GlobalVariables.g_eOmegaServiceType == EngineType.Offload);
             }
             else if (GlobalVariables.g_bDoAAM)
             {
-                return (GlobalVariables.g_eAAMServiceType == AAMServiceType.DAUGHTER || GlobalVariables.g_eAAMServiceType == AAMServiceType.AGENT);
+                return (GlobalVariables.g_eAAMServiceType == AAMServiceType.AlertSender || GlobalVariables.g_eAAMServiceType == AAMServiceType.AlertListener);
             }
             return false;
         }
@@ -856,7 +856,7 @@ namespace SETUP
                     return result;
                 }
 
-                if (!OmegaSetupCore.TestInstalledComponents(ref strMessage))
+                if (!OmegaSetupCore.TestInstalledComponents(out strMessage))
                 {
                     log.Error(strMessage);
                     result = 9999;
@@ -925,11 +925,11 @@ namespace SETUP
                 // case. An agent gets no default.
                 if (String.IsNullOrEmpty(GlobalVariables.g_ClusterName))
                 {
-                    if (GlobalVariables.g_eOmegaServiceType == EngineType.MOTHER)
+                    if (GlobalVariables.g_eOmegaServiceType == EngineType.Primary)
                     {
                         GlobalVariables.g_ClusterName = "Pelvatra Advanced Clustering";
                     }
-                    else if (GlobalVariables.g_eOmegaServiceType == EngineType.DAUGHTER)
+                    else if (GlobalVariables.g_eOmegaServiceType == EngineType.Secondary)
                     {
                         GlobalVariables.g_ClusterName = "Secondary_Generator_Pool_" + Guid.NewGuid().ToString("N").ToUpper();
                     }
@@ -976,7 +976,7 @@ namespace SETUP
                         result = 9999;
                         return result;
                     }
-                    PelvatraSetupCommon.GlobalVariables.g_SqlType = otherMILogonOption == null ? MySQLType.SQLENT : MySQLType.SQLAZURE;
+                    PelvatraSetupCommon.GlobalVariables.g_SqlType = otherMILogonOption == null ? MySQLType.MsSQLServer : MySQLType.SQLAZURE;
                     // Marked as specified so that the SQLite default further down does not replace
                     // the backend copied from the pooled engine.
                     g_bSqlTypeSpecified = true;
@@ -1033,14 +1033,14 @@ namespace SETUP
                             if (GlobalVariables.g_bDoOmega)
                             {
                                 EngineType otherMotorType = default(EngineType);
-                                OmegaSetupCore.TestOmegaMotherExist(GlobalVariables.g_Mother, GlobalVariables.g_MotherAlias, GlobalVariables.Remote, GlobalVariables.UseHttp, ref otherMotorType);
-                                if (GlobalVariables.g_eOmegaServiceType == EngineType.DAUGHTER && otherMotorType != EngineType.MOTHER)
+                                OmegaSetupCore.TestOmegaMotherExist(GlobalVariables.g_Mother, GlobalVariables.g_MotherAlias, GlobalVariables.Remote, GlobalVariables.UseHttp, out otherMotorType);
+                                if (GlobalVariables.g_eOmegaServiceType == EngineType.Secondary && otherMotorType != EngineType.Primary)
                                 {
                                     log.ErrorFormat("Machine '{0}' is not a Mother Generator", Utilities.ComposeMotherAlias(GlobalVariables.g_Mother, GlobalVariables.g_MotherAlias));
                                     result = 9999;
                                     return result;
                                 }
-                                if (GlobalVariables.g_eOmegaServiceType == EngineType.AGENT && otherMotorType == EngineType.AGENT)
+                                if (GlobalVariables.g_eOmegaServiceType == EngineType.Offload && otherMotorType == EngineType.Offload)
                                 {
                                     log.ErrorFormat("Machine '{0}' is not a Mother or Secondary Generator", Utilities.ComposeMotherAlias(GlobalVariables.g_Mother, GlobalVariables.g_MotherAlias));
                                     result = 9999;
@@ -1080,7 +1080,7 @@ namespace SETUP
                         // /sql_database value.
                         GlobalVariables.g_SqlDatabase = GlobalVariables.g_Omega_Database = GlobalVariables.g_OmegaInstallPath + "\\PelvatraOmega.db";
                     }
-                    else if (GlobalVariables.g_SqlType == MySQLType.SSCE)
+                    else if (GlobalVariables.g_SqlType == MySQLType.SqlServerCompact)
                     {
                         GlobalVariables.g_SqlDatabase = GlobalVariables.g_Omega_Database = GlobalVariables.g_OmegaInstallPath + "\\PelvatraOmega.sdf";
                     }
@@ -1144,9 +1144,9 @@ namespace SETUP
                     {
                         // The test passes, and blocks embedded backends, unless the engine is a
                         // secondary that is also the first engine.
-                        if (GlobalVariables.g_eOmegaServiceType != EngineType.DAUGHTER || GlobalVariables.g_bFirstMotor != true)
+                        if (GlobalVariables.g_eOmegaServiceType != EngineType.Secondary || GlobalVariables.g_bFirstMotor != true)
                         {
-                            if (GlobalVariables.g_SqlType == MySQLType.SSCE)
+                            if (GlobalVariables.g_SqlType == MySQLType.SqlServerCompact)
                             {
                                 log.Fatal("Pelvatra Advanced Clustering is not supported using SQL Server Compact");
                                 result = 9999;
@@ -1162,7 +1162,7 @@ namespace SETUP
                     }
                     // SQL Server Compact needs its 4.0 runtime before a fresh install. An upgrade
                     // does not check for it here.
-                    if (GlobalVariables.g_operation == SetupOper.INSTALL && GlobalVariables.g_SqlType == MySQLType.SSCE && !OmegaSetupCore.TestSqlCEV40Installed())
+                    if (GlobalVariables.g_operation == SetupOper.INSTALL && GlobalVariables.g_SqlType == MySQLType.SqlServerCompact && !OmegaSetupCore.TestSqlCEV40Installed())
                     {
                         log.Fatal("SQL Server Compact 4.0 must be installed first. Run OTHERS\\SSCERuntime_x64-ENU.exe");
                         result = 9999;
@@ -1173,12 +1173,12 @@ namespace SETUP
                         // Unrecognized backend types fall into the server path. Only one
                         // component's SQL test runs, in the order main service, alerting,
                         // forecasting.
-                        case MySQLType.SQLENT:
+                        case MySQLType.MsSQLServer:
                         case MySQLType.SQLAZURE:
                         default:
                             if (GlobalVariables.g_bDoOmega)
                             {
-                                if (!OmegaSetupCore.TestOmegaSql(ref strMessage))
+                                if (!OmegaSetupCore.TestOmegaSql(out strMessage))
                                 {
                                     log.Error(strMessage);
                                     result = 9999;
@@ -1187,7 +1187,7 @@ namespace SETUP
                             }
                             else if (GlobalVariables.g_bDoAAM)
                             {
-                                if (!OmegaSetupCore.TestAAMSql(ref strMessage))
+                                if (!OmegaSetupCore.TestAAMSql(out strMessage))
                                 {
                                     log.Error(strMessage);
                                     result = 9999;
@@ -1196,7 +1196,7 @@ namespace SETUP
                             }
                             else if (GlobalVariables.g_bDoAOF)
                             {
-                                if (!OmegaSetupCore.TestAOFSql(ref strMessage))
+                                if (!OmegaSetupCore.TestAOFSql(out strMessage))
                                 {
                                     log.Error(strMessage);
                                     result = 9999;
@@ -1204,13 +1204,13 @@ namespace SETUP
                                 }
                             }
                             break;
-                        case MySQLType.SSCE:
+                        case MySQLType.SqlServerCompact:
                         case MySQLType.SQLITE:
                             if (GlobalVariables.g_operation == SetupOper.INSTALL && !String.IsNullOrEmpty(GlobalVariables.g_EngineAlias) && !GlobalVariables.g_relaxRequirement)
                             {
-                                if (GlobalVariables.g_eOmegaServiceType != EngineType.DAUGHTER || GlobalVariables.g_bFirstMotor != true)
+                                if (GlobalVariables.g_eOmegaServiceType != EngineType.Secondary || GlobalVariables.g_bFirstMotor != true)
                                 {
-                                    if (GlobalVariables.g_SqlType == MySQLType.SSCE)
+                                    if (GlobalVariables.g_SqlType == MySQLType.SqlServerCompact)
                                     {
                                         log.Error("Pelvatra Advanced Clustering is not supported using SQL Server Compact");
                                         result = 9999;
@@ -1252,7 +1252,7 @@ namespace SETUP
                 {
                     if (g_bShowLog)
                     {
-                        Process.Start(logFilePath);
+                        Process.Start(new ProcessStartInfo(logFilePath) { UseShellExecute = true });
                     }
                     else
                     {
@@ -1280,7 +1280,7 @@ namespace SETUP
                 {
                     OmegaSetupCore.InstallOmega();
                     // The browser is opened only for a mother engine, which hosts the web UI.
-                    if (GlobalVariables.g_eOmegaServiceType == EngineType.MOTHER)
+                    if (GlobalVariables.g_eOmegaServiceType == EngineType.Primary)
                     {
                         LaunchBrowser();
                     }

@@ -10,14 +10,12 @@ using Newtonsoft.Json;
 
 using PelvatraCommon;
 using PelvatraOmegaCommon;
-using PelvatraOmegaDataCommon;
 using PelvatraOmegaRTInfo;
 using PelvatraOmega_DAL;
 using PelvatraOmega_DATA;
 using PelvatraOmega_DATA.Models;
 using PelvatraAtlas_DATA;
 using PelvatraAtlas_DAL;
-using PelvatraAtlas_DAL.DAL;
 
 using PelvatraOmegaCore;
 using PelvatraSetupCommon;
@@ -25,7 +23,6 @@ using PelvatraGSO_DAL;
 using PelvatraGSO_DATA;
 using PelvatraGSO_DATA.Models;
 
-using PelvatraOmegaRunTime;
 
 namespace CalneNia
 {
@@ -55,7 +52,7 @@ namespace CalneNia
             // stored above.
             switch (level)
             {
-                case PelvatraCommon.OmegaErrLevel.Info:
+                case PelvatraCommon.OmegaErrLevel.level_info:
                     log.Info(message);
                     break;
 
@@ -130,7 +127,7 @@ namespace CalneNia
             {
                 // Seeding runs on a reset or a Repair. A Repair without a reset reseeds on top of
                 // the existing data.
-                bool bSeedPrimaryDatabase = (bResetData || GlobalVariables.g_operation == SetupOper.Repair);
+                bool bSeedPrimaryDatabase = (bResetData || GlobalVariables.g_operation == SetupOper.UPGRADE);
                 if (bSeedPrimaryDatabase)
                 {
                     // The same flag is handed to each seeder, so a seeder can tell a fresh
@@ -159,7 +156,7 @@ namespace CalneNia
                             sharding_unit = 1
                         });
 
-                    MainAppDomainLogWebApiMessage(OmegaErrLevel.Info, 
+                    MainAppDomainLogWebApiMessage(OmegaErrLevel.level_info, 
                         string.Format("Successfully inserted sample Archive Repository '{0}'", "AR_DEMO"));
 
                     GlobalVariables.g_fnShowProgress?.Invoke(GlobalVariables.g_OrgProgessPer + ir);
@@ -475,7 +472,6 @@ namespace CalneNia
                         if (bSeedPrimaryDatabase)
                             od.api.SeedDatabase(bResetData);
 
-                        AppDomain.Unload(od.domain);
 
                         GlobalVariables.g_fnShowProgress?.Invoke(GlobalVariables.g_OrgProgessPer + ir);
                     }

@@ -21,10 +21,8 @@ using PelvatraCommon;
 using PelvatraSetupCommon;
 using RalriTor;
 using PelvatraEngineCache;
-using PelvatraOmegaDataCommon;
 using PelvatraOmegaCommon;
 using PelvatraOmegaCore;
-using PelvatraOmegaRunTime;
 using PelvatraOmegaDataLink;
 using PelvatraWin32APIHelper;
 using AAMCommon;
@@ -32,9 +30,8 @@ using AOFCommon;
 
 namespace CalneNia
 {
-    public static class OmegaSetupCore
+    public static partial class OmegaSetupCore
     {
-        private static readonly ILog log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         //
         #region public static void ParseArguments(string[] args)
@@ -391,15 +388,15 @@ namespace CalneNia
         {
             installPath = string.Empty;
             assemblyVersion = string.Empty;
-            type = EngineType.Mother;
+            type = EngineType.Primary;
 
             bool installed = false;
 
-            GlobalVariables.g_eOmegaServiceType = EngineType.Agent;
+            GlobalVariables.g_eOmegaServiceType = EngineType.Offload;
             installed = ServiceInstaller.ServiceIsInstalled(Environment.MachineName, GlobalVariables.OmegaServiceName);
             if (installed)
             {
-                type = EngineType.Agent;
+                type = EngineType.Offload;
             }
             else
             {
@@ -411,7 +408,7 @@ namespace CalneNia
                 }
                 else
                 {
-                    GlobalVariables.g_eOmegaServiceType = EngineType.Mother;
+                    GlobalVariables.g_eOmegaServiceType = EngineType.Primary;
                     installed = ServiceInstaller.ServiceIsInstalled(Environment.MachineName, GlobalVariables.OmegaServiceName);
                 }
             }
@@ -467,7 +464,7 @@ namespace CalneNia
 
             // Agent engines have no SQL link. Only Secondary or Mother installs go on to read the
             // "type" setting.
-            if (type != EngineType.Agent) // skip Agent
+            if (type != EngineType.Offload) // skip Agent
             {
                 //
                 // Determine Engine Type
@@ -479,7 +476,7 @@ namespace CalneNia
                     //
                     // Get SQL link
                     //
-                    type = EngineType.Mother;
+                    type = EngineType.Primary;
                     // When there is no type setting, g_SqlDatabase is not assigned, unlike in the
                     // MOTHER and default cases below. Only g_Omega_Database gets the database
                     // name.
@@ -494,7 +491,7 @@ namespace CalneNia
                     switch (g)
                     {
                         case "MOTHER":
-                            type = EngineType.Mother;
+                            type = EngineType.Primary;
                             //
                             // Get SQL link
                             //
@@ -523,10 +520,10 @@ namespace CalneNia
                         // config says AGENT is re-typed as Agent here, and its SQL settings are
                         // not read.
                         case "AGENT":
-                            type = EngineType.Agent;
+                            type = EngineType.Offload;
                             break;
                         default:
-                            type = EngineType.Mother;
+                            type = EngineType.Primary;
 
                             //
                             // Get SQL link
@@ -567,7 +564,7 @@ namespace CalneNia
                 GlobalVariables.g_bOmegaInstalled = TestOmegaServiceInstalled(ref PelvatraSetupCommon.GlobalVariables.g_OmegaInstallPath, ref GlobalVariables.g_OmegaVersion, ref GlobalVariables.g_eOmegaServiceType);
                 if (GlobalVariables.g_bOmegaInstalled)
                 {
-                    if (GlobalVariables.g_eOmegaServiceType == EngineType.Mother)
+                    if (GlobalVariables.g_eOmegaServiceType == EngineType.Primary)
                     {
                         Configuration config = GlobalVariables.GetOmegaSvcConfiguration(GlobalVariables.g_OmegaInstallPath);
 
@@ -652,7 +649,7 @@ namespace CalneNia
                     throw new MyUserException("Could not access network folder: {0}", wopath);
                 }
 
-                string config = share + @"\ArgentOmegaSvc.exe.config";
+                string config = share + @"\PelvatraOmegaSvc.exe.config";
                 Configuration cfg = Utilities.GetExternalConfiguration(config);
                 // A missing type setting, or any value other than SECONDARY or AGENT, means
                 // Mother.
@@ -665,16 +662,16 @@ namespace CalneNia
                             engineType = EngineType.Secondary;
                             break;
                         case "AGENT":
-                            engineType = EngineType.Agent;
+                            engineType = EngineType.Offload;
                             break;
                         default:
-                            engineType = EngineType.Mother;
+                            engineType = EngineType.Primary;
                             break;
                     }
                 }
                 else
                 {
-                    engineType = EngineType.Mother;
+                    engineType = EngineType.Primary;
                 }
             }
             else
@@ -701,7 +698,7 @@ namespace CalneNia
                             // The SSL reply is the text "True" or "False", compared
                             // case-insensitively. Any reply other than "True" is read as
                             // Secondary, never Agent.
-                            engineType = (string.Compare(ipport.data, "True", true) == 0) ? EngineType.Mother : EngineType.Secondary;
+                            engineType = (string.Compare(ipport.data, "True", true) == 0) ? EngineType.Primary : EngineType.Secondary;
                         }
                         else
                         {
@@ -727,7 +724,7 @@ namespace CalneNia
                             {
                                 throw new MyUserException("Could not access Mother Generator ({0})", baseUri);
                             }
-                            engineType = (task.Result.ParseHttpResponse<bool>()) ? EngineType.Mother : EngineType.Secondary;
+                            engineType = (task.Result.ParseHttpResponse<bool>()) ? EngineType.Primary : EngineType.Secondary;
                         }
                     }
                     catch
@@ -739,7 +736,7 @@ namespace CalneNia
 
             // In file-share mode bUseHttp may still be false, so the cluster list below is fetched
             // over SSL even when the Mother was found through its share.
-            if (engineType == EngineType.Mother)
+            if (engineType == EngineType.Primary)
             {
                 try
                 {
@@ -982,14 +979,14 @@ namespace CalneNia
                 {
                     switch (GlobalVariables.g_eOmegaServiceType)
                     {
-                        case EngineType.Mother:
+                        case EngineType.Primary:
                         case EngineType.Secondary:
                             // reinstall
                             GlobalVariables.g_bRequireSql = true;
                             break;
                         // Agent engines connect through a mother and have no SQL link of their
                         // own, as TestOmegaServiceInstalled also shows.
-                        case EngineType.Agent:
+                        case EngineType.Offload:
                             GlobalVariables.g_bRequireSql = false;
                             break;
                     }

@@ -2,28 +2,27 @@ using System;
 using System.Linq;
 using System.Xml.Serialization;
 using System.Reflection;
-using ArgentCommon;
+using PelvatraCommon;
 using RalriTor;
-using ArgentSetupCommon;
-using ArgentGSO_DAL;
-using ArgentOmega_DAL;
-using ArgentSIEM_DAL;
-using ArgentSIEM_DATA;
-using ArgentGSO_DATA;
-using ArgentGSO_DATA.Models;
-using ArgentAtlas_DAL;
-using ArgentOmega_DATA;
-using ArgentAtlas_DATA;
-using ArgentOmegaCommon;
-using ArgentWin32APIHelper;
+using PelvatraSetupCommon;
+using PelvatraGSO_DAL;
+using PelvatraOmega_DAL;
+using PelvatraSIEM_DAL;
+using PelvatraSIEM_DATA;
+using PelvatraGSO_DATA;
+using PelvatraGSO_DATA.Models;
+using PelvatraAtlas_DAL;
+using PelvatraOmega_DATA;
+using PelvatraAtlas_DATA;
+using PelvatraOmegaCommon;
+using PelvatraWin32APIHelper;
 using System.Security.Principal;
 
 
 namespace CalneNia
 {
-    public static class OmegaSetupCore
+    public static partial class OmegaSetupCore
     {
-		private static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
 		/// <summary>
 		/// Decides whether this machine is the first engine on the shared database or joins
@@ -41,15 +40,15 @@ namespace CalneNia
             switch (GlobalVariables.g_SqlType)
 			{
 				// Any unlisted SQL type is handled as SQL Server.
-				case MySQLType.SqlServer:
+				case MySQLType.MsSQLServer:
 				default:
 					{
-						string sJson = ArgentOmega_COPIA.GetSqlServerJson(GlobalVariables.g_SqlServer, GlobalVariables.g_SqlDatabase, GlobalVariables.g_SMILogonOption.HasValue ? Utilities.GetEnumDescription<SQLMILogonOption>(GlobalVariables.g_SMILogonOption.Value) : null, GlobalVariables.g_SqlLogon, GlobalVariables.g_SqlPassword, GlobalVariables.g_TrustServerCertificate, GlobalVariables.g_Encrypt, null);
+						string sJson = PelvatraOmega_COPIA.GetSqlServerJson(GlobalVariables.g_SqlServer, GlobalVariables.g_SqlDatabase, GlobalVariables.g_SMILogonOption.HasValue ? Utilities.GetEnumDescription<SQLMILogonOption>(GlobalVariables.g_SMILogonOption.Value) : null, GlobalVariables.g_SqlLogon, GlobalVariables.g_SqlPassword, GlobalVariables.g_TrustServerCertificate, GlobalVariables.g_Encrypt, null);
 						// Only the Omega library's result decides failure. The GSO and SIEM
 						// results are not checked.
-						bool bInitialized = ArgentOmega_COPIA.Initialize(ArgentOmega_DBType.SqlServer, sJson, GlobalVariables.g_ConnectionStringExtra);
-						ArgentGSO_COPIA.Initialize(ArgentGSO_DBType.SqlServer, sJson, GlobalVariables.g_ConnectionStringExtra);
-						ArgentSIEM_COPIA.Initialize(ArgentSIEM_DBType.SqlServer, sJson, GlobalVariables.g_ConnectionStringExtra);
+						bool bInitialized = PelvatraOmega_COPIA.Initialize(PelvatraOmega_DBType.SqlServer, sJson, GlobalVariables.g_ConnectionStringExtra);
+						PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.MsSQLServer, sJson, GlobalVariables.g_ConnectionStringExtra);
+						PelvatraSIEM_COPIA.Initialize(PelvatraSIEM_DBType.SqlServer, sJson, GlobalVariables.g_ConnectionStringExtra);
 						if (!bInitialized)
 						{
 							err = "Failed to initialize database library";
@@ -59,10 +58,10 @@ namespace CalneNia
 					}
 				case MySQLType.SqlServerCompact:
 					{
-						string sJson = ArgentOmega_COPIA.GetSqlServerCompactJson(GlobalVariables.g_SqlDatabase, null);
-						bool bInitialized = ArgentOmega_COPIA.Initialize(ArgentOmega_DBType.SqlServerCompact, sJson, GlobalVariables.g_ConnectionStringExtra);
-						ArgentGSO_COPIA.Initialize(ArgentGSO_DBType.SqlServerCompact, sJson, GlobalVariables.g_ConnectionStringExtra);
-						ArgentSIEM_COPIA.Initialize(ArgentSIEM_DBType.SqlServerCompact, sJson, GlobalVariables.g_ConnectionStringExtra);
+						string sJson = PelvatraOmega_COPIA.GetSqlServerCompactJson(GlobalVariables.g_SqlDatabase, null);
+						bool bInitialized = PelvatraOmega_COPIA.Initialize(PelvatraOmega_DBType.SqlServerCompact, sJson, GlobalVariables.g_ConnectionStringExtra);
+						PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.MS_SQLCE, sJson, GlobalVariables.g_ConnectionStringExtra);
+						PelvatraSIEM_COPIA.Initialize(PelvatraSIEM_DBType.SqlServerCompact, sJson, GlobalVariables.g_ConnectionStringExtra);
 						if (!bInitialized)
 						{
 							err = "Failed to initialize database library";
@@ -70,12 +69,12 @@ namespace CalneNia
 						}
 						break;
 					}
-				case MySQLType.Sqlite:
+				case MySQLType.SQLITE:
 					{
-						string sJson = ArgentOmega_COPIA.GetSqliteJson(GlobalVariables.g_SqlDatabase, null);
-						bool bInitialized = ArgentOmega_COPIA.Initialize(ArgentOmega_DBType.Sqlite, sJson, GlobalVariables.g_ConnectionStringExtra);
-						ArgentGSO_COPIA.Initialize(ArgentGSO_DBType.Sqlite, sJson, GlobalVariables.g_ConnectionStringExtra);
-						ArgentSIEM_COPIA.Initialize(ArgentSIEM_DBType.Sqlite, sJson, GlobalVariables.g_ConnectionStringExtra);
+						string sJson = PelvatraOmega_COPIA.GetSqliteJson(GlobalVariables.g_SqlDatabase, null);
+						bool bInitialized = PelvatraOmega_COPIA.Initialize(PelvatraOmega_DBType.Sqlite, sJson, GlobalVariables.g_ConnectionStringExtra);
+						PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SQLite, sJson, GlobalVariables.g_ConnectionStringExtra);
+						PelvatraSIEM_COPIA.Initialize(PelvatraSIEM_DBType.Sqlite, sJson, GlobalVariables.g_ConnectionStringExtra);
 						if (!bInitialized)
 						{
 							err = "Failed to initialize database library";
@@ -88,11 +87,11 @@ namespace CalneNia
 			try
 			{
                 // The cast through int assumes MySQLType and SQLType share numeric values.
-                if (PrepareSqlTables.CheckTableExist(((int)GlobalVariables.g_SqlType).Int2Enum<SQLType>(), ArgentGSO_COPIA.GetConnectionString(), GlobalVariables.GetDBSchema(), "VALNEVO_OMEGA_ENGINE") == false)
+                if (PrepareSqlTables.CheckTableExist(((int)GlobalVariables.g_SqlType).Int2Enum<SQLType>(), PelvatraGSO_COPIA.GetConnectionString(), GlobalVariables.GetDBSchema(), "VALNEVO_OMEGA_ENGINE") == false)
                     GlobalVariables.g_bFirstMotor = true;
                 else
                 {
-                    var info = ArgentGSO_COPIA.Query<OmegaMotorTable>(null).ToList();
+                    var info = PelvatraGSO_COPIA.Query<OmegaMotorTable>(null).ToList();
                     // An empty table, or a table holding only this engine's own row (a reinstall),
                     // counts as a first install.
                     if (info.Count <= 0)
@@ -124,7 +123,7 @@ namespace CalneNia
 							try
 							{
 								//check if any peer engine is an Agent
-								var config = GlobalVariables.GetOmegaSvcConfiguration(Utilities.GetRemoteEngineShare(engine.name, engine.NETBIOS, engine.home_path, engine.share, "ArgentOmega"));
+								var config = GlobalVariables.GetOmegaSvcConfiguration(Utilities.GetRemoteEngineShare(engine.name, engine.NETBIOS, engine.home_path, engine.share, "PelvatraOmega"));
 								// ToUpper makes the match case-insensitive. A missing "type" key
 								// yields null and is treated as a non-secondary peer.
 								var s_type = config.AppSettings.Settings["type"]?.Value.ToUpper();
@@ -137,7 +136,7 @@ namespace CalneNia
                                 //if GlobalVariables.g_eOmegaServiceType == SECONDARY, the peer check need SECONDARY only
                                 if (s_type == "SECONDARY")
                                 {
-	                                if (GlobalVariables.g_eOmegaServiceType == EngineType.PRIMARY)
+	                                if (GlobalVariables.g_eOmegaServiceType == EngineType.Primary)
 	                                {
 		                                err = string.Format("Wrong SQL Database. It is used by Secondary Generators. Primary Generator cannot be added to this pool.");
 		                                return false;
@@ -145,7 +144,7 @@ namespace CalneNia
                                 }
                                 else
                                 {
-	                                if (GlobalVariables.g_eOmegaServiceType == EngineType.SECONDARY)
+	                                if (GlobalVariables.g_eOmegaServiceType == EngineType.Secondary)
 	                                {
 		                                err = string.Format("Wrong SQL Database. It is used by Primary Generators. Secondary Generator cannot be added to this pool.");
 		                                return false;
@@ -154,7 +153,7 @@ namespace CalneNia
 
                                 // Every accessible peer overwrites g_Mother, so the last one in
                                 // query order wins.
-                                if (GlobalVariables.g_eOmegaServiceType == EngineType.PRIMARY)
+                                if (GlobalVariables.g_eOmegaServiceType == EngineType.Primary)
 									GlobalVariables.g_Mother = config.AppSettings.Settings["mother"]?.Value.ToUpper();
 							}
 			                catch (Exception ex)
@@ -259,11 +258,11 @@ namespace CalneNia
             DbConfigurationUsingModelStore.bDisabled = true;
             switch (GlobalVariables.g_SqlType)
             {
-                case MySQLType.SqlServer:
+                case MySQLType.MsSQLServer:
                 default:
                     {
-                        string sJson = ArgentGSO_COPIA.GetSqlServerJson(GlobalVariables.g_SqlServer, GlobalVariables.g_SqlDatabase, GlobalVariables.g_SMILogonOption.HasValue ? Utilities.GetEnumDescription<SQLMILogonOption>(GlobalVariables.g_SMILogonOption.Value) : null, GlobalVariables.g_SqlLogon, GlobalVariables.g_SqlPassword, GlobalVariables.g_TrustServerCertificate, GlobalVariables.g_Encrypt, null);
-                        if (!ArgentGSO_COPIA.Initialize(ArgentGSO_DBType.SqlServer, sJson, GlobalVariables.g_ConnectionStringExtra))
+                        string sJson = PelvatraGSO_COPIA.GetSqlServerJson(GlobalVariables.g_SqlServer, GlobalVariables.g_SqlDatabase, GlobalVariables.g_SMILogonOption.HasValue ? Utilities.GetEnumDescription<SQLMILogonOption>(GlobalVariables.g_SMILogonOption.Value) : null, GlobalVariables.g_SqlLogon, GlobalVariables.g_SqlPassword, GlobalVariables.g_TrustServerCertificate, GlobalVariables.g_Encrypt, null);
+                        if (!PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.MsSQLServer, sJson, GlobalVariables.g_ConnectionStringExtra))
                         {
                             err = "Failed to initialize database library";
                             return false;
@@ -273,18 +272,18 @@ namespace CalneNia
                     }
                 case MySQLType.SqlServerCompact:
                     {
-                        string sJson = ArgentGSO_COPIA.GetSqlServerCompactJson(GlobalVariables.g_SqlDatabase, null);
-                        if (!ArgentGSO_COPIA.Initialize(ArgentGSO_DBType.SqlServerCompact, sJson, GlobalVariables.g_ConnectionStringExtra))
+                        string sJson = PelvatraGSO_COPIA.GetSqlServerCompactJson(GlobalVariables.g_SqlDatabase, null);
+                        if (!PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.MS_SQLCE, sJson, GlobalVariables.g_ConnectionStringExtra))
                         {
                             err = "Failed to initialize database library";
                             return false;
                         }
                         break;
                     }
-                case MySQLType.Sqlite:
+                case MySQLType.SQLITE:
                     {
-                        string sJson = ArgentGSO_COPIA.GetSqliteJson(GlobalVariables.g_SqlDatabase, null);
-                        if (!ArgentGSO_COPIA.Initialize(ArgentGSO_DBType.Sqlite, sJson, GlobalVariables.g_ConnectionStringExtra))
+                        string sJson = PelvatraGSO_COPIA.GetSqliteJson(GlobalVariables.g_SqlDatabase, null);
+                        if (!PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SQLite, sJson, GlobalVariables.g_ConnectionStringExtra))
                         {
                             err = "Failed to initialize database library";
                             return false;
@@ -295,11 +294,11 @@ namespace CalneNia
             try
             {
                 // A missing engine table means a first install.
-                if (PrepareSqlTables.CheckTableExist(((int)GlobalVariables.g_SqlType).Int2Enum<SQLType>(), ArgentGSO_COPIA.GetConnectionString(), GlobalVariables.GetDBSchema(), "VALNEVO_OMEGA_ENGINE") == false)
+                if (PrepareSqlTables.CheckTableExist(((int)GlobalVariables.g_SqlType).Int2Enum<SQLType>(), PelvatraGSO_COPIA.GetConnectionString(), GlobalVariables.GetDBSchema(), "VALNEVO_OMEGA_ENGINE") == false)
                     GlobalVariables.g_bFirstMotor = true;
                 else
                 {
-                    var info = ArgentGSO_COPIA.Query<OmegaMotorTable>(null).ToList();
+                    var info = PelvatraGSO_COPIA.Query<OmegaMotorTable>(null).ToList();
                     // An empty table or only this engine's own row counts as a first install.
                     if (info.Count <= 0)
                         GlobalVariables.g_bFirstMotor = true;
@@ -415,11 +414,11 @@ namespace CalneNia
 			DbConfigurationUsingModelStore.bDisabled = true;
 			switch (GlobalVariables.g_SqlType)
 			{
-				case MySQLType.SqlServer:
+				case MySQLType.MsSQLServer:
 				default:
 					{
-						string sJson = ArgentGSO_COPIA.GetSqlServerJson(GlobalVariables.g_SqlServer, GlobalVariables.g_SqlDatabase, GlobalVariables.g_SMILogonOption.HasValue ? Utilities.GetEnumDescription<SQLMILogonOption>(GlobalVariables.g_SMILogonOption.Value) : null, GlobalVariables.g_SqlLogon, GlobalVariables.g_SqlPassword, GlobalVariables.g_TrustServerCertificate, GlobalVariables.g_Encrypt, null);
-						if (!ArgentGSO_COPIA.Initialize(ArgentGSO_DBType.SqlServer, sJson, GlobalVariables.g_ConnectionStringExtra))
+						string sJson = PelvatraGSO_COPIA.GetSqlServerJson(GlobalVariables.g_SqlServer, GlobalVariables.g_SqlDatabase, GlobalVariables.g_SMILogonOption.HasValue ? Utilities.GetEnumDescription<SQLMILogonOption>(GlobalVariables.g_SMILogonOption.Value) : null, GlobalVariables.g_SqlLogon, GlobalVariables.g_SqlPassword, GlobalVariables.g_TrustServerCertificate, GlobalVariables.g_Encrypt, null);
+						if (!PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.MsSQLServer, sJson, GlobalVariables.g_ConnectionStringExtra))
 						{
 							err = "Failed to initialize database library";
 							return false;
@@ -429,18 +428,18 @@ namespace CalneNia
 					}
 				case MySQLType.SqlServerCompact:
 					{
-						string sJson = ArgentGSO_COPIA.GetSqlServerCompactJson(GlobalVariables.g_SqlDatabase, null);
-						if (!ArgentGSO_COPIA.Initialize(ArgentGSO_DBType.SqlServerCompact, sJson, GlobalVariables.g_ConnectionStringExtra))
+						string sJson = PelvatraGSO_COPIA.GetSqlServerCompactJson(GlobalVariables.g_SqlDatabase, null);
+						if (!PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.MS_SQLCE, sJson, GlobalVariables.g_ConnectionStringExtra))
 						{
 							err = "Failed to initialize database library";
 							return false;
 						}
 						break;
 					}
-				case MySQLType.Sqlite:
+				case MySQLType.SQLITE:
 					{
-						string sJson = ArgentGSO_COPIA.GetSqliteJson(GlobalVariables.g_SqlDatabase, null);
-						if (!ArgentGSO_COPIA.Initialize(ArgentGSO_DBType.Sqlite, sJson, GlobalVariables.g_ConnectionStringExtra))
+						string sJson = PelvatraGSO_COPIA.GetSqliteJson(GlobalVariables.g_SqlDatabase, null);
+						if (!PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SQLite, sJson, GlobalVariables.g_ConnectionStringExtra))
 						{
 							err = "Failed to initialize database library";
 							return false;
@@ -450,11 +449,11 @@ namespace CalneNia
 			}
 			try
 			{
-				if (PrepareSqlTables.CheckTableExist(((int)GlobalVariables.g_SqlType).Int2Enum<SQLType>(), ArgentGSO_COPIA.GetConnectionString(), GlobalVariables.GetDBSchema(), "VALNEVO_OMEGA_ENGINE") == false)
+				if (PrepareSqlTables.CheckTableExist(((int)GlobalVariables.g_SqlType).Int2Enum<SQLType>(), PelvatraGSO_COPIA.GetConnectionString(), GlobalVariables.GetDBSchema(), "VALNEVO_OMEGA_ENGINE") == false)
 					GlobalVariables.g_bFirstMotor = true;
 				else
 				{
-					var info = ArgentGSO_COPIA.Query<OmegaMotorTable>(null).ToList();
+					var info = PelvatraGSO_COPIA.Query<OmegaMotorTable>(null).ToList();
 					if (info.Count <= 0)
 						GlobalVariables.g_bFirstMotor = true;
 					else if (info.Count == 1 && info.First().name == GlobalVariables.EngineName)

@@ -1,14 +1,12 @@
 using PelvatraAtlas_DATA.Models;
 using PelvatraCommon;
 using RalriTor;
-using PelvatraGSO_DAL.PelvatraGSO_COPIA;
 using PelvatraGSO_DATA;
 using PelvatraGSO_DATA.Models;
 using PelvatraGSOHelper;
 using PelvatraOmegaCommon;
 using PelvatraOmegaCore;
 using PelvatraOmegaRTInfo;
-using PelvatraOmegaRunTime;
 using PelvatraOmega_DATA.Models;
 using PelvatraPrerequisiteTest;
 using PelvatraPrerequisiteXml;
@@ -34,14 +32,10 @@ using CAL_DAL;
 using CAL_DATA;
 using AOF_DAL;
 using AOF_DATA;
-using PelvatraOmega_DAL_Helper;
 using AAMCommon;
 using System.Management.Automation;
 using System.Diagnostics.Eventing.Reader;
 using PelvatraOmegaDataLink;
-using PelvatraGSOHelper.GSOMotorSvrFuncs;
-using PelvatraEngine.Common;
-using PelvatraWin32APIHelper.InstallHelper;
 #pragma warning disable CS0162
 
 namespace CalneNia
@@ -83,7 +77,7 @@ namespace CalneNia
         private static string LogSeparator = "*******************************************************************************************";
     }
 
-    internal static class Constants
+    internal static partial class Constants
     {
 	    /// <summary>
 	    /// Both separator styles, so paths trim the same whichever slash they end with.

@@ -7,11 +7,9 @@ using System.Reflection;
 using System.Linq.Expressions;
 
 using Microsoft.Win32;
-using System.Web.Configuration;
 using PelvatraCommon;
 using PelvatraDbAudit;
 using log4net;
-using RalriTor.Models;
 using Newtonsoft.Json;
 
 using PelvatraAtlas_DATA;
@@ -19,7 +17,6 @@ using PelvatraAtlas_DAL;
 using CAL_DAL;
 using PelvatraGSO_DAL;
 
-using PelvatraOmegaRunTime;
 using PelvatraOmegaDataLink;
 using AOF_DAL;
 
@@ -32,7 +29,6 @@ using CAL_DATA.Models;
 using log4net.Appender;
 using PelvatraGSO_DATA.Models;
 using PelvatraSetupCommon;
-using APUCommon;
 
 namespace CalneNia
 {
@@ -77,7 +73,7 @@ namespace CalneNia
             //The engine is also registered here to note that the
             // user could have created the database from scratch (unlike from a
             // backup)
-            if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.eRuleProcessor)
+            if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.StandaloneAAMService)
             {
                 {
                     // Only the rule processor service registers itself here. The engine row is
@@ -1781,11 +1777,11 @@ namespace CalneNia
                             name = System.Environment.MachineName,
                             domain = System.Environment.UserDomainName,
                             OS = info.OSFullName,
-                            b64Bit = System.Environment.Is64BitOperatingSystem,
+                            is_64_bit = System.Environment.Is64BitOperatingSystem,
                             network_group = group.name,
                             location = GlobalVariables.ComputerLocation,
                             entity_type = "windows",
-                            bWS = info.OSFullName.IsWorkstation()
+                            is_workstation = info.OSFullName.IsWorkstation()
                         };
 
                         // A lite license seeds the computer with no licensed product. Otherwise

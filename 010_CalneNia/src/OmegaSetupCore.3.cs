@@ -71,7 +71,7 @@ namespace CalneNia
 
                 // Only standalone engines run their own Windows service; for other service types
                 // the files are replaced without stopping or starting anything.
-                if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.standalone)
+                if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.StandaloneAOFService)
                 {
                     GlobalVariables.g_fnShowProgress?.Invoke(1, "Stopping Windows service '" + aofServiceDescription + "' at " + machine);
 
@@ -145,7 +145,7 @@ namespace CalneNia
                     }
                 }
 
-                if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.standalone)
+                if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.StandaloneAOFService)
                 {
                     // The service is started again only for standalone engines, mirroring the stop
                     // above.
@@ -189,29 +189,29 @@ namespace CalneNia
             // connection parameters, because only they read the pooled engine list.
             switch (GlobalVariables.g_SqlType)
             {
-                case MySQLType.SqlServer:
+                case MySQLType.MsSQLServer:
                 default:
                     {
                         param = AOF_DAL.AOF_COPIA.GetSqlServerJson(aof_sql_server, aof_sql_database, aof_sql_LogonOption, aof_sql_logon, aof_sql_password, aof_sql_TrustServerCertificate, aof_sql_Encrypt);
                         ret = AOF_DAL.AOF_COPIA.Initialize(AOF_DAL.AOF_DBType.SQLSERVER, param, GlobalVariables.g_ConnectionStringExtra);
-                        if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.standalone)
-                            PelvatraGSO_DAL.PelvatraGSO_COPIA.Initialize(PelvatraGSO_DAL.PelvatraGSO_DBType.SQLSERVER, param, GlobalVariables.g_ConnectionStringExtra);
+                        if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.StandaloneAOFService)
+                            PelvatraGSO_DAL.PelvatraGSO_COPIA.Initialize(PelvatraGSO_DAL.PelvatraGSO_DBType.MsSQLServer, param, GlobalVariables.g_ConnectionStringExtra);
                     }
                     break;
                 case MySQLType.SqlServerCompact:
                     {
                         param = AOF_DAL.AOF_COPIA.GetSqlServerCompactJson(aof_sql_database);
                         ret = AOF_DAL.AOF_COPIA.Initialize(AOF_DAL.AOF_DBType.SQLSERVERCOMPACT, param, GlobalVariables.g_ConnectionStringExtra);
-                        if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.standalone)
-                            PelvatraGSO_DAL.PelvatraGSO_COPIA.Initialize(PelvatraGSO_DAL.PelvatraGSO_DBType.SQLSERVERCOMPACT, param, GlobalVariables.g_ConnectionStringExtra);
+                        if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.StandaloneAOFService)
+                            PelvatraGSO_DAL.PelvatraGSO_COPIA.Initialize(PelvatraGSO_DAL.PelvatraGSO_DBType.MS_SQLCE, param, GlobalVariables.g_ConnectionStringExtra);
                     }
                     break;
-                case MySQLType.Sqlite:
+                case MySQLType.SQLITE:
                     {
                         param = AOF_DAL.AOF_COPIA.GetSqliteJson(aof_sql_database);
                         ret = AOF_DAL.AOF_COPIA.Initialize(AOF_DAL.AOF_DBType.SQLITE, param, GlobalVariables.g_ConnectionStringExtra);
-                        if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.standalone)
-                            PelvatraGSO_DAL.PelvatraGSO_COPIA.Initialize(PelvatraGSO_DAL.PelvatraGSO_DBType.SQLITE, param, GlobalVariables.g_ConnectionStringExtra);
+                        if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.StandaloneAOFService)
+                            PelvatraGSO_DAL.PelvatraGSO_COPIA.Initialize(PelvatraGSO_DAL.PelvatraGSO_DBType.SQLite, param, GlobalVariables.g_ConnectionStringExtra);
                     }
                     break;
             }
@@ -282,7 +282,7 @@ namespace CalneNia
                     // engine is skipped by name (case-insensitive). A remote engine is upgraded
                     // only when its recorded version differs or all engines are forced.
                     // g_bSingleUpgrade limits the upgrade to this machine.
-                    if (!GlobalVariables.g_bSingleUpgrade && GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.standalone)
+                    if (!GlobalVariables.g_bSingleUpgrade && GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.StandaloneAOFService)
                     {
                         GlobalVariables.g_fnShowProgress?.Invoke(1, "Querying {0} installed Pooled Generators...", "Pelvatra Forecaster");
 
@@ -313,7 +313,7 @@ namespace CalneNia
                     }
                     #endregion
 
-                    if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.standalone)
+                    if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.StandaloneAOFService)
                     {
                         GlobalVariables.g_fnShowProgress?.Invoke(5, "Stopping Windows service '" + GlobalVariables.AOFServiceDisplayName + "'");
                         log.InfoFormat("Stopping {0} at machine {1}...", GlobalVariables.AOFServiceDisplayName, Environment.MachineName);
@@ -328,7 +328,7 @@ namespace CalneNia
                     // For file-based backends the database sits in the install folder as AOF.db or
                     // AOF.sdf. It is deleted only on the first motor with a clean-database
                     // request; otherwise the existing file is kept.
-                    if (GlobalVariables.g_SqlType == MySQLType.Sqlite)
+                    if (GlobalVariables.g_SqlType == MySQLType.SQLITE)
                     {
                         if (string.IsNullOrEmpty(GlobalVariables.g_AOFInstallPath))
                         {
@@ -425,7 +425,7 @@ namespace CalneNia
                 // updated.
                 if (!GlobalVariables.g_bAOFInstalled)
                 {
-                    if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.standalone)
+                    if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.StandaloneAOFService)
                     {
                         System.Configuration.Configuration aof_config = GlobalVariables.GetAOFSvcConfiguration(GlobalVariables.g_AOFInstallPath);
                         if (!string.IsNullOrEmpty(GlobalVariables.g_EngineAlias))
@@ -442,10 +442,10 @@ namespace CalneNia
                         // The "normal" value can only reach the main configuration below.
                         switch (GlobalVariables.g_eAOFServiceType)
                         {
-                            case AOFCommon.AOFServiceType.standalone:
+                            case AOFCommon.AOFServiceType.StandaloneAOFService:
                                 engineType = "standalone";
                                 break;
-                            case AOFCommon.AOFServiceType.embedded:
+                            case AOFCommon.AOFServiceType.AOFService:
                                 engineType = "normal";
                                 break;
                             default: break;
@@ -475,10 +475,10 @@ namespace CalneNia
                     string mainEngineType = string.Empty;
                     switch (GlobalVariables.g_eAOFServiceType)
                     {
-                        case AOFCommon.AOFServiceType.standalone:
+                        case AOFCommon.AOFServiceType.StandaloneAOFService:
                             mainEngineType = "standalone";
                             break;
-                        case AOFCommon.AOFServiceType.embedded:
+                        case AOFCommon.AOFServiceType.AOFService:
                             mainEngineType = "normal";
                             break;
                         default: break;
@@ -496,17 +496,17 @@ namespace CalneNia
                 }
                 #endregion
 
-                if (GlobalVariables.g_operation == SetupOper.Install || GlobalVariables.g_operation == SetupOper.Upgrade)
+                if (GlobalVariables.g_operation == SetupOper.INSTALL || GlobalVariables.g_operation == SetupOper.UPGRADE)
                 {
                     GlobalVariables.g_fnShowProgress?.Invoke(51, "Preparing Pelvatra Forecaster SQL database...");
                     // Only a first-motor fresh install with a clean-database request asks for a
                     // clean database; an upgrade always keeps its data.
-                    PrepareAOFDatabase((GlobalVariables.g_operation == SetupOper.Install && GlobalVariables.g_bFirstMotor && GlobalVariables.g_bCleanDatabase));
+                    PrepareAOFDatabase((GlobalVariables.g_operation == SetupOper.INSTALL && GlobalVariables.g_bFirstMotor && GlobalVariables.g_bCleanDatabase));
                 }
 
                 #region 1. configure registry
 
-                if (GlobalVariables.g_operation == SetupOper.Install)
+                if (GlobalVariables.g_operation == SetupOper.INSTALL)
                 {
                     GlobalVariables.g_fnShowProgress?.Invoke(60, "Configuring product system registry entries...");
                     // For file-based backends the database file path replaces g_SqlDatabase before
@@ -524,7 +524,7 @@ namespace CalneNia
                 #endregion
 
                 #region 2. configure service
-                if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.standalone)
+                if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.StandaloneAOFService)
                 {
                     if (!GlobalVariables.g_bAOFInstalled)
                     {
@@ -575,7 +575,7 @@ namespace CalneNia
                 if (GlobalVariables.g_bAOFInstalled)
                 {
                     #region 1. delete service
-                    if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.standalone)
+                    if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.StandaloneAOFService)
                     {
                         GlobalVariables.g_fnShowProgress?.Invoke(1, "Removing Windows service '" + GlobalVariables.AOFServiceDisplayName + "'");
 

@@ -34,7 +34,7 @@ namespace CalneNia
             if (!AOF_DAL.AOF_COPIA.CheckDatabase()) throw new MyUserException("Failed to prepare {0} database", "Pelvatra Forecaster");
             // The GSO database is needed only on a Primary, because only the Primary registers the
             // engine below.
-            if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.Primary && !PelvatraGSO_DAL.PelvatraGSO_COPIA.CheckDatabase()) throw new MyUserException("Failed to prepare {0} database", "Pelvatra Forecaster");
+            if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.StandaloneAOFService && !PelvatraGSO_DAL.PelvatraGSO_COPIA.CheckDatabase()) throw new MyUserException("Failed to prepare {0} database", "Pelvatra Forecaster");
             
             try
             {
@@ -83,7 +83,7 @@ namespace CalneNia
                     
 
                     AOF_DAL.AOF_COPIA.Add<AOF_DATA.Models.DataStoreTable>(dataStoreUknTable);
-                    MainAppDomainLogWebApiMessage(OmegaErrLevel.eInfo, string.Format("Successfully inserted sample DataStore '{0}'", "DS_DEMO"));
+                    MainAppDomainLogWebApiMessage(OmegaErrLevel.level_info, string.Format("Successfully inserted sample DataStore '{0}'", "DS_DEMO"));
                 }
 
                 if (bResetData)
@@ -109,7 +109,7 @@ namespace CalneNia
                             });
                             mydataContext.bookmarks.AddRange(listBookmark);
                             mydataContext.SaveChanges();
-                            MainAppDomainLogWebApiMessage(OmegaErrLevel.eInfo, string.Format("Successfully inserted Dashboard Definitions (record count: {0})", listBookmark.Count()));
+                            MainAppDomainLogWebApiMessage(OmegaErrLevel.level_info, string.Format("Successfully inserted Dashboard Definitions (record count: {0})", listBookmark.Count()));
                         }
                     }
                     catch (Exception ex)
@@ -118,7 +118,7 @@ namespace CalneNia
                     }
                 }
 
-                if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.Primary)
+                if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.StandaloneAOFService)
                 {
                     // The engine is looked up by name, so rerunning setup updates the existing row
                     // instead of adding a duplicate; the update changes only the path, version and
@@ -752,7 +752,7 @@ namespace CalneNia
                 case EngineType.Secondary:
                     omegaService = "secondary";
                     break;
-                case EngineType.Agent:
+                case EngineType.Offload:
                     omegaService = "agent";
                     break;
             }

@@ -1,8 +1,6 @@
 using AAMCommon;
 using AAM_DAL;
 using AOF_DAL;
-using APUCommon;
-using PelvatraAtlas_COMMON;
 using PelvatraCommon;
 using RalriTor;
 using PelvatraDbAudit;
@@ -10,9 +8,7 @@ using PelvatraGSOHelper;
 using PelvatraGSO_DAL;
 using PelvatraOmegaCommon;
 using PelvatraOmegaCore;
-using PelvatraOmegaDataCommon;
 using PelvatraOmegaDataLink;
-using PelvatraOmegaRunTime;
 using PelvatraOmega_DAL;
 using PelvatraPrerequisiteTest;
 using PelvatraSIEM_DAL;
@@ -34,7 +30,7 @@ namespace CalneNia
         {
             System.Configuration.Configuration oConfig = GlobalVariables.GetOmegaSvcMainConfiguration(GlobalVariables.g_OmegaInstallPath);
             // An independent engine has no mother, so only the location is written for it.
-            if (GlobalVariables.g_eOmegaServiceType != EngineType.OmegaIndependent)
+            if (GlobalVariables.g_eOmegaServiceType != EngineType.Primary)
             {
                 // Each setting follows the same pattern: add the key when it is absent, otherwise
                 // overwrite its value, so running setup again does not create duplicate keys.
@@ -62,7 +58,7 @@ namespace CalneNia
                     oConfig.AppSettings.Settings["remote"].Value = GlobalVariables.Remote ? GlobalVariables.UseHttp ? GlobalVariables.UseHttps ? "https"
                         : "http" : "true" : "false";
                 }
-                if (GlobalVariables.g_eOmegaServiceType == EngineType.Generator)
+                if (GlobalVariables.g_eOmegaServiceType == EngineType.Secondary)
                 {
                     System.Configuration.KeyValueConfigurationElement oAcceptTrustedGenerators = oConfig.AppSettings.Settings["accept_trusted_generators"];
                     // A generator whose engine name differs from the machine name gets "disabled".
@@ -156,7 +152,7 @@ namespace CalneNia
 
             // This repeats the alias condition used for the mother settings, but only for
             // generators and independently of the engine-type branch above.
-            if ((GlobalVariables.g_eOmegaServiceType == EngineType.Generator) && !String.IsNullOrEmpty(GlobalVariables.g_MotherAlias) && (String.Compare(GlobalVariables.g_Mother, GlobalVariables.g_MotherAlias, true) != 0))
+            if ((GlobalVariables.g_eOmegaServiceType == EngineType.Secondary) && !String.IsNullOrEmpty(GlobalVariables.g_MotherAlias) && (String.Compare(GlobalVariables.g_Mother, GlobalVariables.g_MotherAlias, true) != 0))
             {
                 if (GlobalVariables.Remote)
                 {
@@ -242,7 +238,7 @@ namespace CalneNia
 
             switch (GlobalVariables.g_SqlType)
             {
-                case MySQLType.SqlServer:
+                case MySQLType.MsSQLServer:
                 // Any unrecognised type is treated as SQL Server.
                 default:
                     sConnectionString = PelvatraOmega_COPIA.GetSqlServerJson(GlobalVariables.g_SqlServer, GlobalVariables.GetOmegaDatabase(), sAAM_SQLMILogonOption, GlobalVariables.g_SqlLogon,
@@ -257,9 +253,9 @@ namespace CalneNia
                     // GSO is connected to the AAM database, using the AAM-specific or fallback
                     // settings resolved above.
                     sConnectionString = AAM_COPIA.GetSqlServerJson(sAAM_SqlServer, sAAM_SqlDatabase, sAAM_SQLMILogonOption, sAAM_SqlLogon, sAAM_SqlPassword, bAAM_TrustServerCertificate, bAAM_Encrypt, null);
-                    PelvatraGSO_COPIA.Initialize(PelvatraGSO_DAL.PelvatraGSO_DBType.SqlServer, sConnectionString, GlobalVariables.g_ConnectionStringExtra, null);
+                    PelvatraGSO_COPIA.Initialize(PelvatraGSO_DAL.PelvatraGSO_DBType.MsSQLServer, sConnectionString, GlobalVariables.g_ConnectionStringExtra, null);
                     break;
-                case MySQLType.SqlServerCE:
+                case MySQLType.SqlServerCompact:
                     // The file-based backends use only the database names; the server, logon and
                     // encryption settings are ignored.
                     sConnectionString = PelvatraOmega_COPIA.GetSqlServerCompactJson(GlobalVariables.GetOmegaDatabase(), null);
@@ -269,9 +265,9 @@ namespace CalneNia
                     PelvatraSIEM_COPIA.Initialize(PelvatraSIEM_DAL.PelvatraSIEM_DBType.SqlServerCompact, sConnectionString, GlobalVariables.g_ConnectionStringExtra, null);
 
                     sConnectionString = AAM_COPIA.GetSqlServerCompactJson(sAAM_SqlDatabase, null);
-                    PelvatraGSO_COPIA.Initialize(PelvatraGSO_DAL.PelvatraGSO_DBType.SqlServerCompact, sConnectionString, GlobalVariables.g_ConnectionStringExtra, null);
+                    PelvatraGSO_COPIA.Initialize(PelvatraGSO_DAL.PelvatraGSO_DBType.MS_SQLCE, sConnectionString, GlobalVariables.g_ConnectionStringExtra, null);
                     break;
-                case MySQLType.Sqlite:
+                case MySQLType.SQLITE:
                     sConnectionString = PelvatraOmega_COPIA.GetSqliteJson(GlobalVariables.GetOmegaDatabase(), null);
                     bConnected = PelvatraOmega_COPIA.Initialize(PelvatraOmega_DAL.PelvatraOmega_DBType.Sqlite, sConnectionString, GlobalVariables.g_ConnectionStringExtra, null);
 
@@ -279,7 +275,7 @@ namespace CalneNia
                     PelvatraSIEM_COPIA.Initialize(PelvatraSIEM_DAL.PelvatraSIEM_DBType.Sqlite, sConnectionString, GlobalVariables.g_ConnectionStringExtra, null);
 
                     sConnectionString = AAM_COPIA.GetSqliteJson(sAAM_SqlDatabase, null);
-                    PelvatraGSO_COPIA.Initialize(PelvatraGSO_DAL.PelvatraGSO_DBType.Sqlite, sConnectionString, GlobalVariables.g_ConnectionStringExtra, null);
+                    PelvatraGSO_COPIA.Initialize(PelvatraGSO_DAL.PelvatraGSO_DBType.SQLite, sConnectionString, GlobalVariables.g_ConnectionStringExtra, null);
                     break;
             }
 

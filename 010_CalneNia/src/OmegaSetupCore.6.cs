@@ -73,13 +73,13 @@ namespace CalneNia
                     #region Uninstall Omega
                     // DataBuffer engines have no SQL backend of their own, so database resolution
                     // and peer upgrades are skipped for them.
-                    if (GlobalVariables.g_eOmegaServiceType != EngineType.DataBuffer)
+                    if (GlobalVariables.g_eOmegaServiceType != EngineType.Offload)
                     {
                         string sKey = @"Software\Pelvatra\PELVATRA_OMEGA";
                         // A secondary generator keeps its settings under a separate "@DAUGHTER"
                         // key, so it can sit next to a primary engine on the same machine. The
                         // registry step further down applies the same suffix.
-                        if (GlobalVariables.g_eOmegaServiceType == EngineType.SecondaryGenerator)
+                        if (GlobalVariables.g_eOmegaServiceType == EngineType.Secondary)
                             sKey += "@DAUGHTER";
 
                         if (!OmegaSetupHelper.GetSqlSettings(sKey, GlobalVariables.g_OmegaInstallPath))
@@ -94,9 +94,9 @@ namespace CalneNia
                         // their own install folders. Any other backend leaves the path empty here.
                         if (String.IsNullOrEmpty(GlobalVariables.g_AAM_Database))
                         {
-                            if (GlobalVariables.g_SqlType == MySQLType.SQLite)
+                            if (GlobalVariables.g_SqlType == MySQLType.SQLITE)
                             {
-                                if (GlobalVariables.g_eOmegaServiceType == EngineType.SecondaryGenerator)
+                                if (GlobalVariables.g_eOmegaServiceType == EngineType.Secondary)
                                     GlobalVariables.g_AAM_Database = GlobalVariables.GetOmegaDatabase();
                                 else
                                 {
@@ -107,9 +107,9 @@ namespace CalneNia
                                     GlobalVariables.g_AAM_Database = GlobalVariables.g_AAMInstallPath + "\\AAM.db";
                                 }
                             }
-                            else if (GlobalVariables.g_SqlType == MySQLType.SQLServerCompact)
+                            else if (GlobalVariables.g_SqlType == MySQLType.SqlServerCompact)
                             {
-                                if (GlobalVariables.g_eOmegaServiceType == EngineType.SecondaryGenerator)
+                                if (GlobalVariables.g_eOmegaServiceType == EngineType.Secondary)
                                     GlobalVariables.g_AAM_Database = GlobalVariables.GetOmegaDatabase();
                                 else
                                 {
@@ -124,9 +124,9 @@ namespace CalneNia
 
                         if (String.IsNullOrEmpty(GlobalVariables.g_AOF_Database))
                         {
-                            if (GlobalVariables.g_SqlType == MySQLType.SQLite)
+                            if (GlobalVariables.g_SqlType == MySQLType.SQLITE)
                             {
-                                if (GlobalVariables.g_eOmegaServiceType == EngineType.SecondaryGenerator)
+                                if (GlobalVariables.g_eOmegaServiceType == EngineType.Secondary)
                                     GlobalVariables.g_AOF_Database = GlobalVariables.GetOmegaDatabase();
                                 else
                                 {
@@ -137,9 +137,9 @@ namespace CalneNia
                                     GlobalVariables.g_AOF_Database = GlobalVariables.g_AOFInstallPath + "\\AOF.db";
                                 }
                             }
-                            else if (GlobalVariables.g_SqlType == MySQLType.SQLServerCompact)
+                            else if (GlobalVariables.g_SqlType == MySQLType.SqlServerCompact)
                             {
-                                if (GlobalVariables.g_eOmegaServiceType == EngineType.SecondaryGenerator)
+                                if (GlobalVariables.g_eOmegaServiceType == EngineType.Secondary)
                                     GlobalVariables.g_AOF_Database = GlobalVariables.GetOmegaDatabase();
                                 else
                                 {
@@ -164,7 +164,7 @@ namespace CalneNia
                             // The cluster name is taken from the first engine row only when the
                             // input config lacks one. If the table is empty or its cluster is
                             // empty, the name stays unset.
-                            if ((int)GlobalVariables.g_eOmegaServiceType == (int)EngineType.PrimaryGenerator || GlobalVariables.g_eOmegaServiceType == EngineType.SecondaryGenerator)
+                            if ((int)GlobalVariables.g_eOmegaServiceType == (int)EngineType.Primary || GlobalVariables.g_eOmegaServiceType == EngineType.Secondary)
                             {
                                 // Make sure that the input SetupCfg.xml got the cluster set (for input .zip file cluster wont be set)
                                 PelvatraGSO_DATA.Models.OmegaMotorTable eOmega = PelvatraGSO_DAL.PelvatraGSO_COPIA.Query<PelvatraGSO_DATA.Models.OmegaMotorTable>().FirstOrDefault();
@@ -242,14 +242,14 @@ namespace CalneNia
                     log.InfoFormat("Successfully stopped {0} at machine {1}", GlobalVariables.OmegaServiceDisplayName, System.Environment.MachineName);
                     #endregion
                 }
-                else if (GlobalVariables.g_eOmegaServiceType != EngineType.DataBuffer)
+                else if (GlobalVariables.g_eOmegaServiceType != EngineType.Offload)
                 {
                     // On a fresh install the databases live in the install folder, and
                     // g_SqlDatabase and g_Omega_Database get the same path. Existing files are
                     // deleted only for the first engine when a clean database is requested.
                     // Otherwise an existing file is reused. For other backends no path is set
                     // here.
-                    if (GlobalVariables.g_SqlType == MySQLType.SQLite)
+                    if (GlobalVariables.g_SqlType == MySQLType.SQLITE)
                     {
                         GlobalVariables.g_SqlDatabase = GlobalVariables.g_Omega_Database = GlobalVariables.g_OmegaInstallPath + "\\PelvatraOmega.db";
 
@@ -267,7 +267,7 @@ namespace CalneNia
                             catch (Exception ex) { throw new MyUserException("Failed to delete database: {0} ({1})", GlobalVariables.g_SIEM_Database, ExceptionExtensions.ExceptionSimpleToString(ex)); }
                         }
                     }
-                    else if (GlobalVariables.g_SqlType == MySQLType.SQLServerCompact)
+                    else if (GlobalVariables.g_SqlType == MySQLType.SqlServerCompact)
                     {
                         GlobalVariables.g_SqlDatabase = GlobalVariables.g_Omega_Database = GlobalVariables.g_OmegaInstallPath + "\\PelvatraOmega.sdf";
                         // Only delete this database if we are starting with a new one and the file exist
@@ -290,7 +290,7 @@ namespace CalneNia
                 }
 
                 // Install AAM (if not already installed)
-                if (GlobalVariables.g_eOmegaServiceType == EngineType.PrimaryGenerator)
+                if (GlobalVariables.g_eOmegaServiceType == EngineType.Primary)
                 {
                     // Each of the two installs advances the base progress by 15, so later progress
                     // values are offset by 30 on a primary generator.
@@ -333,7 +333,7 @@ namespace CalneNia
                 }
 
                 // Only a primary generator clears its wwwroot folder.
-                if (GlobalVariables.g_eOmegaServiceType == EngineType.PrimaryGenerator)
+                if (GlobalVariables.g_eOmegaServiceType == EngineType.Primary)
                 {
                     //Remove the asp.net content in previous wwwroot
                     OmegaSetupHelper.ClearDirectory(sInstallPath + "wwwroot", true);
@@ -390,31 +390,31 @@ namespace CalneNia
                 #region Prepare Database
                 // Databases are prepared only for the Upgrade and Regenerate operations. Other
                 // operations leave them untouched.
-                if ((GlobalVariables.g_operation == PelvatraSetupCommon.SetupOper.Upgrade) ||
-                    (GlobalVariables.g_operation == PelvatraSetupCommon.SetupOper.Regenerate))
+                if ((GlobalVariables.g_operation == PelvatraSetupCommon.SetupOper.INSTALL) ||
+                    (GlobalVariables.g_operation == PelvatraSetupCommon.SetupOper.UPGRADE))
                 {
-                    if (GlobalVariables.g_eOmegaServiceType != EngineType.DataBuffer)
+                    if (GlobalVariables.g_eOmegaServiceType != EngineType.Offload)
                     {
                         GlobalVariables.g_fnShowProgress?.Invoke(51, "Preparing Pelvatra Omega SQL database...");
 
                         // Only true for installing the very 1st Pooled engine!
                         // GlobalVariables.g_bFirstMotor will not be detected correctly when all server are removed from the NodeIndexTable
                         // But in case db file still exist anywhere, bCleanDatabase will already detect and do clean anyway
-                        bool bClean = (GlobalVariables.g_operation == PelvatraSetupCommon.SetupOper.Upgrade) && GlobalVariables.g_bFirstMotor && GlobalVariables.g_bCleanDatabase;
+                        bool bClean = (GlobalVariables.g_operation == PelvatraSetupCommon.SetupOper.INSTALL) && GlobalVariables.g_bFirstMotor && GlobalVariables.g_bCleanDatabase;
 
                         // A secondary generator needs the AAM COPIA and the shared database
                         // prepared before its own database.
-                        if (GlobalVariables.g_eOmegaServiceType == EngineType.SecondaryGenerator)
+                        if (GlobalVariables.g_eOmegaServiceType == EngineType.Secondary)
                         {
                             InitializeAAMCOPIA();
-                            PrepareShareDatabase(bClean, updateImpedences: true);
+                            PrepareShareDatabase(bClean, bOmegaDaughter: true);
                         }
 
                         PrepareOmegaDatabase(bClean);
 
                         // Only for Regenerate from a version older than 2.2.2409.13: existing
                         // workflows get the new field reset to null.
-                        if ((GlobalVariables.g_operation == PelvatraSetupCommon.SetupOper.Regenerate) &&
+                        if ((GlobalVariables.g_operation == PelvatraSetupCommon.SetupOper.UPGRADE) &&
                             (Utilities.CompareOmegaVersion(GlobalVariables.g_OmegaVersion, "2.2.2409.13") < 0))
                         {
                             // Initialize status of new field for existing workflows
@@ -436,17 +436,17 @@ namespace CalneNia
                 #region Prepare registry
                 // Registry entries are written only for the Upgrade operation. A secondary
                 // generator gets the "@DAUGHTER" suffix, as on the read side.
-                if (GlobalVariables.g_operation == PelvatraSetupCommon.SetupOper.Upgrade)
+                if (GlobalVariables.g_operation == PelvatraSetupCommon.SetupOper.INSTALL)
                 {
                     // Always update registry
                     GlobalVariables.g_fnShowProgress?.Invoke(80, "Configuring product system registry entries...");
 
                     string sKey = "PELVATRA_OMEGA";
-                    if (GlobalVariables.g_eOmegaServiceType == EngineType.SecondaryGenerator)
+                    if (GlobalVariables.g_eOmegaServiceType == EngineType.Secondary)
                         sKey += "@DAUGHTER";
 
                     // For DataBuffer this is going to only update EngineName and NETBIOS properties
-                    bool bUpdateCommonSQLValues = (GlobalVariables.g_eOmegaServiceType == EngineType.DataBuffer);
+                    bool bUpdateCommonSQLValues = (GlobalVariables.g_eOmegaServiceType == EngineType.Offload);
 
                     // When the Omega database path is empty, g_SqlDatabase keeps whatever value it
                     // had, and ConfigureProducts uses that value.
@@ -463,7 +463,7 @@ namespace CalneNia
                 }
                 #endregion
 
-                if (GlobalVariables.g_eOmegaServiceType == EngineType.PrimaryGenerator)
+                if (GlobalVariables.g_eOmegaServiceType == EngineType.Primary)
                 {
                     #region Update Common SQL values
                     // ALLOWED_SYSTEM_EVENTS is seeded only on a new install, so an upgrade keeps
@@ -539,7 +539,7 @@ namespace CalneNia
 
                     // Peers are restarted from here only when this run upgraded them, which is the
                     // same condition that guarded the peer upgrade above.
-                    if ((GlobalVariables.g_eOmegaServiceType != EngineType.DataBuffer) && (!GlobalVariables.g_bSingleUpgrade))
+                    if ((GlobalVariables.g_eOmegaServiceType != EngineType.Offload) && (!GlobalVariables.g_bSingleUpgrade))
                     {
                         // Upgrade all from this secondary server (Not for OmegaSlave, they are upgraded from it's parent server)
                         try
@@ -575,8 +575,8 @@ namespace CalneNia
                                         // The alias becomes part of the service name and display
                                         // name, so the same alias has to be used that the remote
                                         // service was registered with.
-                                        string sSvcGen = PelvatraCommon.Utilities.GetServiceInternalString((GlobalVariables.g_eOmegaServiceType == EngineType.SecondaryGenerator) ? "PelvatraSecondaryGeneratorService" : "PelvatraOmegaService", sAlias);
-                                        string sSvcGenDisplayName = PelvatraCommon.Utilities.GetServiceDisplayString((GlobalVariables.g_eOmegaServiceType == EngineType.SecondaryGenerator) ? "Pelvatra Omega Secondary Generator" : "Pelvatra Omega", sAlias);
+                                        string sSvcGen = PelvatraCommon.Utilities.GetServiceInternalString((GlobalVariables.g_eOmegaServiceType == EngineType.Secondary) ? "PelvatraSecondaryGeneratorService" : "PelvatraOmegaService", sAlias);
+                                        string sSvcGenDisplayName = PelvatraCommon.Utilities.GetServiceDisplayString((GlobalVariables.g_eOmegaServiceType == EngineType.Secondary) ? "Pelvatra Omega Secondary Generator" : "Pelvatra Omega", sAlias);
 
                                         PelvatraWin32APIHelper.ServiceInstaller.StartService(sHost, sSvcGen, true, 30);
                                         GlobalVariables.g_fnShowProgress?.Invoke(99, "Started Windows service '" + sSvcGenDisplayName + "' at " + sHost);

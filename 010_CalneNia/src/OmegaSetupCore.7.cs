@@ -28,14 +28,12 @@ using PelvatraOmega_DATA;
 using PelvatraOmega_DATA.Models;
 using PelvatraOmegaCommon;
 using PelvatraOmegaCore;
-using PelvatraOmegaDataCommon;
 using PelvatraOmegaDataLink;
 using PelvatraGSO_DATA;
 using PelvatraGSO_DATA.Models;
 using PelvatraSetupCommon;
 using PelvatraGSO_DAL;
 using PelvatraOmegaRTInfo;
-using PelvatraOmegaRunTime;
 using PelvatraPrerequisiteXml;
 using PelvatraWin32APIHelper;
 using Newtonsoft.Json;
@@ -226,7 +224,7 @@ namespace CalneNia
 
                     // A Generator has no mother to unregister from; Daughter and Trusted engines
                     // remove their own record on the mother Generator first.
-                    if (GlobalVariables.g_eOmegaServiceType != PelvatraOmegaCommon.EngineType.GENERATOR)
+                    if (GlobalVariables.g_eOmegaServiceType != PelvatraOmegaCommon.EngineType.Primary)
                     {
                         //try removing entry from database
                         try
@@ -253,7 +251,7 @@ namespace CalneNia
                                     // Daughters and Trusted Agents are deleted through different
                                     // endpoints, with the engine name as the query value.
                                     eDAUserUrl =
-                                        $"{(GlobalVariables.g_eOmegaServiceType == EngineType.DAUGHTER ? "/api/Daughters/Delete?name=" : "/api/TrustedAgents/Delete?name=")}{GlobalVariables.EngineName}";
+                                        $"{(GlobalVariables.g_eOmegaServiceType == EngineType.Secondary ? "/api/Daughters/Delete?name=" : "/api/TrustedAgents/Delete?name=")}{GlobalVariables.EngineName}";
 #pragma warning disable CA2000 // Dispose objects before losing scope
                                     using (HttpClient httpClient = new HttpClient()
                                     {
@@ -333,7 +331,7 @@ namespace CalneNia
                                     var postData = JsonConvert.SerializeObject(new OmegaDeleteEngineInfo()
                                         {
                                             engine = GlobalVariables.EngineName,
-                                            is_SECONDARY_GENERATOR = GlobalVariables.g_eOmegaServiceType == EngineType.DAUGHTER,
+                                            is_SECONDARY_GENERATOR = GlobalVariables.g_eOmegaServiceType == EngineType.Secondary,
                                         }, Formatting.None,
                                         new JsonSerializerSettings()
                                         {
@@ -352,7 +350,7 @@ namespace CalneNia
                                         throw new MyUserException(e.ExceptionSimpleToString());
                                     }
 
-                                    if (myipport.status != SSLClientStatus.SUCCESS)
+                                    if (myipport.status != SSLClientStatus.Success)
                                         throw new MyUserException(
                                             "Could not delete database entry for Generator '{0}' ({1})",
                                             GlobalVariables.EngineName,
@@ -369,10 +367,10 @@ namespace CalneNia
 
                     // Trusted Agents have no local registry and database state of their own, so
                     // only Generators and Daughters clean up their motor and agent tables.
-                    if (GlobalVariables.g_eOmegaServiceType != PelvatraOmegaCommon.EngineType.TRUSTED)
+                    if (GlobalVariables.g_eOmegaServiceType != PelvatraOmegaCommon.EngineType.Offload)
                     {
                         var regKey = "Software\\Pelvatra\\PELVATRA_OMEGA";
-                        if (GlobalVariables.g_eOmegaServiceType == PelvatraOmegaCommon.EngineType.DAUGHTER)
+                        if (GlobalVariables.g_eOmegaServiceType == PelvatraOmegaCommon.EngineType.Secondary)
                         {
                             regKey += "@DAUGHTER";
                             // A Daughter keeps its AAM and AOF data in its own install folder and
@@ -384,7 +382,7 @@ namespace CalneNia
 
                         if (OmegaSetupHelper.GetSqlSettings(regKey, GlobalVariables.g_OmegaInstallPath))
                         {
-                            if (GlobalVariables.g_eOmegaServiceType == PelvatraOmegaCommon.EngineType.DAUGHTER)
+                            if (GlobalVariables.g_eOmegaServiceType == PelvatraOmegaCommon.EngineType.Secondary)
                             {
                                 GlobalVariables.g_AAM_Database = GlobalVariables.GetOmegaDatabase();
                                 GlobalVariables.g_AOF_Database = GlobalVariables.GetOmegaDatabase();
@@ -402,7 +400,7 @@ namespace CalneNia
                                     {
                                         GlobalVariables.g_AAM_Database = $@"{GlobalVariables.g_AAMInstallPath}\AAM.db";
                                     }
-                                    else if (GlobalVariables.g_SqlType == MySQLType.MSSQL)
+                                    else if (GlobalVariables.g_SqlType == MySQLType.SqlServerCompact)
                                     {
                                         if (string.IsNullOrEmpty(GlobalVariables.g_AAMInstallPath))
                                             throw new MyUserException("Internal Error: Empty - GlobalVariables.g_AAMInstallPath");
@@ -419,7 +417,7 @@ namespace CalneNia
 
                                     if (GlobalVariables.g_SqlType == MySQLType.SQLITE)
                                         GlobalVariables.g_AOF_Database = $@"{GlobalVariables.g_AOFInstallPath}\AOF.db";
-                                    else if (GlobalVariables.g_SqlType == MySQLType.MSSQL)
+                                    else if (GlobalVariables.g_SqlType == MySQLType.SqlServerCompact)
                                         GlobalVariables.g_AOF_Database = $@"{GlobalVariables.g_AOFInstallPath}\AOF.sdf";
                                 }
                             }
@@ -481,7 +479,7 @@ namespace CalneNia
 
                     // Only a Generator hosts the AAM and AOF components; each adds its share to
                     // the progress base.
-                    if (GlobalVariables.g_eOmegaServiceType == PelvatraOmegaCommon.EngineType.GENERATOR)
+                    if (GlobalVariables.g_eOmegaServiceType == PelvatraOmegaCommon.EngineType.Primary)
                     {
                         UninstallAAM();
                         // Integer division: with 3 components each step adds 33, not 33.3.
@@ -493,11 +491,11 @@ namespace CalneNia
                     GlobalVariables.g_fnShowProgress?.Invoke(50, "Removing product system registry entries...");
 
                     var rehKey = "PELVATRA_OMEGA";
-                    if (GlobalVariables.g_eOmegaServiceType == PelvatraOmegaCommon.EngineType.DAUGHTER)
+                    if (GlobalVariables.g_eOmegaServiceType == PelvatraOmegaCommon.EngineType.Secondary)
                         rehKey += "@DAUGHTER";
                     // The product registry is cleared before the files are deleted; Daughters use
                     // the "@DAUGHTER" key so that a Generator on the same machine is left alone.
-                    OmegaSetupHelper.ConfigureProducts(GlobalVariables.g_OmegaInstallPath, rehKey, true, GlobalVariables.g_eOmegaServiceType == PelvatraOmegaCommon.EngineType.TRUSTED);
+                    OmegaSetupHelper.ConfigureProducts(GlobalVariables.g_OmegaInstallPath, rehKey, true, GlobalVariables.g_eOmegaServiceType == PelvatraOmegaCommon.EngineType.Offload);
                     GlobalVariables.g_fnShowProgress?.Invoke(50, "Removed");
 
                     GlobalVariables.g_fnShowProgress?.Invoke(80, "Deleting product files...");

@@ -16,7 +16,6 @@ using System.Management.Automation;
 using PelvatraCommon;
 using RalriTor;
 using PelvatraOmegaCommon;
-using PelvatraOmegaRunTime;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
@@ -114,7 +113,7 @@ namespace CalneNia
                                 // the database, not pending additions. The new row already has
                                 // bundled set, so the loop leaves it alone.
                                 db.SaveChanges();
-                                MainAppDomainLogWebApiMessage(OmegaErrLevel.INFO, $"Successfully inserted sample Relators ({"ENTERPRISE_APPLICATION_OBJECT_STATUS"})");
+                                MainAppDomainLogWebApiMessage(OmegaErrLevel.level_info, $"Successfully inserted sample Relators ({"ENTERPRISE_APPLICATION_OBJECT_STATUS"})");
                             }
                         }
 
@@ -173,7 +172,7 @@ namespace CalneNia
                         //now add in Relators from the Baseline File
                         db.omegarelators.AddRange(sysRelators);
                         db.SaveChanges();
-                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFO, $"Successfully inserted sample Relators (record count: {sysRelators.Count()})");
+                        MainAppDomainLogWebApiMessage(OmegaErrLevel.level_info, $"Successfully inserted sample Relators (record count: {sysRelators.Count()})");
                     }
                     catch (Exception ex)
                     {
@@ -210,7 +209,7 @@ namespace CalneNia
                         //now add those from the Baseline File
                         db.omeganetworkscans.AddRange(omeganetworkscansAD);
                         db.SaveChanges();
-                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFO, $"Successfully inserted sample Active Directory Network Scan (record count: {omeganetworkscansAD.Count()})");
+                        MainAppDomainLogWebApiMessage(OmegaErrLevel.level_info, $"Successfully inserted sample Active Directory Network Scan (record count: {omeganetworkscansAD.Count()})");
                     }
                     else
                     {
@@ -259,7 +258,7 @@ namespace CalneNia
                         //now add those from the Baseline File
                         db.omeganetworkscans.AddRange(networkscansPrinter);
                         db.SaveChanges();
-                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFO, $"Successfully inserted sample Printer Network Scan (record count: {networkscansPrinter.Count()})");
+                        MainAppDomainLogWebApiMessage(OmegaErrLevel.level_info, $"Successfully inserted sample Printer Network Scan (record count: {networkscansPrinter.Count()})");
                     }
                     else
                     {
@@ -306,7 +305,7 @@ namespace CalneNia
                         //now add those from the Baseline File
                         db.omeganetworkscans.AddRange(networkscansCluster);
                         db.SaveChanges();
-                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFO, $"Successfully inserted sample Cluster Network Scan (record count: {networkscansCluster.Count()})");
+                        MainAppDomainLogWebApiMessage(OmegaErrLevel.level_info, $"Successfully inserted sample Cluster Network Scan (record count: {networkscansCluster.Count()})");
                     }
                     else
                     {
@@ -354,7 +353,7 @@ namespace CalneNia
                         //now add those from the Baseline File
                         db.omeganetworkscans.AddRange(networkscansIP);
                         db.SaveChanges();
-                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFO, $"Successfully inserted sample IP Network Scan (record count: {networkscansIP.Count()})");
+                        MainAppDomainLogWebApiMessage(OmegaErrLevel.level_info, $"Successfully inserted sample IP Network Scan (record count: {networkscansIP.Count()})");
                     }
                     else
                     {
@@ -402,7 +401,7 @@ namespace CalneNia
                         //now add those from the Baseline File
                         db.omeganetworkscans.AddRange(networkscansSnmp);
                         db.SaveChanges();
-                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFO, $"Successfully inserted sample SNMP Network Scan (record count: {networkscansSnmp.Count()})");
+                        MainAppDomainLogWebApiMessage(OmegaErrLevel.level_info, $"Successfully inserted sample SNMP Network Scan (record count: {networkscansSnmp.Count()})");
                     }
                     else
                     {
@@ -449,7 +448,7 @@ namespace CalneNia
                         //now add those from the Baseline File
                         db.omeganetworkscans.AddRange(networkscansVim);
                         db.SaveChanges();
-                        MainAppDomainLogWebApiMessage(OmegaErrLevel.INFO, $"Successfully inserted sample Vim Network Scan (record count: {networkscansVim.Count()})");
+                        MainAppDomainLogWebApiMessage(OmegaErrLevel.level_info, $"Successfully inserted sample Vim Network Scan (record count: {networkscansVim.Count()})");
                     }
                     else
                     {

@@ -51,7 +51,7 @@ namespace CalneNia
                 string serviceName = GlobalVariables.GetAAMServiceName(serviceMotorName);
                 string serviceDisplayName = GlobalVariables.GetAAMServiceDisplayName(serviceMotorName);
 
-                if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.Single) {
+                if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.StandaloneAAMService) {
                     GlobalVariables.g_fnShowProgress?.Invoke(1, "Stopping Windows service '" + serviceDisplayName + "' at " + machine);
                     log.InfoFormat("Stopping {0} service at machine {1}...", serviceDisplayName, machine);
                     try {
@@ -105,7 +105,7 @@ namespace CalneNia
                 // extracts is not removed again.
                 ExtractMSGraphEmailDll(remotepath);
 
-                if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.Single) {
+                if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.StandaloneAAMService) {
                     // Waits up to 30 for the service to start. A failure here lands in the outer
                     // catch and returns false.
                     ServiceInstaller.StartService(machine, serviceName, true, 30);
@@ -157,14 +157,14 @@ namespace CalneNia
                     CAL_COPIA.Initialize(CAL_DBType.MsSQLServer, connstring, GlobalVariables.g_ConnectionStringExtra);
                     PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.MsSQLServer, connstring, GlobalVariables.g_ConnectionStringExtra);
                     break;
-                case MySQLType.MSSQLCE:
+                case MySQLType.SqlServerCompact:
                     connstring = AAM_COPIA.GetSqlServerCompactJson(my_db_name);
                     bret = AAM_COPIA.Initialize(AAM_DBType.MS_SQLCE, connstring, GlobalVariables.g_ConnectionStringExtra);
                     PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.MS_SQLCE, connstring, GlobalVariables.g_ConnectionStringExtra);
                     CAL_COPIA.Initialize(CAL_DBType.MS_SQLCE, connstring, GlobalVariables.g_ConnectionStringExtra);
                     PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.MS_SQLCE, connstring, GlobalVariables.g_ConnectionStringExtra);
                     break;
-                case MySQLType.SQLite:
+                case MySQLType.SQLITE:
                     connstring = AAM_COPIA.GetSqliteJson(my_db_name);
                     bret = AAM_COPIA.Initialize(AAM_DBType.SQLite, connstring, GlobalVariables.g_ConnectionStringExtra);
                     PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.SQLite, connstring, GlobalVariables.g_ConnectionStringExtra);
@@ -185,7 +185,7 @@ namespace CalneNia
         /// in place.
         /// </summary>
         public static void UpdateSqliteCommonFiles(List<string> commonFiles) {
-            if (GlobalVariables.g_SqlType == MySQLType.SQLite) {
+            if (GlobalVariables.g_SqlType == MySQLType.SQLITE) {
                 //SQLite requires msvcr100.dll, which vc_redist currently doesn't validate.
                 bool bmatchsqlite = commonFiles.Any(m => string.Compare(m, "msvcr100.dll", true) == 0);
                 if (false == bmatchsqlite) {
@@ -239,7 +239,7 @@ namespace CalneNia
                 MyDbModelStore.RemoveEdmx(path);
                 //Process to all engines for single-tier
                 if (GlobalVariables.g_bAAMInstalled) {
-                    if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.Normal || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.Single) {
+                    if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.AAMService || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.StandaloneAAMService) {
                         //We need to first to get SQL settings so that we can determine the type of database to use.
                         if (false == OmegaSetupHelper.GetSqlSettings("Software\\Pelvatra\\PELVATRA_ALERT_MECHANISM", GlobalVariables.g_AAMInstallPath)) {
                             throw new ApplicationException("Failed to determine SQL backend");
@@ -251,7 +251,7 @@ namespace CalneNia
                         // Only a Single install that is not a single-engine upgrade walks the
                         // engine table. This local engine is skipped by name and upgraded later in
                         // this method.
-                        if (false == GlobalVariables.g_bSingleUpgrade && GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.Single) {
+                        if (false == GlobalVariables.g_bSingleUpgrade && GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.StandaloneAAMService) {
                             //Process to all engines
                             GlobalVariables.g_fnShowProgress?.Invoke(1, "Querying {0} installed Pooled Generators...", "Pelvatra Alert Mechanism");
                             try {
@@ -277,7 +277,7 @@ namespace CalneNia
 
                         // The local service is stopped only after the remote engines are done, so
                         // this engine keeps running while they upgrade.
-                        if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.Single) {
+                        if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.StandaloneAAMService) {
                             GlobalVariables.g_fnShowProgress?.Invoke(5, "Stopping Windows service '" + GlobalVariables.AAMServiceDisplayName + "'");
                             log.InfoFormat("Stopping {0} at machine {1}...", GlobalVariables.AAMServiceDisplayName, Environment.MachineName);
                             ServiceInstaller.StopService(Environment.MachineName, GlobalVariables.AAMServiceName, true); //We stop it now for upgrade
@@ -287,7 +287,7 @@ namespace CalneNia
                         }
 
                         //Update registry settings for existing product
-                        if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.Normal || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.Single) {
+                        if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.AAMService || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.StandaloneAAMService) {
                             // When SQL is not required, the layers are initialized again. This
                             // second call is what updates the stored product version.
                             if (false == GlobalVariables.g_bRequireSql) {
@@ -308,7 +308,7 @@ namespace CalneNia
                             }
                         }
                     }
-                    else if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.MailQ || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.SMSQ) {
+                    else if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.AlertSender || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.AlertListener) {
                         GlobalVariables.g_fnShowProgress?.Invoke(5, "Stopping Windows service '" + GlobalVariables.AAMServiceDisplayName + "'");
                         log.InfoFormat("Stopping {0} at machine {1}...", GlobalVariables.AAMServiceDisplayName, Environment.MachineName);
                         ServiceInstaller.StopService(Environment.MachineName, GlobalVariables.AAMServiceName, true); //We stop it now for upgrade
@@ -323,7 +323,7 @@ namespace CalneNia
                     // For a new install with a file-based backend, the database path is fixed to
                     // AAM.db or AAM.sdf in the install folder. The install path must not be empty.
                     if (GlobalVariables.g_bRequireSql) {
-                        if (GlobalVariables.g_SqlType == MySQLType.SQLite) {
+                        if (GlobalVariables.g_SqlType == MySQLType.SQLITE) {
                             if (string.IsNullOrEmpty(GlobalVariables.g_AAMInstallPath)) {
                                 throw new MyUserException("Internal Error: Empty - GlobalVariables.g_AAMInstallPath");
                             }
@@ -340,7 +340,7 @@ namespace CalneNia
                                 }
                             }
                         }
-                        else if (GlobalVariables.g_SqlType == MySQLType.MSSQLCE) {
+                        else if (GlobalVariables.g_SqlType == MySQLType.SqlServerCompact) {
                             if (string.IsNullOrEmpty(GlobalVariables.g_AAMInstallPath)) {
                                 throw new MyUserException("Internal Error: Empty - GlobalVariables.g_AAMInstallPath");
                             }
@@ -395,8 +395,8 @@ namespace CalneNia
                 // Config files are written only on first install, so an upgrade keeps the alias
                 // and generator values already set.
                 if (false == GlobalVariables.g_bAAMInstalled) {
-                    if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.Single ||
-                        GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.MailQ || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.SMSQ) {
+                    if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.StandaloneAAMService ||
+                        GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.AlertSender || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.AlertListener) {
 
                         // The alias is written only when one is set. An empty alias leaves any
                         // existing entry untouched. Existing keys are overwritten and missing keys
@@ -417,16 +417,16 @@ namespace CalneNia
                         // no generator key.
                         string generator_value = string.Empty;
                         switch (GlobalVariables.g_eAAMServiceType) {
-                            case AAMCommon.AAMServiceType.Normal:
+                            case AAMCommon.AAMServiceType.AAMService:
                                 generator_value = "normal";
                                 break;
-                            case AAMCommon.AAMServiceType.Single:
+                            case AAMCommon.AAMServiceType.StandaloneAAMService:
                                 generator_value = "standalone";
                                 break;
-                            case AAMCommon.AAMServiceType.MailQ:
+                            case AAMCommon.AAMServiceType.AlertSender:
                                 generator_value = "mail";
                                 break;
-                            case AAMCommon.AAMServiceType.SMSQ:
+                            case AAMCommon.AAMServiceType.AlertListener:
                                 generator_value = "sms";
                                 break;
                         }
@@ -444,7 +444,7 @@ namespace CalneNia
                     }
                     // Normal and Single also need PelvatraOmegaAAM.exe.config. MailQ and SMSQ each
                     // get their own service config, which holds only the alias.
-                    if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.Normal || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.Single) {
+                    if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.AAMService || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.StandaloneAAMService) {
 
                         //Save PelvatraOmegaAAM.exe.config
                         Configuration config = GlobalVariables.GetAAMSvcMainConfiguration(GlobalVariables.g_AAMInstallPath);
@@ -460,16 +460,16 @@ namespace CalneNia
 
                         string generator_value = string.Empty;
                         switch (GlobalVariables.g_eAAMServiceType) {
-                            case AAMCommon.AAMServiceType.Normal:
+                            case AAMCommon.AAMServiceType.AAMService:
                                 generator_value = "normal";
                                 break;
-                            case AAMCommon.AAMServiceType.Single:
+                            case AAMCommon.AAMServiceType.StandaloneAAMService:
                                 generator_value = "standalone";
                                 break;
-                            case AAMCommon.AAMServiceType.MailQ:
+                            case AAMCommon.AAMServiceType.AlertSender:
                                 generator_value = "mail";
                                 break;
-                            case AAMCommon.AAMServiceType.SMSQ:
+                            case AAMCommon.AAMServiceType.AlertListener:
                                 generator_value = "sms";
                                 break;
                         }
@@ -485,7 +485,7 @@ namespace CalneNia
 
                         config.Save();
                     }
-                    else if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.MailQ) {
+                    else if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.AlertSender) {
 
                         Configuration config = GlobalVariables.GetAAMMailSvcConfiguration(GlobalVariables.g_AAMInstallPath);
                         if (false == string.IsNullOrEmpty(GlobalVariables.g_EngineAlias)) {
@@ -500,7 +500,7 @@ namespace CalneNia
 
                         config.Save();
                     }
-                    else if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.SMSQ) {
+                    else if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.AlertListener) {
 
                         Configuration config = GlobalVariables.GetAAMSMSSvcConfiguration(GlobalVariables.g_AAMInstallPath);
                         if (false == string.IsNullOrEmpty(GlobalVariables.g_EngineAlias)) {
@@ -517,22 +517,22 @@ namespace CalneNia
                     }
                 }
 
-                if (GlobalVariables.g_operation == SetupOper.Install || GlobalVariables.g_operation == SetupOper.Repair) {
+                if (GlobalVariables.g_operation == SetupOper.INSTALL || GlobalVariables.g_operation == SetupOper.UPGRADE) {
                     if (GlobalVariables.g_bRequireSql) {
                         GlobalVariables.g_fnShowProgress?.Invoke(51, "Preparing Pelvatra Alert Mechanism SQL database...");
                         // The database is wiped only on Install, only on the first engine, and
                         // only with the clean flag set. Repair always keeps existing data.
-                        bool bCleanDatabase = GlobalVariables.g_operation == SetupOper.Install && GlobalVariables.g_bFirstMotor && GlobalVariables.g_bCleanDatabase;
+                        bool bCleanDatabase = GlobalVariables.g_operation == SetupOper.INSTALL && GlobalVariables.g_bFirstMotor && GlobalVariables.g_bCleanDatabase;
                         PrepareShareDatabase(bCleanDatabase, false);
                     }
                 }
 
-                if (GlobalVariables.g_operation == SetupOper.Install) {
+                if (GlobalVariables.g_operation == SetupOper.INSTALL) {
                     //Configure registry
                     bool bMpsDiscovery = true;
                     // MPS discovery is enabled only for the queue service types, MailQ and SMSQ.
-                    if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.Normal ||
-                        GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.Single) {
+                    if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.AAMService ||
+                        GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.StandaloneAAMService) {
                         bMpsDiscovery = false;
                     }
 
@@ -549,7 +549,7 @@ namespace CalneNia
                 }
 
                 // Install only when AAM is not yet installed
-                if (GlobalVariables.g_eAAMServiceType != AAMCommon.AAMServiceType.Normal) {
+                if (GlobalVariables.g_eAAMServiceType != AAMCommon.AAMServiceType.AAMService) {
                     // Normal gets no Windows service. Other types get the service installed on
                     // first install and started on upgrade, since it was stopped earlier for
                     // upgrade.

@@ -34,15 +34,15 @@ namespace CalneNia
                 if (GlobalVariables.g_bAAMInstalled)
                 {
                     //try to remove the service
-                    if (GlobalVariables.g_eAAMServiceType != AAMCommon.AAMServiceType.ApplicationMode)
+                    if (GlobalVariables.g_eAAMServiceType != AAMCommon.AAMServiceType.AAMService)
                     {
                         // Progress climbs 1, 30, 45, 50, 55, 90; later steps must keep that order.
                         GlobalVariables.g_fnShowProgress?.Invoke(1, $"Removing Windows service '{GlobalVariables.AAMServiceDisplayName}'");
                         ServiceInstaller.Uninstall(Environment.MachineName, GlobalVariables.AAMServiceName);
                         GlobalVariables.g_fnShowProgress?.Invoke(30, $"Removed Windows service '{GlobalVariables.AAMServiceDisplayName}'");
                     }
-                    if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.MaintenanceMode ||
-                        GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.ApplicationMode)
+                    if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.StandaloneAAMService ||
+                        GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.AAMService)
                     {
                         // The database is touched only in maintenance and application modes, and
                         // only when the server settings can be read from the component's registry

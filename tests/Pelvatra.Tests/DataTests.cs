@@ -90,7 +90,7 @@ namespace Pelvatra.Tests
         [InlineData("AOF", 13)]
         [InlineData("CAL", 2)]
         [InlineData("Atlas", 28)]
-        [InlineData("Omega", 47)]
+        [InlineData("Omega", 48)]
         [InlineData("SIEM", 17)]
         [InlineData("SQLServer", 2)]
         [InlineData("ComplianceAutomator", 2)]

@@ -1,4 +1,5 @@
 using System;
+using PelvatraCommon;
 
 namespace AAM_DATA.Models
 {
@@ -125,5 +126,10 @@ namespace AAM_DATA.Models
         public int? Category { get; set; }
         public string vbscript { get; set; }
         public int? wmi_script_timeout { get; set; }
+
+        public string calculateCheckSum()
+        {
+            return RecordHelper.CalculateCheckSum(this);
+        }
     }
 }

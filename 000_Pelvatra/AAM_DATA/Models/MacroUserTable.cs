@@ -1,4 +1,5 @@
 using System;
+using PelvatraCommon;
 
 namespace AAM_DATA.Models
 {
@@ -18,5 +19,10 @@ namespace AAM_DATA.Models
         public bool bundled { get; set; }
         public string description { get; set; }
         public string folder_path { get; set; }
+
+        public string calculateCheckSum()
+        {
+            return RecordHelper.CalculateCheckSum(this);
+        }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.ComponentModel.DataAnnotations.Schema;
+using PelvatraCommon;
 
 namespace AOF_DATA.Models
 {
@@ -30,5 +32,16 @@ namespace AOF_DATA.Models
         public string subtitle { get; set; }
         public string color_scheme { get; set; }
         public int? refresh_interval { get; set; }
+
+        /// <summary>
+        /// The bookmark table keeps no row version.
+        /// </summary>
+        [NotMapped]
+        public byte[] RowVersion { get; set; }
+
+        public string calculateCheckSum()
+        {
+            return RecordHelper.CalculateCheckSum(this);
+        }
     }
 }

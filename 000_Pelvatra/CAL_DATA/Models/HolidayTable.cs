@@ -1,4 +1,5 @@
 using System;
+using PelvatraCommon;
 
 namespace CAL_DATA.Models
 {
@@ -25,5 +26,10 @@ namespace CAL_DATA.Models
         public bool bundled { get; set; }
         public string description { get; set; }
         public string folder_path { get; set; }
+
+        public string calculateCheckSum()
+        {
+            return RecordHelper.CalculateCheckSum(this);
+        }
     }
 }

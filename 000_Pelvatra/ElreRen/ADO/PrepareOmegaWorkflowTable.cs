@@ -36,7 +36,8 @@ CREATE TABLE [VALNEVO_OMEGA_WORKFLOW](
 	[MODIFY_DOMAIN] [nvarchar](256) NULL,
 	[MD5_CHECKSUM] [nvarchar](32) NOT NULL,
 	[NAME] [nvarchar](256) NOT NULL,
-	[ENGINE] [nvarchar](256) NULL
+	[ENGINE] [nvarchar](256) NULL,
+	[FINAL_STATUS_ONE_UP_ALL_UP] [int] NULL
 )
 "
                 ,
@@ -78,8 +79,11 @@ CREATE TABLE [VALNEVO_OMEGA_NETWORK_SCAN](
 	[MODIFY_MACHINE] [nvarchar](256) NULL,
 	[MODIFY_DOMAIN] [nvarchar](256) NULL,
 	[MD5_CHECKSUM] [nvarchar](32) NOT NULL,
+	[DISCRIMINATOR] [nvarchar](128) NOT NULL DEFAULT 'omeganetworkscan',
 	[NAME] [nvarchar](256) NOT NULL,
-	[RUN_ON_ENGINES] [ntext] NULL
+	[RUN_ON_ENGINES] [ntext] NULL,
+	[BUNDLED] [bit] NOT NULL DEFAULT 0,
+	[ROWVERSION] [timestamp] NULL
 )
 "
                 ,

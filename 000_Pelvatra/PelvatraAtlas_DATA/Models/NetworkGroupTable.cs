@@ -1,4 +1,5 @@
 using System;
+using PelvatraCommon;
 using System.Collections.Generic;
 
 namespace PelvatraAtlas_DATA.Models
@@ -24,5 +25,10 @@ namespace PelvatraAtlas_DATA.Models
 
         public virtual ICollection<NetworkGroupExtendedPropertyTable> networkgroupextendedpropertys { get; set; } = new List<NetworkGroupExtendedPropertyTable>();
         public virtual ICollection<NetworkGroupPreferredEngineTable> networkgrouppreferredengines { get; set; } = new List<NetworkGroupPreferredEngineTable>();
+
+        public string calculateCheckSum()
+        {
+            return RecordHelper.CalculateCheckSum(this);
+        }
     }
 }

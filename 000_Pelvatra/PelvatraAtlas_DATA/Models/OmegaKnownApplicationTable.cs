@@ -1,4 +1,5 @@
 using System;
+using PelvatraCommon;
 
 namespace PelvatraAtlas_DATA.Models
 {
@@ -13,5 +14,10 @@ namespace PelvatraAtlas_DATA.Models
         public byte[] RowVersion { get; set; }
         public string name { get; set; }
         public string description { get; set; }
+
+        public string calculateCheckSum()
+        {
+            return RecordHelper.CalculateCheckSum(this);
+        }
     }
 }

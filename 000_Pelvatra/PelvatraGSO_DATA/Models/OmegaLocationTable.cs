@@ -12,6 +12,12 @@ namespace PelvatraGSO_DATA.Models
         public Guid uuid { get; set; }
         public record_header record_header { get; set; } = new record_header();
         public string name { get; set; }
+        public string city { get; set; }
+        public string region { get; set; }
+        public string country { get; set; }
+        public double latitude { get; set; }
+        public double longitude { get; set; }
+        public bool valid_geo { get; set; }
 
         public virtual ICollection<OmegaLocationPreferEngineTable> omegalocationpreferengines { get; set; } = new List<OmegaLocationPreferEngineTable>();
 

@@ -20,6 +20,19 @@ namespace PelvatraGSO_DATA.Models
         public int? core { get; set; }
         public int? memory { get; set; }
         public DateTime? heartbeat { get; set; }
+        public string share { get; set; }
+        public string aam_share { get; set; }
+        public string aof_share { get; set; }
+        public string version { get; set; }
+        public int weight { get; set; }
+        public int status { get; set; }
+        public bool running { get; set; }
+        public bool active { get; set; }
+        public string TZ { get; set; }
+        public bool use_dst { get; set; }
+        public int tz_bias { get; set; }
+        public string location { get; set; }
+        public bool dr_backup_engine { get; set; }
 
         public string calculateCheckSum()
         {

@@ -5,8 +5,7 @@ using PelvatraGSO_DB_SQLITE.Common;
 namespace PelvatraGSO_DB_SQLITE.ADO
 {
     /// <summary>
-    /// Creates the SQLite table of the contacts, one row per contact name. Its columns are those
-    /// of a location, so it is checked against OmegaLocationTable.
+    /// Creates the SQLite table of the contacts, one row per contact name.
     /// </summary>
     public class PrepareOmegaContactTable : PrepareSqlTables
     {
@@ -16,7 +15,7 @@ namespace PelvatraGSO_DB_SQLITE.ADO
 
         public override string GetSchemaCheckObjectName()
         {
-            return typeof(OmegaLocationTable).Name;
+            return typeof(OmegaContactTable).Name;
         }
 
         protected override string[] GetCreationScript()
@@ -35,7 +34,10 @@ CREATE TABLE [VALNEVO_OMEGA_CONTACT](
 	[MODIFY_MACHINE] [nvarchar](256) NULL,
 	[MODIFY_DOMAIN] [nvarchar](256) NULL,
 	[MD5_CHECKSUM] [nvarchar](32) NOT NULL,
-	[NAME] [nvarchar](256) NOT NULL
+	[NAME] [nvarchar](256) NOT NULL,
+	[POINTOFCONTACT] [nvarchar](256) NULL,
+	[CONTACTEMAIL] [nvarchar](256) NULL,
+	[SYSTEMOWNER] [nvarchar](256) NULL
 )
 ",
                 @"

@@ -34,7 +34,13 @@ CREATE TABLE [VALNEVO_OMEGA_LOCATION](
 	[MODIFY_MACHINE] [nvarchar](256) NULL,
 	[MODIFY_DOMAIN] [nvarchar](256) NULL,
 	[MD5_CHECKSUM] [nvarchar](32) NOT NULL,
-	[NAME] [nvarchar](256) NOT NULL
+	[NAME] [nvarchar](256) NOT NULL,
+	[CITY] [nvarchar](256) NULL,
+	[REGION] [nvarchar](256) NULL,
+	[COUNTRY] [nvarchar](256) NULL,
+	[LATITUDE] [float] NOT NULL DEFAULT 0,
+	[LONGITUDE] [float] NOT NULL DEFAULT 0,
+	[VALID_GEO] [bit] NOT NULL DEFAULT 0
 )
 ",
                 @"

@@ -42,7 +42,20 @@ CREATE TABLE [VALNEVO_OMEGA_ENGINE](
 	[AOF_HOME_PATH] [nvarchar](512) NULL,
 	[CORE] [int] NULL,
 	[MEMORY] [int] NULL,
-	[HEARTBEAT] [datetime] NULL
+	[HEARTBEAT] [datetime] NULL,
+	[SHARE] [nvarchar](256) NULL,
+	[AAM_SHARE] [nvarchar](256) NULL,
+	[AOF_SHARE] [nvarchar](256) NULL,
+	[VERSION] [nvarchar](64) NULL,
+	[WEIGHT] [int] NOT NULL DEFAULT 100,
+	[STATUS] [int] NOT NULL DEFAULT 0,
+	[RUNNING] [bit] NOT NULL DEFAULT 0,
+	[ACTIVE] [bit] NOT NULL DEFAULT 0,
+	[TZ] [nvarchar](256) NULL,
+	[USE_DST] [bit] NOT NULL DEFAULT 0,
+	[TZ_BIAS] [int] NOT NULL DEFAULT 0,
+	[LOCATION] [nvarchar](256) NULL,
+	[DR_BACKUP_ENGINE] [bit] NOT NULL DEFAULT 0
 )
 ",
                 @"

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using PelvatraCommon;
 
 namespace PelvatraOmega_DATA.Models
 {
@@ -222,6 +223,13 @@ namespace PelvatraOmega_DATA.Models
         public bool perf_value { get; set; }
         public string script { get; set; }
         public bool use_ps_remoting { get; set; }
+        public bool bundled { get; set; }
+        public byte[] RowVersion { get; set; }
+
+        public string calculateCheckSum()
+        {
+            return RecordHelper.CalculateCheckSum(this);
+        }
     }
 
     public class OmegaRuleSLATable : OmegaBaselineRuleTable
@@ -285,6 +293,22 @@ namespace PelvatraOmega_DATA.Models
     }
 
     public class OmegaRuleCommandTable : OmegaBaselineRuleTable
+    {
+    }
+
+    public class OmegaRulePSTable : OmegaBaselineRuleTable
+    {
+    }
+
+    public class OmegaRuleWMITable : OmegaBaselineRuleTable
+    {
+    }
+
+    public class OmegaRuleUnixTable : OmegaBaselineRuleTable
+    {
+    }
+
+    public class OmegaRulePerfTable : OmegaBaselineRuleTable
     {
     }
 

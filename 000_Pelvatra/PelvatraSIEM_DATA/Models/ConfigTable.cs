@@ -24,5 +24,7 @@ namespace PelvatraSIEM_DATA.Models
         public record_header record_header { get; set; } = new record_header();
         public string name { get; set; }
         public int retain_days { get; set; }
+        public int sharding { get; set; }
+        public int sharding_unit { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using PelvatraCommon;
 using System.Collections.Generic;
 
 namespace PelvatraSIEM_DATA.Models
@@ -56,5 +57,10 @@ namespace PelvatraSIEM_DATA.Models
         public string subcategory { get; set; }
 
         public virtual ICollection<PolicyParamTable> policyparams { get; set; } = new List<PolicyParamTable>();
+
+        public string calculateCheckSum()
+        {
+            return RecordHelper.CalculateCheckSum(this);
+        }
     }
 }
