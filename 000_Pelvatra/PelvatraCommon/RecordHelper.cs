@@ -95,11 +95,11 @@ namespace PelvatraCommon
         {
             using (context)
             {
-                object header = record.GetType().GetProperty("record_header")?.GetValue(record);
-                if (header != null && (DateTime)header.GetType().GetProperty("create_time_utc").GetValue(header) == default(DateTime))
+                record_header header = record.GetType().GetProperty("record_header")?.GetValue(record) as record_header;
+                if (header != null && header.create_time_utc == default(DateTime))
                 {
-                    header.GetType().GetMethod("Initialize").Invoke(header, new object[] { true, null, false });
-                    header.GetType().GetProperty("md5_checksum").SetValue(header, CalculateCheckSum(record));
+                    header.Initialize(true);
+                    header.md5_checksum = CalculateCheckSum(record);
                 }
                 context.Set<T>().Add(record);
                 context.SaveChanges();
@@ -140,11 +140,11 @@ namespace PelvatraCommon
                 foreach (T record in context.Set<T>().Where(predicate).ToList())
                 {
                     fnUpdate(context, record);
-                    object header = record.GetType().GetProperty("record_header")?.GetValue(record);
+                    record_header header = record.GetType().GetProperty("record_header")?.GetValue(record) as record_header;
                     if (header != null)
                     {
-                        header.GetType().GetMethod("Initialize").Invoke(header, new object[] { false, null, false });
-                        header.GetType().GetProperty("md5_checksum").SetValue(header, CalculateCheckSum(record));
+                        header.Initialize();
+                        header.md5_checksum = CalculateCheckSum(record);
                     }
                 }
                 context.SaveChanges();

@@ -25,10 +25,9 @@ namespace PelvatraDbAudit
                 object entity = entry.Entity;
                 if (entry.State != EntityState.Deleted)
                 {
-                    object header = entity.GetType().GetProperty("record_header")?.GetValue(entity);
-                    PropertyInfo checksum = header?.GetType().GetProperty("md5_checksum");
-                    if (checksum != null && string.IsNullOrEmpty(checksum.GetValue(header) as string))
-                        checksum.SetValue(header, RecordHelper.CalculateCheckSum(entity));
+                    record_header header = entity.GetType().GetProperty("record_header")?.GetValue(entity) as record_header;
+                    if (header != null && string.IsNullOrEmpty(header.md5_checksum))
+                        header.md5_checksum = RecordHelper.CalculateCheckSum(entity);
                 }
 
                 if (auditUser == null || auditUser.fnExternalSaveAuditLogs == null)

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using PelvatraCommon;
 using PelvatraGSO_DAL;
 using PelvatraGSO_DATA;
 using PelvatraGSO_DATA.Models;

@@ -1,4 +1,5 @@
 using System.Data.Entity;
+using static RalriTor.RecordColumns;
 using System.Reflection;
 using PelvatraOmega_DATA.Models;
 using PelvatraOmegaWebDefender_DATA.Models;
@@ -34,15 +35,7 @@ namespace PelvatraOmegaWebDefender_DATA
         {
             base.OnModelCreating(modelBuilder);
 
-            modelBuilder.ComplexType<record_header>().Property(c => c.create_time_utc).HasColumnName("CREATE_TIME_UTC");
-            modelBuilder.ComplexType<record_header>().Property(c => c.create_user).HasColumnName("CREATE_USER");
-            modelBuilder.ComplexType<record_header>().Property(c => c.create_machine).HasColumnName("CREATE_MACHINE");
-            modelBuilder.ComplexType<record_header>().Property(c => c.create_domain).HasColumnName("CREATE_DOMAIN");
-            modelBuilder.ComplexType<record_header>().Property(c => c.modify_time_utc).HasColumnName("MODIFY_TIME_UTC");
-            modelBuilder.ComplexType<record_header>().Property(c => c.modify_user).HasColumnName("MODIFY_USER");
-            modelBuilder.ComplexType<record_header>().Property(c => c.modify_machine).HasColumnName("MODIFY_MACHINE");
-            modelBuilder.ComplexType<record_header>().Property(c => c.modify_domain).HasColumnName("MODIFY_DOMAIN");
-            modelBuilder.ComplexType<record_header>().Property(c => c.md5_checksum).HasColumnName("MD5_CHECKSUM");
+            modelBuilder.MapRecordColumns(false);
 
             modelBuilder.Entity<OmegaSDKRuleTable>().Property(c => c.folderPath).HasColumnName("FOLDER_PATH");
             modelBuilder.Entity<OmegaSDKRuleTable>()

@@ -1,4 +1,5 @@
 using System.Data.Entity;
+using RalriTor;
 using PelvatraSIEM_DATA.Models;
 
 namespace SolvaTia
@@ -24,15 +25,7 @@ namespace SolvaTia
         {
             base.OnModelCreating(modelBuilder);
 
-            modelBuilder.ComplexType<record_header>().Property(c => c.create_time_utc).HasColumnName("CREATE_TIME_UTC");
-            modelBuilder.ComplexType<record_header>().Property(c => c.create_user).HasColumnName("CREATE_USER");
-            modelBuilder.ComplexType<record_header>().Property(c => c.create_machine).HasColumnName("CREATE_MACHINE");
-            modelBuilder.ComplexType<record_header>().Property(c => c.create_domain).HasColumnName("CREATE_DOMAIN");
-            modelBuilder.ComplexType<record_header>().Property(c => c.modify_time_utc).HasColumnName("MODIFY_TIME_UTC");
-            modelBuilder.ComplexType<record_header>().Property(c => c.modify_user).HasColumnName("MODIFY_USER");
-            modelBuilder.ComplexType<record_header>().Property(c => c.modify_machine).HasColumnName("MODIFY_MACHINE");
-            modelBuilder.ComplexType<record_header>().Property(c => c.modify_domain).HasColumnName("MODIFY_DOMAIN");
-            modelBuilder.ComplexType<record_header>().Property(c => c.md5_checksum).HasColumnName("MD5_CHECKSUM");
+            modelBuilder.MapRecordColumns(false);
 
             modelBuilder.Entity<ComplianceFileSystemTable>().ToTable("VALNEVO_COMPLIANCE_AUDIT_FILE_SYSTEM").HasKey(c => c.uuid);
             modelBuilder.Entity<ComplianceGroupManagementTable>().ToTable("VALNEVO_COMPLIANCE_AUDIT_GROUP_MANAGEMENT").HasKey(c => c.uuid);

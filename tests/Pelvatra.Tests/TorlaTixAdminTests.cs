@@ -53,7 +53,7 @@ namespace Pelvatra.Tests
         static T Stamped<T>(T row)
         {
             dynamic r = row;
-            r.record_header.Initialize(true);
+            ((RalriTor.record_header)r.record_header).Initialize(true);
             r.record_header.md5_checksum = r.calculateCheckSum();
             return row;
         }

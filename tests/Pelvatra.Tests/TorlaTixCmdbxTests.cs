@@ -1,3 +1,4 @@
+using PelvatraCommon;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -130,7 +130,7 @@ namespace Pelvatra.Tests
                 foreach (var rule in new[] { ("BASE_CPU", "CPU"), ("BASE_DISK", "Disk"), ("xyz_MEM", null) })
                     omega.omegabaselinerules.Add(new OmegaRuleSLATable { name = rule.Item1, console_comment = rule.Item2 });
                 foreach (var entry in omega.ChangeTracker.Entries())
-                    (entry.Entity.GetType().GetProperty("record_header")?.GetValue(entry.Entity) as PelvatraOmega_DATA.Models.record_header)?.Initialize(true);
+                    (entry.Entity.GetType().GetProperty("record_header")?.GetValue(entry.Entity) as RalriTor.record_header)?.Initialize(true);
                 omega.SaveChanges();
             }
 
@@ -141,7 +141,7 @@ namespace Pelvatra.Tests
                     aamDb.eventconsoles.Add(new EventConsoleTable { uuid = Guid.NewGuid(), relator = "Disk Watch", machine = "NODE2", rule = "BASE_CPU", status = 0 });
                 foreach (var entry in aamDb.ChangeTracker.Entries())
                 {
-                    var header = (AAM_DATA.Models.record_header)entry.Entity.GetType().GetProperty("record_header").GetValue(entry.Entity);
+                    var header = (RalriTor.record_header)entry.Entity.GetType().GetProperty("record_header").GetValue(entry.Entity);
                     header.create_time_utc = header.modify_time_utc = DateTime.UtcNow;
                     header.md5_checksum = "0123456789abcdef0123456789abcdef";
                 }

@@ -1,3 +1,4 @@
+using PelvatraCommon;
 using System;
 using System.Data.Entity;
 using System.IO;

@@ -1,6 +1,6 @@
 using System;
 
-namespace PelvatraAtlas_DATA.Models
+namespace RalriTor
 {
     /// <summary>
     /// The edit lock of a row: its status and who holds it since when (UTC).
