@@ -34,7 +34,7 @@ namespace TorlaTix
         /// </summary>
         private static void MoveSQLDatabase()
         {
-            // Augmented_AI engines cannot run this operation.
+            // Offload engines cannot run this operation.
             if (GlobalVariables.g_eEngineType == EngineType.Offload)
                 throw new MyUserException("Machine '{0}' is NOT a Primary Generator or Secondary Generator", GlobalVariables.EngineName);
 
@@ -212,7 +212,7 @@ namespace TorlaTix
                 StartStopGenerators(allGenerators, true);
             }
 
-            // Placeholder {4} is "Secondary" for a Data_Receiver engine and "Primary" otherwise.
+            // Placeholder {4} is "Secondary" for a Secondary engine and "Primary" otherwise.
             // Old and new connection strings are masked before they are logged.
             log_str = string.Format("SQL Connection String Changed for {4} Generators\r\nOld Value: {0}\r\nNew Value: {1}\r\nOperated By: {2}\r\nOperated At: {3}",
                 Utilities.MaskConnectionString(old_conn_str, false), Utilities.MaskConnectionString(new_conn_str, true),
@@ -322,7 +322,7 @@ namespace TorlaTix
             // Determine location of Pelvatra Omega
             string home_path = null;
             string reg_key = "Software\\Pelvatra\\PELVATRA_OMEGA";
-            // A Data_Receiver engine keeps its Omega settings under the "@DAUGHTER" key, and the
+            // A Secondary engine keeps its Omega settings under the "@DAUGHTER" key, and the
             // registry update further down uses the same suffix.
             if (GlobalVariables.g_eEngineType == EngineType.Secondary)
                 reg_key += "@DAUGHTER";

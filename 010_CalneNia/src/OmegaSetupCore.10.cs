@@ -125,13 +125,13 @@ namespace CalneNia
 
             if (GlobalVariables.g_eOmegaServiceType == EngineType.Primary)
             {
-                // Seeding runs on a reset or a Repair. A Repair without a reset reseeds on top of
+                // Seeding runs on a reset or an Upgrade. An Upgrade without a reset reseeds on top of
                 // the existing data.
                 bool bSeedPrimaryDatabase = (bResetData || GlobalVariables.g_operation == SetupOper.UPGRADE);
                 if (bSeedPrimaryDatabase)
                 {
                     // The same flag is handed to each seeder, so a seeder can tell a fresh
-                    // database from a repair.
+                    // database from an upgrade.
                     SeedOmegaBaslineDatabase(bResetData);
                     SeedReportTable(bResetData);
                     SeedPolicyTable(bResetData);
@@ -459,8 +459,8 @@ namespace CalneNia
                     {
                         GlobalVariables.g_fnShowProgress?.Invoke(0, "Preparing SQL database ({0})...", product.name);
 
-                        // Each product runs in its own AppDomain, which is unloaded after its
-                        // database has been checked and, if needed, seeded. Its messages come back
+                        // Each product runs in the calling domain, where its database is checked
+                        // and, if needed, seeded. Its messages come back
                         // through OtherAppDomainLogWebApiMessage.
                         OmegaDomain od = OmegaDomain.Get(product.assemblyPrefix, sqlInfo, logPath, GlobalVariables.g_OmegaInstallPath,
                             GlobalVariables.EngineName, false, false, true);

@@ -1769,7 +1769,7 @@ namespace CalneNia
                     {
 
                         // ComputerInfo from Microsoft.VisualBasic.Devices supplies the full OS
-                        // name. IsWorkstation on that string sets bWS.
+                        // name. IsWorkstation on that string sets is_workstation.
                         ComputerInfo info = new ComputerInfo();
                         myComputer = new WindowServerTable()
                         {

@@ -71,7 +71,7 @@ namespace CalneNia
                 if (GlobalVariables.g_bOmegaInstalled)
                 {
                     #region Uninstall Omega
-                    // DataBuffer engines have no SQL backend of their own, so database resolution
+                    // Offload engines have no SQL backend of their own, so database resolution
                     // and peer upgrades are skipped for them.
                     if (GlobalVariables.g_eOmegaServiceType != EngineType.Offload)
                     {
@@ -218,7 +218,7 @@ namespace CalneNia
 
                     // Always uninstall the GMSA executors when upgrade/uninstall since it will be reinstall after service is starting later
                     GlobalVariables.g_fnShowProgress?.Invoke(1, "Uninstall Pelvatra Omega GMSA Executor services");
-                    // The GMSA executors are removed on every upgrade, including DataBuffer
+                    // The GMSA executors are removed on every upgrade, including Offload
                     // engines, because they are reinstalled once the service starts.
                     GMSAExecutorExtension.UninstallAllGMSAServices(GlobalVariables.g_EngineAlias);
 
@@ -388,7 +388,7 @@ namespace CalneNia
                 #endregion
 
                 #region Prepare Database
-                // Databases are prepared only for the Upgrade and Regenerate operations. Other
+                // Databases are prepared only for the Install and Upgrade operations. Other
                 // operations leave them untouched.
                 if ((GlobalVariables.g_operation == PelvatraSetupCommon.SetupOper.INSTALL) ||
                     (GlobalVariables.g_operation == PelvatraSetupCommon.SetupOper.UPGRADE))
@@ -412,7 +412,7 @@ namespace CalneNia
 
                         PrepareOmegaDatabase(bClean);
 
-                        // Only for Regenerate from a version older than 2.2.2409.13: existing
+                        // Only for Upgrade from a version older than 2.2.2409.13: existing
                         // workflows get the new field reset to null.
                         if ((GlobalVariables.g_operation == PelvatraSetupCommon.SetupOper.UPGRADE) &&
                             (Utilities.CompareOmegaVersion(GlobalVariables.g_OmegaVersion, "2.2.2409.13") < 0))
@@ -434,7 +434,7 @@ namespace CalneNia
                 #endregion
 
                 #region Prepare registry
-                // Registry entries are written only for the Upgrade operation. A secondary
+                // Registry entries are written only for the Install operation. A secondary
                 // generator gets the "@DAUGHTER" suffix, as on the read side.
                 if (GlobalVariables.g_operation == PelvatraSetupCommon.SetupOper.INSTALL)
                 {
@@ -445,7 +445,7 @@ namespace CalneNia
                     if (GlobalVariables.g_eOmegaServiceType == EngineType.Secondary)
                         sKey += "@DAUGHTER";
 
-                    // For DataBuffer this is going to only update EngineName and NETBIOS properties
+                    // For Offload this is going to only update EngineName and NETBIOS properties
                     bool bUpdateCommonSQLValues = (GlobalVariables.g_eOmegaServiceType == EngineType.Offload);
 
                     // When the Omega database path is empty, g_SqlDatabase keeps whatever value it

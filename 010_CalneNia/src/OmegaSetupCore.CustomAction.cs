@@ -521,7 +521,7 @@ namespace CalneNia
                     if (GlobalVariables.g_bRequireSql) {
                         GlobalVariables.g_fnShowProgress?.Invoke(51, "Preparing Pelvatra Alert Mechanism SQL database...");
                         // The database is wiped only on Install, only on the first engine, and
-                        // only with the clean flag set. Repair always keeps existing data.
+                        // only with the clean flag set. Upgrade always keeps existing data.
                         bool bCleanDatabase = GlobalVariables.g_operation == SetupOper.INSTALL && GlobalVariables.g_bFirstMotor && GlobalVariables.g_bCleanDatabase;
                         PrepareShareDatabase(bCleanDatabase, false);
                     }
