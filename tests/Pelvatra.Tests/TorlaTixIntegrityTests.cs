@@ -67,9 +67,9 @@ namespace Pelvatra.Tests
     }
 
     /// <summary>
-    /// An engine of its own (integrity reads every table) laid out as an installed Primary: its
-    /// LOGS folder, the Alert Mechanism's MailConfig.xml pointing at the SMTP stand-in, two
-    /// Primary Generators (this machine and an unreachable NODE2), a Secondary and an Offload
+    /// An engine of its own (integrity reads every table) laid out as an installed Primary: the
+    /// Alert Mechanism's MailConfig.xml pointing at the SMTP stand-in, two Primary Generators
+    /// (this machine and an unreachable NODE2), a Secondary and an Offload
     /// Generator whose homes hold warning logs, two relators, baseline rules, an email alert and
     /// two pending events.
     /// </summary>
@@ -82,7 +82,6 @@ namespace Pelvatra.Tests
         public IntegritySite()
         {
             string home = Engine.Home, homes = Path.Combine(home, "homes");
-            Directory.CreateDirectory(Path.Combine(home, "LOGS"));
             string primary = Log(Path.Combine(homes, "PelvatraOmega"), "p.txt");
             File.WriteAllText(Path.Combine(primary, "LOGS", "OMEGA_SVC_PERF_STAT.TXT"), "stat");
             Log(Path.Combine(homes, "PelvatraAlertMechanism"), "Email_Warning_And_Errors.txt");

@@ -22,7 +22,7 @@ namespace Pelvatra.Tests
     /// <summary>
     /// A Lite Primary engine folder in a temporary directory: the built tool (its own files copied,
     /// the libraries linked) beside the shipped PelvatraOmegaSvc.exe.config, and the SQLite
-    /// databases the DALs' CheckDatabase made, as README lays it out.
+    /// databases and LOGS folder that examples/LiteEngine made, as README lays it out.
     /// </summary>
     public class TorlaTixEngine : IDisposable
     {
@@ -52,17 +52,10 @@ namespace Pelvatra.Tests
             foreach (string dir in Directory.GetDirectories(toolBin))
                 Directory.CreateSymbolicLink(Path.Combine(Home, Path.GetFileName(dir)), dir);
 
+            // Its databases and LOGS, made as README makes them: the LiteEngine example run on it.
+            var (code, output) = Start(Path.Combine(root, "examples", "LiteEngine", "bin", config, "net10.0", "LiteEngine"), Home);
+            Assert.True(code == 0, output);
             Initialize();
-            Assert.True(PelvatraOmega_COPIA.CheckDatabase());
-            Assert.True(PelvatraSIEM_COPIA.CheckDatabase());
-            Assert.True(AAM_COPIA.CheckDatabase());
-            Assert.True(PelvatraAtlas_COPIA.CheckDatabase());
-            Assert.True(CAL_COPIA.CheckDatabase());
-            Assert.True(PelvatraGSO_COPIA.CheckDatabase());
-            Assert.True(AOF_COPIA.CheckDatabase());
-            // Setup also prepares each product's rule database in the Omega file.
-            Assert.True(PelvatraOmegaforActiveDirectory_DAL.PelvatraOmegaforActiveDirectory_COPIA.Initialize(PelvatraOmegaforActiveDirectory_DAL.PelvatraOmegaforActiveDirectory_DBType.Sqlite, PelvatraOmega_COPIA.GetSqliteJson(Path.Combine(Home, "PelvatraOmega.db")), null));
-            Assert.True(PelvatraOmegaforActiveDirectory_DAL.PelvatraOmegaforActiveDirectory_COPIA.CheckDatabase());
         }
 
         /// <summary>
@@ -98,7 +91,12 @@ namespace Pelvatra.Tests
         /// </summary>
         public (int ExitCode, string Output) Run(params string[] args)
         {
-            ProcessStartInfo info = new ProcessStartInfo(Path.Combine(Home, "TorlaTix")) { WorkingDirectory = Home, RedirectStandardOutput = true, RedirectStandardError = true, RedirectStandardInput = true };
+            return Start(Path.Combine(Home, "TorlaTix"), args);
+        }
+
+        (int ExitCode, string Output) Start(string program, params string[] args)
+        {
+            ProcessStartInfo info = new ProcessStartInfo(program) { WorkingDirectory = Home, RedirectStandardOutput = true, RedirectStandardError = true, RedirectStandardInput = true };
             foreach (string arg in args)
                 info.ArgumentList.Add(arg);
             using (Process p = Process.Start(info))
