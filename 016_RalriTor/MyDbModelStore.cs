@@ -1,5 +1,4 @@
 using System;
-using System.Data.Entity.Infrastructure;
 using System.IO;
 using System.Reflection;
 using log4net;
@@ -7,17 +6,11 @@ using log4net;
 namespace RalriTor
 {
     /// <summary>
-    /// Keeps the compiled model of each data context as an .edmx file in a folder, so a program
-    /// does not build it again at every start.
+    /// The compiled models of the data contexts, kept as .edmx files in a program folder.
     /// </summary>
-    public class MyDbModelStore : DefaultDbModelStore
+    public static class MyDbModelStore
     {
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
-
-        public MyDbModelStore(string location)
-            : base(location)
-        {
-        }
 
         /// <summary>
         /// Deletes the stored models in a folder, so the programs there build them from their new
@@ -43,17 +36,11 @@ namespace RalriTor
     }
 
     /// <summary>
-    /// The SQLite configuration with the models kept in the program folder. Setup sets bDisabled
-    /// so that it never writes models into folders it replaces.
+    /// Setup sets bDisabled so that no model is written into folders it replaces. Every data
+    /// context of this build uses SqliteDbConfiguration, which keeps no models.
     /// </summary>
-    public class DbConfigurationUsingModelStore : SqliteDbConfiguration
+    public static class DbConfigurationUsingModelStore
     {
         public static bool bDisabled = false;
-
-        public DbConfigurationUsingModelStore()
-        {
-            if (!bDisabled)
-                SetModelStore(new MyDbModelStore(AppContext.BaseDirectory));
-        }
     }
 }

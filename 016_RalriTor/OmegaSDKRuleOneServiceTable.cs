@@ -3,7 +3,7 @@ using System;
 namespace RalriTor
 {
     /// <summary>
-    /// A row of the uleOneService table of an SDK product (e.g. VALNEVO_OMEGA_ACTIVEDIRECTORY_RULE_ONE_SERVICE); each product's data
+    /// A row of the RuleOneService table of an SDK product (e.g. VALNEVO_OMEGA_ACTIVEDIRECTORY_RULE_ONE_SERVICE); each product's data
     /// context maps it to its own table.
     /// </summary>
     public class OmegaSDKRuleOneServiceTable

@@ -3,7 +3,7 @@ using System;
 namespace RalriTor
 {
     /// <summary>
-    /// A row of the ulePSParam table of an SDK product (e.g. VALNEVO_OMEGA_ACTIVEDIRECTORY_RULE_PS_PARAM); each product's data
+    /// A row of the RulePSParam table of an SDK product (e.g. VALNEVO_OMEGA_ACTIVEDIRECTORY_RULE_PS_PARAM); each product's data
     /// context maps it to its own table.
     /// </summary>
     public class OmegaSDKRulePSParamTable

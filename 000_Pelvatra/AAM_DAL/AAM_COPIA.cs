@@ -46,7 +46,7 @@ namespace AAM_DAL
                 log.ErrorFormat("Only SQLite is served for the Pelvatra Alert Mechanism database, not {0}", dbType);
                 return false;
             }
-            connectionString = RalriTor.SQLITE.SqliteJson.Connect(json, extra, false);
+            connectionString = RalriTor.SQLITE.SqliteJson.Connect(json, extra);
             return connectionString != null;
         }
 

@@ -46,7 +46,7 @@ namespace AOF_DAL
                 log.ErrorFormat("Only SQLite is served for the Pelvatra Forecaster database, not {0}", dbType);
                 return false;
             }
-            connectionString = RalriTor.SQLITE.SqliteJson.Connect(json, extra, true);
+            connectionString = RalriTor.SQLITE.SqliteJson.Connect(json, extra);
             return connectionString != null;
         }
 

@@ -36,7 +36,7 @@ namespace PelvatraAtlas_DAL
                 log.ErrorFormat("Only SQLite is served for the Pelvatra Atlas database, not {0}", dbType);
                 return false;
             }
-            connectionString = RalriTor.SQLITE.SqliteJson.Connect(json, extra, true);
+            connectionString = RalriTor.SQLITE.SqliteJson.Connect(json, extra);
             return connectionString != null;
         }
 

@@ -36,7 +36,7 @@ namespace PelvatraComplianceAutomator_DAL
                 log.ErrorFormat("Only SQLite is served for the Pelvatra Compliance Automator database, not {0}", dbType);
                 return false;
             }
-            connectionString = RalriTor.SQLITE.SqliteJson.Connect(json, extra, false);
+            connectionString = RalriTor.SQLITE.SqliteJson.Connect(json, extra);
             return connectionString != null;
         }
 

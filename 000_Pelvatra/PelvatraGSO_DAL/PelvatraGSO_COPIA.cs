@@ -42,7 +42,7 @@ namespace PelvatraGSO_DAL
                 log.ErrorFormat("Only SQLite is served for the Pelvatra GSO database, not {0}", dbType);
                 return false;
             }
-            connectionString = RalriTor.SQLITE.SqliteJson.Connect(json, extra, true);
+            connectionString = RalriTor.SQLITE.SqliteJson.Connect(json, extra);
             return connectionString != null;
         }
 

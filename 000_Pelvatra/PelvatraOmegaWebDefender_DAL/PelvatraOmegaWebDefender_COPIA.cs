@@ -23,7 +23,7 @@ namespace PelvatraOmegaWebDefender_DAL
         public static bool Initialize(string json, string extra, UpdateProgressMessage updateProgressMessage = null)
         {
             PelvatraOmegaWebDefender_COPIA.updateProgressMessage = updateProgressMessage;
-            connectionString = RalriTor.SQLITE.SqliteJson.Connect(json, extra, true);
+            connectionString = RalriTor.SQLITE.SqliteJson.Connect(json, extra);
             return connectionString != null;
         }
 

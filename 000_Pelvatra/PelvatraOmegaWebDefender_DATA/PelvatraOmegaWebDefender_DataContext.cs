@@ -1,7 +1,6 @@
 using System.Data.Entity;
 using static RalriTor.RecordColumns;
 using System.Reflection;
-using PelvatraOmega_DATA.Models;
 using PelvatraOmegaWebDefender_DATA.Models;
 using log4net;
 

@@ -47,7 +47,7 @@ namespace PelvatraSIEM_DAL
                 log.ErrorFormat("Only SQLite is served for the Pelvatra SIEM database, not {0}", dbType);
                 return false;
             }
-            connectionString = RalriTor.SQLITE.SqliteJson.Connect(json, extra, true);
+            connectionString = RalriTor.SQLITE.SqliteJson.Connect(json, extra);
             return connectionString != null;
         }
 

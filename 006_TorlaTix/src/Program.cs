@@ -460,12 +460,12 @@ namespace TorlaTix
 
                                                 break;
 
-                                            // From this kind on, only name, alias, group,
-                                            // cluster and description are copied from the row.
+                                            // From this kind on, no uuid is assigned and only
+                                            // name, alias, group, cluster and description are
+                                            // copied from the row.
                                             case "printer_queue":
                                                 var pqt = new PrinterQueueTable
                                                 {
-                                                    uuid = Guid.NewGuid(),
                                                     name = name,
                                                     alias = alias,
                                                     network_group = GlobalVariables.g_save_to_group,
@@ -484,7 +484,6 @@ namespace TorlaTix
                                             case "vmware":
                                                 var vt = new VMwareObjectTable
                                                 {
-                                                    uuid = Guid.NewGuid(),
                                                     name = name,
                                                     alias = alias,
                                                     network_group = GlobalVariables.g_save_to_group,
@@ -529,7 +528,6 @@ namespace TorlaTix
                                             case "internet_object":
                                                 var iot = new InternetObjectTable
                                                 {
-                                                    uuid = Guid.NewGuid(),
                                                     name = name,
                                                     alias = alias,
                                                     network_group = GlobalVariables.g_save_to_group,
@@ -566,7 +564,6 @@ namespace TorlaTix
                                             case "office365":
                                                 var ot = new Office365Table
                                                 {
-                                                    uuid = Guid.NewGuid(),
                                                     name = name,
                                                     alias = alias,
                                                     network_group = GlobalVariables.g_save_to_group,
@@ -583,7 +580,6 @@ namespace TorlaTix
                                             case "sqlmi":
                                                 var asqlmi = new AzureSQLMITable
                                                 {
-                                                    uuid = Guid.NewGuid(),
                                                     name = name,
                                                     alias = alias,
                                                     network_group = GlobalVariables.g_save_to_group,
@@ -600,7 +596,6 @@ namespace TorlaTix
                                             case "link":
                                                 var lt = new LinkTable
                                                 {
-                                                    uuid = Guid.NewGuid(),
                                                     name = name,
                                                     alias = alias,
                                                     network_group = GlobalVariables.g_save_to_group,
@@ -617,7 +612,6 @@ namespace TorlaTix
                                             case "eap":
                                                 var eapt = new EAPTable
                                                 {
-                                                    uuid = Guid.NewGuid(),
                                                     name = name,
                                                     alias = alias,
                                                     network_group = GlobalVariables.g_save_to_group,
@@ -634,7 +628,6 @@ namespace TorlaTix
                                             case "generic":
                                                 var gt = new GenericObjectTable
                                                 {
-                                                    uuid = Guid.NewGuid(),
                                                     name = name,
                                                     alias = alias,
                                                     network_group = GlobalVariables.g_save_to_group,

@@ -54,19 +54,18 @@ namespace SharedCode
     {
         public static void MergeWindows(WindowServerTable primary, EntityTable entity)
         {
-            WindowServerTable other = entity as WindowServerTable;
-            if (other == null)
-                return;
-            if (string.IsNullOrEmpty(primary.domain)) primary.domain = other.domain;
-            if (string.IsNullOrEmpty(primary.OS)) primary.OS = other.OS;
-            if (string.IsNullOrEmpty(primary.version)) primary.version = other.version;
+            if (entity is WindowServerTable)
+                MergeServer(primary, entity);
         }
 
         public static void MergeUnix(UnixServerTable primary, EntityTable entity)
         {
-            UnixServerTable other = entity as UnixServerTable;
-            if (other == null)
-                return;
+            if (entity is UnixServerTable)
+                MergeServer(primary, entity);
+        }
+
+        static void MergeServer(EntityTable primary, EntityTable other)
+        {
             if (string.IsNullOrEmpty(primary.domain)) primary.domain = other.domain;
             if (string.IsNullOrEmpty(primary.OS)) primary.OS = other.OS;
             if (string.IsNullOrEmpty(primary.version)) primary.version = other.version;

@@ -47,8 +47,9 @@ namespace RalriTor.SQLITE
 
         /// <summary>
         /// Creates the table when it is missing and returns true with columns null. When it exists,
-        /// returns true with its columns. Returns false on error, or when bCheckOnly is set and the
-        /// table is missing. bRecreate drops an existing table first.
+        /// returns true with its columns. Returns false on error. Every caller passes false for
+        /// bRecreate and bCheckOnly, so an existing table is never dropped and a missing one is
+        /// always created.
         /// </summary>
         protected bool CreateTable(out List<ColumnInfo> columns, bool bRecreate, bool bCheckOnly)
         {
@@ -58,12 +59,6 @@ namespace RalriTor.SQLITE
                 using (SQLiteConnection connection = new SQLiteConnection(connectionString))
                 {
                     connection.Open();
-                    if (bRecreate)
-                    {
-                        using (SQLiteCommand command = new SQLiteCommand("DROP TABLE IF EXISTS [" + sqlTable.Replace("]", "]]") + "]", connection))
-                            command.ExecuteNonQuery();
-                    }
-
                     List<ColumnInfo> existing = new List<ColumnInfo>();
                     using (SQLiteCommand command = new SQLiteCommand("SELECT name FROM pragma_table_info(@table)", connection))
                     {
@@ -79,12 +74,6 @@ namespace RalriTor.SQLITE
                         columns = existing;
                         return true;
                     }
-                    if (bCheckOnly)
-                    {
-                        log.ErrorFormat("SQL table {0} does not exist", FullSqlTable);
-                        return false;
-                    }
-
                     using (SQLiteTransaction transaction = connection.BeginTransaction())
                     {
                         foreach (string script in GetCreationScript())

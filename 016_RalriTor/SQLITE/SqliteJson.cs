@@ -25,11 +25,11 @@ namespace RalriTor.SQLITE
         /// Opens the database once, which creates a missing file, and returns its connection string;
         /// null when it cannot be opened.
         /// </summary>
-        public static string Connect(string json, string extra, bool bForeignKeys)
+        public static string Connect(string json, string extra)
         {
             try
             {
-                string connectionString = GetConnectionString(json, extra, bForeignKeys);
+                string connectionString = GetConnectionString(json, extra);
                 using (SQLiteConnection connection = new SQLiteConnection(connectionString))
                     connection.Open();
                 return connectionString;
@@ -42,10 +42,11 @@ namespace RalriTor.SQLITE
         }
 
         /// <summary>
-        /// Guids are stored as text and dates in one ISO 8601 format. extra, when given, is appended
+        /// Guids are stored as text and dates in one ISO 8601 format; foreign keys are enforced, so
+        /// the scripts' ON DELETE CASCADE removes child rows. extra, when given, is appended
         /// as further connection string keywords.
         /// </summary>
-        private static string GetConnectionString(string json, string extra, bool bForeignKeys)
+        private static string GetConnectionString(string json, string extra)
         {
             using (JsonDocument settings = JsonDocument.Parse(json))
             {
@@ -54,7 +55,7 @@ namespace RalriTor.SQLITE
                     DataSource = settings.RootElement.GetProperty("SqlDatabase").GetString(),
                     BinaryGUID = false,
                     DateTimeFormat = SQLiteDateFormats.ISO8601,
-                    ForeignKeys = bForeignKeys
+                    ForeignKeys = true
                 };
                 builder["DateTimeFormatString"] = "yyyy-MM-dd HH:mm:ss.fffffff";
                 string connectionString = builder.ConnectionString;

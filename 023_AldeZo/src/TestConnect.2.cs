@@ -242,7 +242,7 @@ namespace AldeZo
             var moduleName = "AzureAD";
             string version = null;
             string errormessage = null;
-            if (!runspace.GetInstalledModuleInfo(moduleName, out version, out _))
+            if (!runspace.GetInstalledModuleInfo(moduleName, out version, out errormessage))
             {
                 reason += string.Format("{0} - *** SKIPPED *** PowerShell Module '{1}' is NOT installed\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), moduleName);
                 return false;
@@ -381,7 +381,7 @@ namespace AldeZo
             var moduleName = "ExchangeOnlineManagement";
             string version = null;
             string errormessage = null;
-            if (!runspace.GetInstalledModuleInfo(moduleName, out version, out _))
+            if (!runspace.GetInstalledModuleInfo(moduleName, out version, out errormessage))
             {
                 reason += string.Format("{0} - *** SKIPPED *** PowerShell Module '{1}' is NOT installed\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), moduleName);
                 return false;

@@ -8,13 +8,10 @@ using System.Data.Entity.ModelConfiguration.Configuration;
 
 namespace System.Data.Entity
 {
-    [Flags]
     public enum IndexOptions
     {
         Nonclustered = 0,
-        Clustered = 1,
-        Unique = 2,
-        ClusteredUnique = Clustered | Unique
+        Unique = 2
     }
 
     public static class IndexingExtensions
@@ -33,11 +30,7 @@ namespace System.Data.Entity
         {
             for (int i = 0; i < properties.Length; i++)
             {
-                IndexAttribute index = new IndexAttribute(indexName, i + 1)
-                {
-                    IsClustered = options.HasFlag(IndexOptions.Clustered),
-                    IsUnique = options.HasFlag(IndexOptions.Unique)
-                };
+                IndexAttribute index = new IndexAttribute(indexName, i + 1) { IsUnique = options == IndexOptions.Unique };
                 properties[i](entity).HasColumnAnnotation(IndexAnnotation.AnnotationName, new IndexAnnotation(index));
             }
             return entity;

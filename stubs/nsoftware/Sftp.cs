@@ -11,16 +11,6 @@ namespace nsoftware.IPWorksSSH
 
     public class SftpSSHKeyboardInteractiveEventArgs : EventArgs
     {
-        internal SftpSSHKeyboardInteractiveEventArgs(string instructions, string prompt, bool echoResponse)
-        {
-            Instructions = instructions;
-            Prompt = prompt;
-            EchoResponse = echoResponse;
-        }
-
-        public string Instructions { get; private set; }
-        public string Prompt { get; private set; }
-        public bool EchoResponse { get; private set; }
         public string Response { get; set; }
     }
 
@@ -66,7 +56,7 @@ namespace nsoftware.IPWorksSSH
                     {
                         foreach (AuthenticationPrompt prompt in e.Prompts)
                         {
-                            SftpSSHKeyboardInteractiveEventArgs args = new SftpSSHKeyboardInteractiveEventArgs(e.Instruction, prompt.Request, prompt.IsEchoed);
+                            SftpSSHKeyboardInteractiveEventArgs args = new SftpSSHKeyboardInteractiveEventArgs();
                             OnSSHKeyboardInteractive?.Invoke(this, args);
                             prompt.Response = args.Response ?? string.Empty;
                         }

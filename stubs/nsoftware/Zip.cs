@@ -45,8 +45,7 @@ namespace nsoftware.IPWorksZip
             {
                 foreach (ZIPFile file in Files)
                 {
-                    string name = string.IsNullOrEmpty(file.CompressedName) ? Path.GetFileName(file.DecompressedName) : file.CompressedName;
-                    ZipArchiveEntry entry = archive.CreateEntry(name.Replace('\\', '/'));
+                    ZipArchiveEntry entry = archive.CreateEntry(file.CompressedName.Replace('\\', '/'));
                     entry.LastWriteTime = File.GetLastWriteTime(file.DecompressedName);
                     using (FileStream input = new FileStream(file.DecompressedName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     using (Stream output = entry.Open())

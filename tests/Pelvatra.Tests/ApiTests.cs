@@ -29,7 +29,6 @@ using Xunit;
 
 namespace Pelvatra.Tests
 {
-    [Collection("Database")]
     public class ApiTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "ApiTests" + Guid.NewGuid().ToString("N"));

@@ -21,7 +21,6 @@ using Xunit;
 
 namespace Pelvatra.Tests
 {
-    [Collection("Database")]
     public class DataTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "DataTests" + Guid.NewGuid().ToString("N"));

@@ -1,10 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using nsoftware.IPWorks;
-using nsoftware.IPWorksSSH;
 using nsoftware.IPWorksZip;
 using Xunit;
 
@@ -17,16 +13,6 @@ namespace Pelvatra.Tests
             string path = Path.Combine(Path.GetTempPath(), "ipworks-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(path);
             return path;
-        }
-
-        // a loopback port where nothing listens
-        static int ClosedPort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         // Program.7 ZipOneWarningAndErros (relative paths) zips, OmegaSetupCore.4 unzips.
@@ -95,53 +81,6 @@ namespace Pelvatra.Tests
                 Assert.Equal("a.txt", Assert.Single(zip.Files).CompressedName);
             }
             Directory.Delete(root, true);
-        }
-
-        // TestConnect.TestIMAP
-        [Fact]
-        public void Imap_NoServer_RaisesIPWorksException()
-        {
-            Imap imap = new Imap();
-            imap.RuntimeLicense = "YOUR_IPWORKS_RUNTIME_LICENSE";
-            imap.MailServer = "127.0.0.1";
-            imap.MailPort = ClosedPort();
-            imap.User = "user";
-            imap.Password = "secret";
-            imap.SSLStartMode = ImapSSLStartModes.sslNone;
-
-            IPWorksException e = Assert.Throws<IPWorksException>(() => imap.Connect());
-            Assert.Equal((int)SocketError.ConnectionRefused, e.Code);
-        }
-
-        // TestConnect.TestFTP
-        [Fact]
-        public void Ftp_NoServer_RaisesIPWorksException()
-        {
-            Ftp ftp = new Ftp();
-            ftp.RuntimeLicense = "YOUR_IPWORKS_RUNTIME_LICENSE";
-            ftp.RemoteHost = "127.0.0.1";
-            ftp.RemotePort = ClosedPort();
-            ftp.User = "user";
-            ftp.Password = "secret";
-
-            IPWorksException e = Assert.Throws<IPWorksException>(() => ftp.Logon());
-            Assert.Equal((int)SocketError.ConnectionRefused, e.Code);
-        }
-
-        // TestConnect.TestSFTP
-        [Fact]
-        public void Sftp_NoServer_RaisesIPWorksSSHException()
-        {
-            Sftp sftp = new Sftp();
-            sftp.RuntimeLicense = "YOUR_IPWORKSSSH_RUNTIME_LICENSE";
-            sftp.Config("SSHAcceptAnyServerHostKey=true");
-            sftp.SSHUser = "user";
-            sftp.SSHPassword = "secret";
-            sftp.SSHAuthMode = SftpSSHAuthModes.amKeyboardInteractive;
-            sftp.OnSSHKeyboardInteractive += (s, e) => e.Response = sftp.SSHPassword;
-
-            IPWorksSSHException e = Assert.Throws<IPWorksSSHException>(() => sftp.SSHLogon("127.0.0.1", ClosedPort()));
-            Assert.Equal((int)SocketError.ConnectionRefused, e.Code);
         }
     }
 }

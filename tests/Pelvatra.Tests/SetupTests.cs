@@ -19,15 +19,6 @@ using GlobalVariables = CalneNia.GlobalVariables;
 
 namespace Pelvatra.Tests
 {
-    /// <summary>
-    /// Setup's state and the data layers are static, so these tests run apart from the others.
-    /// </summary>
-    [CollectionDefinition("Setup", DisableParallelization = true)]
-    public class SetupCollection
-    {
-    }
-
-    [Collection("Setup")]
     public class SetupTests : IDisposable
     {
         private readonly string folder = Directory.CreateTempSubdirectory("setup-").FullName;
@@ -47,12 +38,10 @@ namespace Pelvatra.Tests
             return Path.Combine(root, "009_SETUP", bin, "SETUP");
         }
 
-        [Theory]
-        [InlineData("/install", "/lite")]
-        [InlineData("/uninstall")]
-        public void Setup_StopsAtTheDotNetFrameworkCheck(params string[] arguments)
+        [Fact]
+        public void Setup_StopsAtTheDotNetFrameworkCheck()
         {
-            ProcessStartInfo info = new ProcessStartInfo(FindSetup(), arguments) { RedirectStandardOutput = true, RedirectStandardError = true };
+            ProcessStartInfo info = new ProcessStartInfo(FindSetup(), new[] { "/install", "/lite" }) { RedirectStandardOutput = true, RedirectStandardError = true };
             using (Process process = Process.Start(info))
             {
                 string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();

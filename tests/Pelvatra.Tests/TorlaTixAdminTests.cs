@@ -30,24 +30,6 @@ namespace Pelvatra.Tests
         }
 
         /// <summary>
-        /// Runs a program in the engine folder with input typed on its standard input.
-        /// </summary>
-        (int ExitCode, string Output) RunWithInput(string input, string program, params string[] args)
-        {
-            ProcessStartInfo info = new ProcessStartInfo(program, args) { WorkingDirectory = engine.Home, RedirectStandardOutput = true, RedirectStandardError = true, RedirectStandardInput = true };
-            using (Process p = Process.Start(info))
-            {
-                p.StandardInput.Write(input);
-                p.StandardInput.Close();
-                var stderr = p.StandardError.ReadToEndAsync();
-                string output = p.StandardOutput.ReadToEnd();
-                if (!p.WaitForExit(120000))
-                    p.Kill(true);
-                return (p.ExitCode, output + stderr.Result);
-            }
-        }
-
-        /// <summary>
         /// A new row as the product saves one: creator stamped, checksum set.
         /// </summary>
         static T Stamped<T>(T row)
@@ -223,7 +205,7 @@ namespace Pelvatra.Tests
         {
             // The menu waits for a key (Console.ReadKey), which needs a terminal: script(1) gives
             // the tool one and types what it reads.
-            var (code, output) = RunWithInput("9\nx1\nMenuAdmin\nx8\n", "script", "-qec", "./TorlaTix", "/dev/null");
+            var (code, output) = engine.Start("script", "9\nx1\nMenuAdmin\nx8\n", "-qec", "./TorlaTix", "/dev/null");
             Assert.True(code == 0, output);
             Assert.Contains("*** Invalid Input ***", output);
             Assert.Contains("Successfully reset Product Administrator", output);
@@ -250,6 +232,9 @@ namespace Pelvatra.Tests
             {
                 var workflow = new OmegaWorkflowTable { uuid = Guid.NewGuid(), name = "WIPE-WF" };
                 c.omegaworkflows.Add(Stamped(workflow));
+                var relator = new OmegaRelatorTable { uuid = Guid.NewGuid(), name = "WIPE-REL" };
+                relator.omegarelatorrules.Add(new OmegaRelatorRuleTable { uuid = Guid.NewGuid(), rule = "WIPE-RULE" });
+                c.omegarelators.Add(Stamped(relator));
                 c.SaveChanges();
             }
 
@@ -260,13 +245,13 @@ namespace Pelvatra.Tests
 
             engine.Initialize();
             Helper.SetCommonMobarIntValue(MagicWord.SYSTEM_WORKING_MODE, (int)SystemWorkingMode.SuspendedMode);
-            (code, output) = RunWithInput("n\n", Path.Combine(engine.Home, "TorlaTix"), "/wipe");
+            (code, output) = engine.Start(Path.Combine(engine.Home, "TorlaTix"), "n\n", "/wipe");
             Assert.Contains("System Is NOT Changed", output);
             engine.Initialize();
             using (var c = PelvatraGSO_COPIA.GetDbContext())
                 Assert.Equal(2, c.omegalocations.Count(m => m.name.StartsWith("WIPE-")));
 
-            (code, output) = RunWithInput("y\n", Path.Combine(engine.Home, "TorlaTix"), "/wipe");
+            (code, output) = engine.Start(Path.Combine(engine.Home, "TorlaTix"), "y\n", "/wipe");
             Assert.True(code == 0, output);
             Assert.Contains("Deleting Pelvatra Omega for SNMP Rules...", output);
             engine.Initialize();
@@ -274,7 +259,11 @@ namespace Pelvatra.Tests
             using (var c = PelvatraGSO_COPIA.GetDbContext())
                 Assert.Equal(0, c.omegalocations.Count());
             using (var c = PelvatraOmega_COPIA.GetDbContext())
+            {
                 Assert.Equal(0, c.omegaworkflows.Count());
+                // The relator's rules go with it (ON DELETE CASCADE).
+                Assert.Equal(0, c.omegarelatorrules.Count());
+            }
             Helper.SetCommonMobarIntValue(MagicWord.SYSTEM_WORKING_MODE, (int)SystemWorkingMode.NormalMode);
         }
 

@@ -53,7 +53,7 @@ namespace Pelvatra.Tests
                 Directory.CreateSymbolicLink(Path.Combine(Home, Path.GetFileName(dir)), dir);
 
             // Its databases and LOGS, made as README makes them: the LiteEngine example run on it.
-            var (code, output) = Start(Path.Combine(root, "examples", "LiteEngine", "bin", config, "net10.0", "LiteEngine"), Home);
+            var (code, output) = Start(Path.Combine(root, "examples", "LiteEngine", "bin", config, "net10.0", "LiteEngine"), null, Home);
             Assert.True(code == 0, output);
             Initialize();
         }
@@ -91,22 +91,28 @@ namespace Pelvatra.Tests
         /// </summary>
         public (int ExitCode, string Output) Run(params string[] args)
         {
-            return Start(Path.Combine(Home, "TorlaTix"), args);
+            return Start(Path.Combine(Home, "TorlaTix"), null, args);
         }
 
-        (int ExitCode, string Output) Start(string program, params string[] args)
+        /// <summary>
+        /// Runs a program in the engine folder with input, if any, typed on its standard input;
+        /// one still running after two minutes is killed.
+        /// </summary>
+        public (int ExitCode, string Output) Start(string program, string input, params string[] args)
         {
             ProcessStartInfo info = new ProcessStartInfo(program) { WorkingDirectory = Home, RedirectStandardOutput = true, RedirectStandardError = true, RedirectStandardInput = true };
             foreach (string arg in args)
                 info.ArgumentList.Add(arg);
             using (Process p = Process.Start(info))
             {
-                p.StandardInput.Close();
+                var stdout = p.StandardOutput.ReadToEndAsync();
                 var stderr = p.StandardError.ReadToEndAsync();
-                string output = p.StandardOutput.ReadToEnd();
+                p.StandardInput.Write(input);
+                p.StandardInput.Close();
                 if (!p.WaitForExit(120000))
                     p.Kill(true);
-                return (p.ExitCode, output + stderr.Result);
+                p.WaitForExit();
+                return (p.ExitCode, stdout.Result + stderr.Result);
             }
         }
 

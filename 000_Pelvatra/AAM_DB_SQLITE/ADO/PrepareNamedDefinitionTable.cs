@@ -6,7 +6,7 @@ namespace AAM_DB_SQLITE.ADO
 {
     /// <summary>
     /// Prepares a table of named definitions (sqlTable) that no other class prepares: the
-    /// SuperMaps and the alert, email, service and SMS macros. They have the columns of
+    /// alert, email, service and SMS macros. They have the columns of
     /// VALNEVO_AAM_MACRO_USER, so they are checked against MacroUserTable.
     /// </summary>
     public class PrepareNamedDefinitionTable : Common.PrepareSqlTables

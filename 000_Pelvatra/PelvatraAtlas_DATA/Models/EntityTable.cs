@@ -11,7 +11,7 @@ namespace PelvatraAtlas_DATA.Models
     {
         public const string TableName = "VALNEVO_CMDBX_ENTITY";
 
-        public Guid uuid { get; set; }
+        public Guid uuid { get; set; } = Guid.NewGuid();
         public record_header record_header { get; set; } = new record_header();
         public record_lock record_lock { get; set; } = new record_lock();
         public byte[] RowVersion { get; set; }

@@ -1,6 +1,5 @@
 using System;
 using PelvatraCommon;
-using PelvatraOmega_DATA.Models;
 
 namespace PelvatraOmegaWebDefender_DATA.Models
 {

@@ -3,7 +3,7 @@ using System;
 namespace PelvatraOmega_DATA.Models
 {
     /// <summary>
-    /// A row of VALNEVO_OMEGA_BASELINE_RULE; the rule table of each product has the same columns.
+    /// A row of VALNEVO_OMEGA_SNMP_RULE; the rule table of each product has the same columns.
     /// </summary>
     public class OmegaRuleTable
     {
