@@ -116,7 +116,7 @@ namespace TorlaTix
 
                                 using (SqlCommand cmd = new SqlCommand(string.Format("SELECT NAME FROM  [{0}].[{1}]", sSchema, sName), conn))
                                 {
-                                    SqlDataReader reader = cmd.ExecuteReader();
+                                    using (SqlDataReader reader = cmd.ExecuteReader())
 
                                     while (reader.Read())
                                     {
