@@ -238,7 +238,7 @@ Environment.UserDomainName + "\\" + Environment.UserName, Environment.MachineNam
                     };
                     user.name = user.original_name.ToUpper();
                     db.omegausers.Add(user);
-                    new_user = false;
+                    new_user = true;
                 }
 
                 user.user_type = (int)PelvatraGSO_DATA.Models.OmegaUserTable.UserType.Windows;
