@@ -154,62 +154,67 @@ namespace TorlaTix
                 StartStopGenerators(allGenerators, false);
 
                 // Update all Generators
-                foreach (OmegaMotorTable generator in allGenerators)
+                try
                 {
-                    // NETBIOS is used for the UNC path when present, otherwise the generator name.
-                    string unc_netbios_name = String.IsNullOrEmpty(generator.NETBIOS) ? generator.name : generator.NETBIOS;
-
-                    // Update Config.xml for Pelvatra Omega
-                    string config_file_path = PelvatraCommon.Utilities.GetUNCPath(unc_netbios_name, generator.home_path, true);
-                    // SqlType comes from the current configuration. It is SQLServer here because
-                    // of the check at the top of the method.
-                    SQLConfigInfo.SaveConfigXml(SQLConfigInfo.GetConfigXml(config_file_path),
-                        GlobalVariables.g_SQLDbCfgInfo.SqlType,
-                        new_sqlinfo.SqlServer, new_sqlinfo.SqlDatabase,
-                        new_sqlinfo.LogonOption, new_sqlinfo.SqlLogon, encrypted_password, new_sqlinfo.TrustServerCertificate, new_sqlinfo.Encrypt);
-
-                    // Update Registry for Pelvatra Omega
-                    string reg_suffix = "PELVATRA_OMEGA";
-                    // The suffix depends on the local engine type, not on each generator's, so
-                    // every generator in the loop gets the same registry key.
-                    if (GlobalVariables.g_eEngineType == EngineType.Secondary)
-                        reg_suffix += "@DAUGHTER";
-                    UpdateSQLRegHive(unc_netbios_name, reg_suffix, new_sqlinfo);
-
-                    config_file_path = PelvatraCommon.Utilities.GetUNCPath(unc_netbios_name, generator.aam_home_path, true);
-                    // Only a Primary engine also rewrites the Alert Mechanism and Forecaster
-                    // configuration for each generator.
-                    if (GlobalVariables.g_eEngineType == EngineType.Primary)
+                    foreach (OmegaMotorTable generator in allGenerators)
                     {
-                        // Update Config.xml for Pelvatra Alert Mechanism
+                        // NETBIOS is used for the UNC path when present, otherwise the generator name.
+                        string unc_netbios_name = String.IsNullOrEmpty(generator.NETBIOS) ? generator.name : generator.NETBIOS;
+
+                        // Update Config.xml for Pelvatra Omega
+                        string config_file_path = PelvatraCommon.Utilities.GetUNCPath(unc_netbios_name, generator.home_path, true);
+                        // SqlType comes from the current configuration. It is SQLServer here because
+                        // of the check at the top of the method.
                         SQLConfigInfo.SaveConfigXml(SQLConfigInfo.GetConfigXml(config_file_path),
                             GlobalVariables.g_SQLDbCfgInfo.SqlType,
                             new_sqlinfo.SqlServer, new_sqlinfo.SqlDatabase,
                             new_sqlinfo.LogonOption, new_sqlinfo.SqlLogon, encrypted_password, new_sqlinfo.TrustServerCertificate, new_sqlinfo.Encrypt);
 
-                        // Update Registry for Pelvatra Alert Mechanism
-                        UpdateSQLRegHive(unc_netbios_name, "PELVATRA_ALERT_MECHANISM", new_sqlinfo);
+                        // Update Registry for Pelvatra Omega
+                        string reg_suffix = "PELVATRA_OMEGA";
+                        // The suffix depends on the local engine type, not on each generator's, so
+                        // every generator in the loop gets the same registry key.
+                        if (GlobalVariables.g_eEngineType == EngineType.Secondary)
+                            reg_suffix += "@DAUGHTER";
+                        UpdateSQLRegHive(unc_netbios_name, reg_suffix, new_sqlinfo);
 
-                        // Update Config.xml for Pelvatra Forecaster
-                        config_file_path = PelvatraCommon.Utilities.GetUNCPath(unc_netbios_name, generator.aof_home_path, true);
-                        SQLConfigInfo.SaveConfigXml(SQLConfigInfo.GetConfigXml(config_file_path),
-                            GlobalVariables.g_SQLDbCfgInfo.SqlType,
-                            new_sqlinfo.SqlServer, new_sqlinfo.SqlDatabase,
-                            new_sqlinfo.LogonOption, new_sqlinfo.SqlLogon, encrypted_password, new_sqlinfo.TrustServerCertificate, new_sqlinfo.Encrypt);
+                        config_file_path = PelvatraCommon.Utilities.GetUNCPath(unc_netbios_name, generator.aam_home_path, true);
+                        // Only a Primary engine also rewrites the Alert Mechanism and Forecaster
+                        // configuration for each generator.
+                        if (GlobalVariables.g_eEngineType == EngineType.Primary)
+                        {
+                            // Update Config.xml for Pelvatra Alert Mechanism
+                            SQLConfigInfo.SaveConfigXml(SQLConfigInfo.GetConfigXml(config_file_path),
+                                GlobalVariables.g_SQLDbCfgInfo.SqlType,
+                                new_sqlinfo.SqlServer, new_sqlinfo.SqlDatabase,
+                                new_sqlinfo.LogonOption, new_sqlinfo.SqlLogon, encrypted_password, new_sqlinfo.TrustServerCertificate, new_sqlinfo.Encrypt);
 
-                        // Update Registry for Pelvatra Forecaster
-                        UpdateSQLRegHive(unc_netbios_name, "PELVATRA_OMEGA_FORECASTER", new_sqlinfo);
+                            // Update Registry for Pelvatra Alert Mechanism
+                            UpdateSQLRegHive(unc_netbios_name, "PELVATRA_ALERT_MECHANISM", new_sqlinfo);
 
-                        log.InfoFormat("UPDATED Primary Generator: {0}", generator.name);
-                    }
-                    else
-                    {
-                        log.InfoFormat("UPDATED Secondary Generator: {0}", generator.name);
+                            // Update Config.xml for Pelvatra Forecaster
+                            config_file_path = PelvatraCommon.Utilities.GetUNCPath(unc_netbios_name, generator.aof_home_path, true);
+                            SQLConfigInfo.SaveConfigXml(SQLConfigInfo.GetConfigXml(config_file_path),
+                                GlobalVariables.g_SQLDbCfgInfo.SqlType,
+                                new_sqlinfo.SqlServer, new_sqlinfo.SqlDatabase,
+                                new_sqlinfo.LogonOption, new_sqlinfo.SqlLogon, encrypted_password, new_sqlinfo.TrustServerCertificate, new_sqlinfo.Encrypt);
+
+                            // Update Registry for Pelvatra Forecaster
+                            UpdateSQLRegHive(unc_netbios_name, "PELVATRA_OMEGA_FORECASTER", new_sqlinfo);
+
+                            log.InfoFormat("UPDATED Primary Generator: {0}", generator.name);
+                        }
+                        else
+                        {
+                            log.InfoFormat("UPDATED Secondary Generator: {0}", generator.name);
+                        }
                     }
                 }
-
-                // Start all Generator services
-                StartStopGenerators(allGenerators, true);
+                finally
+                {
+                    // Start all Generator services
+                    StartStopGenerators(allGenerators, true);
+                }
             }
 
             // Placeholder {4} is "Secondary" for a Secondary engine and "Primary" otherwise.
