@@ -121,6 +121,7 @@ namespace TorlaTix
                             if (a.Count <= 0)
                             {
                                 log.InfoFormat("*** No matching Relator is found ({0})", GlobalVariables.g_value);
+                                return;
                             }
 
                             q = string.Join(",", a);
@@ -176,11 +177,11 @@ namespace TorlaTix
                             p.StartInfo.Arguments = string.Format("/bku=\"{0}\" /restore_engine", m);
                         }
 
-                        // A null or empty q leaves /objects off the command line. This also
-                        // happens when the lookup above matched nothing.
+                        // A null or empty q leaves /objects off the command line. When the
+                        // lookup above matched nothing, no child process is started.
                         if (!string.IsNullOrEmpty(q))
                         {
-                            p.StartInfo.Arguments += string.Format(" /objects={0}", q);
+                            p.StartInfo.Arguments += string.Format(" /objects=\"{0}\"", q);
                         }
 
                         // Only an explicit false adds /simulate. Any other value lets the child
@@ -486,7 +487,7 @@ namespace TorlaTix
                     throw new MyUserException("Missing argument: /Pelvatra_Password");
                 }
 
-                throw new MyUserException("Invalid Pelvatra Password (Hash: {0})", Utilities.EncryptOrDecryptPassword(GlobalVariables.EngineName, enginePelvatraPassword, true));
+                throw new MyUserException("Invalid Pelvatra Password");
             }
         }
 

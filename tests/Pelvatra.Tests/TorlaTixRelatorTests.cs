@@ -168,6 +168,11 @@ namespace Pelvatra.Tests
             Assert.Contains("PelvatraOmegaBKU.exe", output);
             Assert.DoesNotContain("(two.bku)", output);
             Assert.False(File.Exists(csv));
+
+            // A pattern that matches no relator restores none, so the backup program is not started.
+            (code, output) = Run("/relator", "/restore_engine", "/bku:one.bku", "/name:NoSuchRelator*");
+            Assert.Contains("*** No matching Relator is found (NoSuchRelator*)", output);
+            Assert.DoesNotContain("PelvatraOmegaBKU.exe", output);
         }
     }
 }

@@ -154,6 +154,8 @@ namespace Pelvatra.Tests
             var (code, output) = password == null ? engine.Run("/change_generator_mode", "/trial") : engine.Run("/change_generator_mode", "/trial", password);
             Assert.NotEqual(0, code);
             Assert.Contains(message, output);
+            // The refusal tells nothing of the engine's own password.
+            Assert.DoesNotContain("Hash", output);
         }
 
         [Fact]
