@@ -42,9 +42,9 @@ namespace TorlaTix
 
                 LogTestCase(ref TestCount, "Generator Shares");
 
-                // Only rows whose name equals GlobalVariables.EngineName are visited, even though
-                // the count check above covered the whole table.
-                foreach (PelvatraGSO_DATA.Models.OmegaMotorTable target in targets.Where(m=>m.name==GlobalVariables.EngineName).ToList())
+                // Rows whose name equals GlobalVariables.EngineName are skipped, so only peers are
+                // visited, even though the count check above covered the whole table.
+                foreach (PelvatraGSO_DATA.Models.OmegaMotorTable target in targets.Where(m=>m.name!=GlobalVariables.EngineName).ToList())
                 {
                     string Name=target.name;
                     string NETBIOS=target.NETBIOS;
