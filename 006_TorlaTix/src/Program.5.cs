@@ -83,6 +83,8 @@ namespace TorlaTix
                                 if (processed.IndexOf(r_uniq) >= 0)
                                     continue;
                                 VendorInfoBase v = vendors.Where(m => m.abbrev == r.assembly_prefix).FirstOrDefault();
+                                if (v == null)
+                                    continue;
                                 r_rule = v.rule;
                                 r_vendor = v.name;
                             }
