@@ -44,8 +44,8 @@ namespace TorlaTix
 
                 servers.Remove(primary);
 
-                // The names are captured before the loop, so they include skipped switches too.
-                // FixMGroups then renames those nodes even though the record is kept.
+                // The names are captured before the loop; skipped switches are taken out of the
+                // list again so FixMGroups leaves their nodes alone.
                 List<string> merged = servers.Select(m => m.name).ToList();
 
                 merged.Sort();
@@ -60,6 +60,8 @@ namespace TorlaTix
                         if(ipDevice.entitysnmp != null && ipDevice.ipdevicebackup != null && ipDevice.ipdeviceconsole != null)
                         {
                             log.InfoFormat("SKIPPED merging Managed Switch '{0}' to {1}. Reason: Device Backup Configuration is used", ipDevice.name, primary.name);
+
+                            merged.Remove(ipDevice.name);
 
                             continue;
                         }
@@ -262,7 +264,9 @@ namespace TorlaTix
                         //This is an IP address
                         ip_list = new List<string> { NETBIOS };
 
-                        dictNB2IPList[NETBIOS] = ip_list;
+                        // Workers for earlier host names may be writing the map already.
+                        lock (HostIPAddressParam.dataList)
+                            dictNB2IPList[NETBIOS] = ip_list;
                     }
                     catch
                     {
@@ -349,6 +353,8 @@ namespace TorlaTix
             {
                 Dictionary<string, List<string>> dictIP2NBList = new Dictionary<string, List<string>>();
 
+                Dictionary<string, string> mergedInto = new Dictionary<string, string>();
+
                 //Create IP address dictionary
                 foreach (string NETBIOS in dictNB.Keys.ToList())
                 {
@@ -391,8 +397,10 @@ namespace TorlaTix
                         // dictNB key enumeration.
                         string primaryNetbios = netbiosList.First();
 
-                        // This throws when an earlier IP group already removed primaryNetbios from
-                        // dictNB. The outer catch then stops all remaining combining.
+                        // If an earlier IP group already merged primaryNetbios away, the name it
+                        // was merged into is used instead.
+                        while (mergedInto.ContainsKey(primaryNetbios)) primaryNetbios = mergedInto[primaryNetbios];
+
                         List<EntityTable> list = dictNB[primaryNetbios];
 
                         bool updated = false;
@@ -402,12 +410,16 @@ namespace TorlaTix
                             string otherNetbios = netbiosList[iNetbios];
 
                             // The name may already be gone if another shared IP merged it into a
-                            // different primary; that case is skipped.
-                            if (dictNB.ContainsKey(otherNetbios))
+                            // different primary; that primary is used instead.
+                            while (mergedInto.ContainsKey(otherNetbios)) otherNetbios = mergedInto[otherNetbios];
+
+                            if (otherNetbios != primaryNetbios && dictNB.ContainsKey(otherNetbios))
                             {
                                 list.AddRange(dictNB[otherNetbios]);
 
                                 dictNB.Remove(otherNetbios);
+
+                                mergedInto[otherNetbios] = primaryNetbios;
 
                                 updated = true;
                             }
