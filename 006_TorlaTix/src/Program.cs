@@ -38,6 +38,7 @@ namespace TorlaTix
 
                 // Get the list of machines already exists in CSV file
                 List<string> machines = new List<string>();
+                bool nameReadFailed = false;
 
                 // The delete step sits inside these using blocks, so the file stays open until the
                 // removals are saved.
@@ -82,8 +83,8 @@ namespace TorlaTix
 
                         try
                         {
-                            // A failed read leaves name null, and the row is then skipped
-                            // entirely. The header check above guarantees the column exists, so
+                            // A failed read leaves name null, the row is then skipped entirely
+                            // and the delete step is not applied. The header check above guarantees the column exists, so
                             // the else branch only guards that assumption.
                             var s_name = headers.Where(m => string.Compare(m, "name", true) == 0).FirstOrDefault();
                             if (s_name != null)
@@ -97,6 +98,7 @@ namespace TorlaTix
                         }
                         catch
                         {
+                            nameReadFailed = true;
                         }
 
                         // Make sure the machine does not already exist in the CSV
@@ -425,11 +427,11 @@ namespace TorlaTix
                                                     description = description
                                                 };
 
-                                                // Unlike the vmware and internet_object kinds,
-                                                // sub_type is compared exactly as written. "Cluster
-                                                // Group" or a null sub_type falls to the default of
+                                                // As with the vmware and internet_object kinds,
+                                                // sub_type is compared in lower case. A null or
+                                                // unrecognised sub_type falls to the default of
                                                 // 4.
-                                                switch (sub_type)
+                                                switch (sub_type?.ToLower())
                                                 {
                                                     case "cluster group":
                                                         wWt.type = 1; // 1 for CLUSTER_GROUP
@@ -656,7 +658,7 @@ namespace TorlaTix
                         }
                     }
 
-                    // Runs only after every row has been read. Any entity whose name is not in
+                    // Runs only after every row has been read. Unless a name could not be read, any entity whose name is not in
                     // machines is deleted, whatever its kind and whether or not this run added it.
                     // A file with a header but no data rows leaves machines empty, so every entity
                     // is removed.
@@ -667,7 +669,7 @@ namespace TorlaTix
                         List<EntityTable> entities = m_DbContext.entitys.Where(m => machines.Contains(m.name) == false).ToList();
 
                         // With nothing to remove, no SaveChanges call and no log line are made.
-                        if (entities.Count > 0)
+                        if (entities.Count > 0 && !nameReadFailed)
                         {
 
                             List<String> entityName = entities.Select(m => m.name).ToList();

@@ -120,6 +120,20 @@ namespace Pelvatra.Tests
             Assert.Equal(new[] { "WIN01" }, Entities().Keys);
         }
 
+        [Fact]
+        public void SyncRemovesNothingWhenARowHasNoName()
+        {
+            Seed(new WindowServerTable { name = "WIN01" });
+            string csv = Path.Combine(engine.Home, "shortrow.csv");
+            File.WriteAllText(csv, "Type,SubType,Name\nwindows,,WIN02\nwindows\n");
+
+            var (code, output) = Cmdbx("/sync", "/csv:" + csv);
+
+            Assert.True(code == 0, output);
+            Assert.DoesNotContain("removed from CMDB-X", output);
+            Assert.Equal(new[] { "WIN01", "WIN02" }, Entities().Keys.OrderBy(m => m));
+        }
+
         static object[] WindowsDuplicates()
         {
             return new object[]
