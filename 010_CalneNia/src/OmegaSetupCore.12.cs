@@ -28,8 +28,8 @@ namespace CalneNia
 		/// Decides whether this machine is the first engine on the shared database or joins
 		/// existing peers, and whether it becomes a DR backup. Returns false with err set on a
 		/// library setup failure, an Agent peer, a role mismatch, an unreachable peer, a version
-		/// mismatch or a time zone conflict. Any other exception inside the try is swallowed,
-		/// treated as first engine, and returns true.
+		/// mismatch or a time zone conflict. Any other exception inside the try also returns
+		/// false with err set.
 		/// </summary>
 		public static bool TestOmegaSql(out string err)
 		{
@@ -225,12 +225,12 @@ namespace CalneNia
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // Any exception, including a failed query or a missing engine table, counts as a
-                // first install and leaves err empty, so the method still returns true. Early
+                // Any exception, including a failed query, returns false with err set. Early
                 // "return false" statements inside the try bypass this catch.
-                GlobalVariables.g_bFirstMotor = true;
+                err = string.Format("Failed to query installed Generators. Exception: {0}", ex.ExceptionSimpleToString());
+                return false;
             }
             finally
             {
@@ -384,9 +384,10 @@ namespace CalneNia
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                GlobalVariables.g_bFirstMotor = true;
+                err = string.Format("Failed to query installed Generators. Exception: {0}", ex.ExceptionSimpleToString());
+                return false;
             }
             finally
             {
@@ -535,9 +536,10 @@ namespace CalneNia
 					}
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
-				GlobalVariables.g_bFirstMotor = true;
+				err = string.Format("Failed to query installed Generators. Exception: {0}", ex.ExceptionSimpleToString());
+				return false;
 			}
 			finally
 			{
