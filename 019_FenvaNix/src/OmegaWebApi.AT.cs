@@ -15,6 +15,21 @@ namespace FenvaNix
 {
     public partial class OmegaWebApi : PelvatraCommon.MyMarshalByRefObject, PelvatraOmegaCommon.OmegaWebApiInterface
     {
+        private static void DiscardPendingChanges(DbContext context)
+        {
+            foreach (var entry in context.ChangeTracker.Entries().Where(e => e.State != EntityState.Unchanged && e.State != EntityState.Detached).ToList())
+            {
+                if (entry.State == EntityState.Added)
+                    entry.State = EntityState.Detached;
+                else
+                {
+                    if (entry.State == EntityState.Modified)
+                        entry.CurrentValues.SetValues(entry.OriginalValues);
+                    entry.State = EntityState.Unchanged;
+                }
+            }
+        }
+
         /// <summary>
         /// Imports every rule in the XML export at xmlPath into the rule table and returns true
         /// when the whole pass finishes. It returns false only when an exception escapes the
@@ -846,6 +861,7 @@ namespace FenvaNix
                             // the context on this path, because the add happens after the try.
                             bku.failed++;
                             index++;
+                            DiscardPendingChanges(pelvatraOmegaWebDefender_dataContext);
                             log.ErrorFormat(" *** FAILED *** - {0} ({1})", name, ex.ExceptionSimpleToString());
                             continue;
                         }
@@ -919,8 +935,10 @@ namespace FenvaNix
                         }
                         catch (Exception ex)
                         {
-                            // A save failure is logged only. It is not added to the failed count,
-                            // and index still advances below.
+                            // A save failure is added to the failed count and its pending changes
+                            // are discarded, and index still advances below.
+                            bku.failed++;
+                            DiscardPendingChanges(pelvatraOmegaWebDefender_dataContext);
                             log.ErrorFormat(" *** FAILED *** - {0} ({1})", name, ex.ExceptionSimpleToString());
                         }
 

@@ -138,6 +138,18 @@ namespace Pelvatra.Tests
             Assert.True(webApi.ImportATRules(export, true, false, new List<string> { "excluded" }, exclude, null, null));
             Assert.Equal("1 3 1 1 0 PS Down", Summary(host.bku));
 
+            // A rule that fails keeps its stored row as it was and lets the next rule be saved.
+            File.WriteAllText(export, "<RULES>" +
+                Rule("Perf A", "3bc625bf-57af-4335-9618-5809c6c0f15c", "<PERF_OBJECT>Web Service</PERF_OBJECT>") +
+                Rule("Site A", "679ef2fd-38d1-476d-9fe4-a9518a7d45dd", "<SITE>Other Site</SITE>") + "</RULES>");
+            Assert.True(webApi.ImportATRules(export, true, false, new List<string>(), null, null, null));
+            Assert.Equal("0 1 0 1 0 ", Summary(host.bku));
+            using (var ctx = PelvatraOmegaWebDefender_COPIA.GetDbContext(null))
+            {
+                Assert.Equal("Current Connections", ctx.omegasdkrules.OfType<OmegaSDKRulePerfTable>().Single().perf_counter);
+                Assert.Equal("Other Site", ctx.omegasdkrules.OfType<OmegaSDKRuleIISWebsiteAvailabilityTable>().Single().site);
+            }
+
             // A rule type that is no GUID ends the import.
             File.WriteAllText(export, "<RULES>" + Rule("Broken", "not-a-guid", "") + "</RULES>");
             Assert.False(webApi.ImportATRules(export, false, false, null, null, null, null));
