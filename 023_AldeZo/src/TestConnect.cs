@@ -391,9 +391,9 @@ namespace AldeZo
             {
                 bool bLocal = Utilities.IsLocalMachine(machine);
                 ConnectionOptions options = new ConnectionOptions();
-                // Without a logon the current identity is impersonated; a username is set only
-                // when a logon is given.
-                if (string.IsNullOrEmpty(logon))
+                // Without a logon, or for the local machine, the current identity is impersonated;
+                // a username is set only when a logon is given for a remote machine.
+                if (string.IsNullOrEmpty(logon) || bLocal)
                     options.Impersonation = ImpersonationLevel.Impersonate;
                 else
                 {
