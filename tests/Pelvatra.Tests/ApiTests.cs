@@ -44,7 +44,7 @@ namespace Pelvatra.Tests
             Directory.Delete(folder, true);
         }
 
-        // 008: the web API's save of each rule kind.
+        // DalvoTia: the web API's save of each rule kind.
         [Fact]
         public void SaveRuleDefinition_InsertsUpdatesAndRefuses()
         {
@@ -90,7 +90,7 @@ namespace Pelvatra.Tests
             }
         }
 
-        // 019: import of a Pelvatra Sentry rule export into the WebDefender rules.
+        // FenvaNix: import of a Pelvatra Sentry rule export into the WebDefender rules.
         [Fact]
         public void ImportATRules_SimulatesImportsOverwritesAndExcludes()
         {
@@ -166,7 +166,7 @@ namespace Pelvatra.Tests
             return string.Format("{0} {1} {2} {3} {4} {5}", bku.added, bku.updated, bku.skipped, bku.failed, bku.excluded, string.Join(" ", bku.ps.Concat(bku.down)));
         }
 
-        // 024: the checksum of a VMware rule comes from its own kind.
+        // SyviLio: the checksum of a VMware rule comes from its own kind.
         [Fact]
         public void VMwareCheckSum_DispatchesByRuleKind()
         {
@@ -206,7 +206,7 @@ namespace Pelvatra.Tests
             return row;
         }
 
-        // 004: credentials as the web API hands them out, and the tags of a node or port.
+        // PelreVel: credentials as the web API hands them out, and the tags of a node or port.
         [Fact]
         public void GetCredential_DecryptsAndGetMachineTags_ResolvesPlaceholders()
         {
@@ -246,7 +246,7 @@ namespace Pelvatra.Tests
             Assert.Null("nosuch".GetMachineTags(null, "Omega"));
         }
 
-        // 023: a connectivity-test work order over nodes of several kinds.
+        // AldeZo: a connectivity-test work order over nodes of several kinds.
         [Fact]
         public void DoProcessOneTestConnectReq_ReportsEachNode()
         {
@@ -294,7 +294,7 @@ namespace Pelvatra.Tests
             Assert.Contains("*** Exception *** User Cancelled", req.StatusText);
         }
 
-        // 002: a work order written and read back as XML and as JSON; a bad one is set aside.
+        // AAMWO: a work order written and read back as XML and as JSON; a bad one is set aside.
         [Fact]
         public void WorkOrder_WritesAndReadsBothForms()
         {
@@ -321,7 +321,7 @@ namespace Pelvatra.Tests
             Assert.True(File.Exists(wo + ".BAD"));
         }
 
-        // 011
+        // ArgentSentinel
         [Fact]
         public void ContainsAny_MatchesAnySubstring()
         {

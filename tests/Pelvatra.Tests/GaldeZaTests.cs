@@ -39,7 +39,7 @@ namespace Pelvatra.Tests
                 var proxy = WaitFor("export HTTPS_PROXY=");
                 var certificates = WaitFor("export SSL_CERT_FILE=");
 
-                var source = Path.Combine(root, "025_Services", bin);
+                var source = Path.Combine(root, "GaldeZa", bin);
                 var relay = Path.Combine(Dir, "relay");
                 foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
                 {

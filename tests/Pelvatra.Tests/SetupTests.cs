@@ -35,7 +35,7 @@ namespace Pelvatra.Tests
             while (!File.Exists(Path.Combine(root, "Pelvatra.sln")))
                 root = Path.GetDirectoryName(root.TrimEnd('/'));
             string bin = Path.GetRelativePath(Path.Combine(root, "tests", "Pelvatra.Tests"), AppContext.BaseDirectory);
-            return Path.Combine(root, "009_SETUP", bin, "SETUP");
+            return Path.Combine(root, "SETUP", bin, "SETUP");
         }
 
         [Fact]

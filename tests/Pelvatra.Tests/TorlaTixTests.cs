@@ -36,7 +36,7 @@ namespace Pelvatra.Tests
             string root = testBin;
             while (!File.Exists(Path.Combine(root, "Pelvatra.sln")))
                 root = Path.GetDirectoryName(root);
-            string toolBin = Path.Combine(root, "006_TorlaTix", "bin", config, "net10.0");
+            string toolBin = Path.Combine(root, "TorlaTix", "bin", config, "net10.0");
 
             // The tool takes its own folder as the engine home, so it must live there.
             foreach (string file in Directory.GetFiles(toolBin))
