@@ -1,4 +1,4 @@
-// Example of the database steps of a Lite Primary install, which the first commit runs only inside
+// Example of the database steps of a Lite Primary install, which the product runs only inside
 // setup: the databases in the engine folder, the tables of the Lite licence's products, and the
 // engine's LOGS folder. Usage: LiteEngine <engine folder>
 using System;

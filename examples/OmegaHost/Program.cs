@@ -1,4 +1,4 @@
-// Example of the hosts of the web-API parts, which the first commit does not hold: the Omega
+// Example of the hosts of the web-API parts, which this repository does not hold: the Omega
 // service (rule saves of DalvoTia, rule import of FenvaNix) and the Atlas work-order worker
 // (connectivity tests of AldeZo). Usage: OmegaHost <folder> <rule export.xml> <node>...
 using System;
