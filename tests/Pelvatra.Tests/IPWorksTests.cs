@@ -15,7 +15,7 @@ namespace Pelvatra.Tests
             return path;
         }
 
-        // Program.7 ZipOneWarningAndErros (relative paths) zips, OmegaSetupCore.4 unzips.
+        // TorlaTix ZipOneWarningAndErros (relative paths) zips, OmegaSetupCore.ExtractMSGraphEmailDll unzips.
         [Fact]
         public void Zip_LogFolder_UnzipsToSameFiles()
         {
@@ -58,7 +58,7 @@ namespace Pelvatra.Tests
             Directory.Delete(root, true);
         }
 
-        // Program.7 without relative paths: IncludeFiles(folder + @"\" + "*.txt").
+        // TorlaTix without relative paths: IncludeFiles(folder + @"\" + "*.txt").
         [Fact]
         public void Zip_IncludeFiles_TakesOnlyMatchingFiles()
         {
