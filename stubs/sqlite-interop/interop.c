@@ -140,7 +140,7 @@ int sqlite3_table_column_metadata_interop(sqlite3 *db, const char *dbName, const
 int sqlite3_index_column_info_interop(sqlite3 *db, const char *schema, const char *index, const char *column,
     int *desc, int *onError, const char **coll, int *collLen)
 {
-    static __thread char name[128];
+    static __thread char collation[128];
     sqlite3_stmt *s;
     char *sql = sqlite3_mprintf("SELECT x.desc, x.coll, l.\"unique\" FROM \"%w\".sqlite_master m, "
         "pragma_index_list(m.tbl_name, %Q) l, pragma_index_xinfo(m.name, %Q) x "
@@ -154,10 +154,10 @@ int sqlite3_index_column_info_interop(sqlite3 *db, const char *schema, const cha
     if ((rc = sqlite3_step(s)) == SQLITE_ROW)
     {
         *desc = sqlite3_column_int(s, 0);
-        sqlite3_snprintf(sizeof name, name, "%s", sqlite3_column_text(s, 1));
+        sqlite3_snprintf(sizeof collation, collation, "%s", sqlite3_column_text(s, 1));
         *onError = sqlite3_column_int(s, 2) ? 2 : 0;
-        *coll = name;
-        *collLen = (int)strlen(name);
+        *coll = collation;
+        *collLen = (int)strlen(collation);
         rc = SQLITE_OK;
     }
     else if (rc == SQLITE_DONE)

@@ -5,6 +5,7 @@ using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using AAM_DAL;
+using AOFCommon;
 using AOF_DAL;
 using AOF_DATA;
 using AOF_DATA.Models;
@@ -140,7 +141,7 @@ namespace Pelvatra.Tests
                 DataStoreTable store = new DataStoreTable { uuid = uuid, name = "Store", sharding = 1 };
                 store.record_header.create_time_utc = store.record_header.modify_time_utc = DateTime.UtcNow;
                 store.record_header.md5_checksum = "0123456789abcdef0123456789abcdef";
-                store.datastorecustomintervals.Add(new DataStoreCustomIntervalTable { uuid = Guid.NewGuid(), interval = 5, interval_unit = 1 });
+                store.datastorecustomintervals.Add(new DataStoreCustomIntervalTable { uuid = Guid.NewGuid(), interval = 5, interval_unit = (int)DS_INTERVAL.MINUTE });
                 context.datastores.Add(store);
                 context.SaveChanges();
             }

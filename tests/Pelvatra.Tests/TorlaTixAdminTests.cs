@@ -21,12 +21,12 @@ namespace Pelvatra.Tests
     public class TorlaTixAdminTests
     {
         readonly TorlaTixEngine engine;
-        readonly string password;
+        readonly string passwordSwitch;
 
         public TorlaTixAdminTests(TorlaTixEngine engine)
         {
             this.engine = engine;
-            password = "/Pelvatra_Password:" + engine.Password;
+            passwordSwitch = "/Pelvatra_Password:" + engine.Password;
         }
 
         /// <summary>
@@ -66,9 +66,9 @@ namespace Pelvatra.Tests
                 c.SaveChanges();
             }
 
-            var (code, output) = engine.Run("/administrator", "/account:alice", password);
+            var (code, output) = engine.Run("/administrator", "/account:alice", passwordSwitch);
             Assert.True(code == 0, output);
-            (code, output) = engine.Run("/administrator", "/reset", "/account:Bob", password);
+            (code, output) = engine.Run("/administrator", "/reset", "/account:Bob", passwordSwitch);
             Assert.True(code == 0, output);
             Assert.Contains("Windows Account: Bob", LastUserEvent());
 
@@ -83,7 +83,7 @@ namespace Pelvatra.Tests
             }
 
             // Without /account the service's logon account is asked of the Windows SCM.
-            (code, output) = engine.Run("/administrator", password);
+            (code, output) = engine.Run("/administrator", passwordSwitch);
             Assert.NotEqual(0, code);
             Assert.Contains("Windows Service Control Manager is not available", output);
         }
@@ -100,13 +100,13 @@ namespace Pelvatra.Tests
                 c.SaveChanges();
             }
 
-            var (code, output) = engine.Run("/cluster", "/name:PoolZ", password);
+            var (code, output) = engine.Run("/cluster", "/name:PoolZ", passwordSwitch);
             Assert.True(code == 0, output);
             Assert.Contains("Total Affected: 2", output);
             Assert.Contains("Please restart manually", output);
 
             // Only the letter case differs: nothing is written.
-            (code, output) = engine.Run("/cluster", "/name:poolz", password);
+            (code, output) = engine.Run("/cluster", "/name:poolz", passwordSwitch);
             Assert.Equal(0, code);
             Assert.Contains("Custer name is not changed (PoolZ)", output);
 
@@ -121,20 +121,20 @@ namespace Pelvatra.Tests
         [Fact]
         public void ChangeGeneratorModeTrialRedirectsMailThenNormal()
         {
-            var (code, output) = engine.Run("/change_generator_mode", "/trial", "/email:ops@example.com", password);
+            var (code, output) = engine.Run("/change_generator_mode", "/trial", "/email:ops@example.com", passwordSwitch);
             Assert.True(code == 0, output);
             engine.Initialize();
             Assert.Equal((int)SystemWorkingMode.TrialMode, Helper.GetCommonMobarIntValue(MagicWord.SYSTEM_WORKING_MODE, -1));
             Assert.Equal("ops@example.com", Helper.GetCommonMobarStringValue(MagicWord.TRAIL_MODE_EMAIL_REDIRECT));
             Assert.Contains("TRIAL MODE *** (Redirect Email Alert to ops@example.com)", LastUserEvent());
 
-            (code, output) = engine.Run("/change_generator_mode", "/normal", password);
+            (code, output) = engine.Run("/change_generator_mode", "/normal", passwordSwitch);
             Assert.True(code == 0, output);
             engine.Initialize();
             Assert.Equal((int)SystemWorkingMode.NormalMode, Helper.GetCommonMobarIntValue(MagicWord.SYSTEM_WORKING_MODE, -1));
             Assert.True(string.IsNullOrEmpty(Helper.GetCommonMobarStringValue(MagicWord.TRAIL_MODE_EMAIL_REDIRECT)));
 
-            (code, output) = engine.Run("/change_generator_mode", password);
+            (code, output) = engine.Run("/change_generator_mode", passwordSwitch);
             Assert.NotEqual(0, code);
             Assert.Contains("Missing argument: [/normal | /suspend | /trial]", output);
         }
@@ -167,11 +167,11 @@ namespace Pelvatra.Tests
             }
 
             // GEN-OLD is no generator any more: that only warns.
-            var (code, output) = engine.Run("/change_generator", "/old:GEN-OLD", "/new:GEN-NEW", password);
+            var (code, output) = engine.Run("/change_generator", "/old:GEN-OLD", "/new:GEN-NEW", passwordSwitch);
             Assert.True(code == 0, output);
             Assert.Contains("Found NO Generator with OLD name 'GEN-OLD'", output);
 
-            (code, output) = engine.Run("/change_generator", "/old:GEN-OLD", "/new:GEN-NONE", password);
+            (code, output) = engine.Run("/change_generator", "/old:GEN-OLD", "/new:GEN-NONE", passwordSwitch);
             Assert.NotEqual(0, code);
             Assert.Contains("Found NO Generator with NEW name 'GEN-NONE'", output);
 
@@ -195,7 +195,7 @@ namespace Pelvatra.Tests
             File.WriteAllText(Path.Combine(engine.Home, "b.dll"), "");
             File.WriteAllLines(Path.Combine(engine.Home, "package.patch"), new[] { "# patched files", "b.dll", "gone.dll" });
 
-            var (code, output) = engine.Run("/patch", "/file:a.dll;missing.dll", password);
+            var (code, output) = engine.Run("/patch", "/file:a.dll;missing.dll", passwordSwitch);
             Assert.True(code == 0, output);
             Assert.Equal(new[] { "a.dll", "b.dll" }, File.ReadAllLines(Path.Combine(engine.Home, "package.patch")));
         }
@@ -278,7 +278,7 @@ namespace Pelvatra.Tests
         [InlineData("/fix_logon_logoff_sql_index", "", "", "SKIPPED. Product is not using SQL Server as backend", 0)]
         public void WindowsOrSqlServerJobStops(string job, string arg1, string arg2, string message, int exitCode)
         {
-            var (code, output) = engine.Run(new[] { job, arg1, arg2, password }.Where(m => m.Length > 0).ToArray());
+            var (code, output) = engine.Run(new[] { job, arg1, arg2, passwordSwitch }.Where(m => m.Length > 0).ToArray());
             Assert.True(code == exitCode, output);
             Assert.Contains(message, output);
         }
