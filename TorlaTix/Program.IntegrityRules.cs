@@ -1,4 +1,3 @@
-using mbase = System.Reflection.MethodBase;
 using System;
 using System.Data;
 using System.Security;
@@ -15,17 +14,10 @@ using CsvHelper;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using PelvatraOmega_DAL;
-using ADC = PelvatraOmega_DAL.PelvatraOmega_COPIA;
-using ARO = PelvatraOmega_DATA.Models.OmegaRelatorTable;
-using AROMGROUP = PelvatraOmega_DATA.Models.OmegaRelatorMGroupTable;
-using ARORULE = PelvatraOmega_DATA.Models.OmegaRelatorRuleTable;
-using ARX = PelvatraOmega_DATA.PelvatraOmega_DataContext;
-using gvar = TorlaTix.GlobalVariables;
-using lvar = TorlaTix.Program;
+using PelvatraOmega_DATA;
+using PelvatraOmega_DATA.Models;
 using log4net;
 using System.Data.Entity;
-using equot = System.Security.SecurityElement;
-using AHLP = PelreVel.PelvatraAtlasExtensions;
 using PelvatraGSO_DATA;
 using PelvatraGSO_DAL;
 using AAM_DAL;
@@ -53,7 +45,7 @@ namespace TorlaTix
                 Dictionary<string, string> emptyCC = new Dictionary<string, string>();
                 List<VendorInfo> vendors = VendorInfo.GetVendors();
 
-                using (ARX p = ADC.GetDbContext())
+                using (PelvatraOmega_DataContext p = PelvatraOmega_COPIA.GetDbContext())
                 {
                     // Deduplication key for rules already checked. The reported relator name is
                     // the first relator found using the rule, not all of them.
@@ -61,9 +53,9 @@ namespace TorlaTix
                     // ToList loads the relators fully before the inner lazy loads and raw queries
                     // run on the same context, so no reader is still open while they execute.
                     // Test-mode relators are skipped unless g_include_test_relator is set.
-                    foreach (ARO n in p.omegarelators.Where(m => m.testmode == false || gvar.g_include_test_relator == true).ToList())
+                    foreach (OmegaRelatorTable n in p.omegarelators.Where(m => m.testmode == false || GlobalVariables.g_include_test_relator == true).ToList())
                     {
-                        foreach (ARORULE r in n.omegarelatorrules.ToList())
+                        foreach (OmegaRelatorRuleTable r in n.omegarelatorrules.ToList())
                         {
                             string r_uniq, r_rule, r_vendor;
                             if(String.IsNullOrEmpty(r.assembly_prefix))
@@ -104,10 +96,10 @@ namespace TorlaTix
                                 // log summary shows one entry with the vendor seen last, while
                                 // each still gets its own integrity entity.
                                 emptyCC[r.rule] = r_vendor;
-                                gvar.g_integrity_entities.Add(new IntegrityEntity
+                                GlobalVariables.g_integrity_entities.Add(new IntegrityEntity
                                 {
                                     TestCase = TestCount,
-                                    TestGroup = gvar.g_integrity_testgroup,
+                                    TestGroup = GlobalVariables.g_integrity_testgroup,
                                     Severity = "Warning",
                                     Location = r_vendor,
                                     ObjectName = r.rule,
@@ -150,7 +142,7 @@ namespace TorlaTix
             {
                 // The exception is logged and not rethrown, so the caller goes on with later
                 // tests. Entities added before the failure stay in g_integrity_entities.
-                log.FatalFormat("Unhandled Exception in {0}: {1}", mbase.GetCurrentMethod().Name, exc.ExceptionToString());
+                log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, exc.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", exc.StackTrace);
             }
         }
@@ -167,14 +159,14 @@ namespace TorlaTix
             {
                 List<VendorInfo> vendors = VendorInfo.GetVendors();
 
-                using (ARX p = ADC.GetDbContext())
+                using (PelvatraOmega_DataContext p = PelvatraOmega_COPIA.GetDbContext())
                 {
                     // Stays true only while nothing has been reported, and gates the all-clear
                     // message.
                     bool nop = true;
-                    foreach (ARO n in p.omegarelators.Where(m => m.testmode == false || gvar.g_include_test_relator == true).ToList())
+                    foreach (OmegaRelatorTable n in p.omegarelators.Where(m => m.testmode == false || GlobalVariables.g_include_test_relator == true).ToList())
                     {
-                        foreach (ARORULE r in n.omegarelatorrules.ToList())
+                        foreach (OmegaRelatorRuleTable r in n.omegarelatorrules.ToList())
                         {
                             string r_rule, r_vendor;
                             if (String.IsNullOrEmpty(r.assembly_prefix))
@@ -201,10 +193,10 @@ namespace TorlaTix
                             if (!exists)
                             {
                                 log.ErrorFormat("(Error) {0} - Used Rule '{1}' ({2}) is INVALID", n.name, r.rule, r_vendor);
-                                gvar.g_integrity_entities.Add(new IntegrityEntity
+                                GlobalVariables.g_integrity_entities.Add(new IntegrityEntity
                                 {
                                     TestCase = TestCount,
-                                    TestGroup = gvar.g_integrity_testgroup,
+                                    TestGroup = GlobalVariables.g_integrity_testgroup,
                                     Severity = "Error",
                                     Location = "Relator",
                                     ObjectName = n.name,
@@ -224,7 +216,7 @@ namespace TorlaTix
             }
             catch (Exception exc)
             {
-                log.FatalFormat("Unhandled Exception in {0}: {1}", mbase.GetCurrentMethod().Name, exc.ExceptionToString());
+                log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, exc.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", exc.StackTrace);
             }
         }
@@ -242,12 +234,12 @@ namespace TorlaTix
             {
                 List<VendorInfo> vendors = VendorInfo.GetVendors();
 
-                using (ARX p = ADC.GetDbContext())
+                using (PelvatraOmega_DataContext p = PelvatraOmega_COPIA.GetDbContext())
                 {
                     bool nop = true;
-                    foreach (ARO n in p.omegarelators.Where(m => m.testmode == false || gvar.g_include_test_relator == true).ToList())
+                    foreach (OmegaRelatorTable n in p.omegarelators.Where(m => m.testmode == false || GlobalVariables.g_include_test_relator == true).ToList())
                     {
-                        foreach (ARORULE r in n.omegarelatorrules.ToList())
+                        foreach (OmegaRelatorRuleTable r in n.omegarelatorrules.ToList())
                         {
                             string r_rule, r_vendor;
                             if (String.IsNullOrEmpty(r.assembly_prefix))
@@ -294,15 +286,15 @@ namespace TorlaTix
                                     int maxCount = dist.Values.Max();
                                     // On a tie, the winner is whichever entry the dictionary
                                     // enumerates first.
-                                    KeyValuePair<string, int> pklongest = dist.Where(m => m.Value == maxCount).First();
-                                    string correct = pklongest.Key + "_";
+                                    KeyValuePair<string, int> mostFrequent = dist.Where(m => m.Value == maxCount).First();
+                                    string correct = mostFrequent.Key + "_";
                                     if (rule.NAME.StartsWith(correct) == false)
                                     {
                                         log.WarnFormat("(Warning) {0} - Used Rule '{1}' ({2}) has ABNORMAL name prefix (Normal: {3})", n.name, r.rule, r_vendor, correct);
-                                        gvar.g_integrity_entities.Add(new IntegrityEntity
+                                        GlobalVariables.g_integrity_entities.Add(new IntegrityEntity
                                         {
                                             TestCase = TestCount,
-                                            TestGroup = gvar.g_integrity_testgroup,
+                                            TestGroup = GlobalVariables.g_integrity_testgroup,
                                             Severity = "Warning",
                                             Location = "Relator",
                                             ObjectName = n.name,
@@ -324,7 +316,7 @@ namespace TorlaTix
             }
             catch (Exception exc)
             {
-                log.FatalFormat("Unhandled Exception in {0}: {1}", mbase.GetCurrentMethod().Name, exc.ExceptionToString());
+                log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, exc.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", exc.StackTrace);
             }
         }
@@ -341,15 +333,15 @@ namespace TorlaTix
             {
                 List<VendorInfo> vendors = VendorInfo.GetVendors();
 
-                using (ARX o = ADC.GetDbContext())
+                using (PelvatraOmega_DataContext o = PelvatraOmega_COPIA.GetDbContext())
                 {
 
-                    foreach (ARO n in o.omegarelators.Where(m => m.testmode == false || gvar.g_include_test_relator == true).ToList())
+                    foreach (OmegaRelatorTable n in o.omegarelators.Where(m => m.testmode == false || GlobalVariables.g_include_test_relator == true).ToList())
                     {
                         List<string> nodes = new List<string>() ;
-                        foreach (AROMGROUP p in n.omegarelatormgroups.ToList())
+                        foreach (OmegaRelatorMGroupTable p in n.omegarelatormgroups.ToList())
                         {
-                            List<string> m = AHLP.GetNodesOfMonitoringGroup(p.mgroup);
+                            List<string> m = PelvatraAtlasExtensions.GetNodesOfMonitoringGroup(p.mgroup);
                             if (!String.IsNullOrEmpty(p.exclude_nodes))
                             {
                                 // The exclusion list is comma-separated, trimmed and upper-cased,
@@ -366,7 +358,7 @@ namespace TorlaTix
 
                         List<string> toolsets = new List<string>();
                         bool omega = false;
-                        foreach (ARORULE r in n.omegarelatorrules.ToList())
+                        foreach (OmegaRelatorRuleTable r in n.omegarelatorrules.ToList())
                         {
                             string r_vendor;
                             if (String.IsNullOrEmpty(r.assembly_prefix))
@@ -444,10 +436,10 @@ namespace TorlaTix
                                     // Keywords on its own.
                                     foreach (string uls in unlicensed)
                                     {
-                                        gvar.g_integrity_entities.Add(new IntegrityEntity
+                                        GlobalVariables.g_integrity_entities.Add(new IntegrityEntity
                                         {
                                             TestCase = TestCount,
-                                            TestGroup = gvar.g_integrity_testgroup,
+                                            TestGroup = GlobalVariables.g_integrity_testgroup,
                                             Severity = "Error",
                                             Location = "CMDB-X",
                                             ObjectName = nd.name,
@@ -463,7 +455,7 @@ namespace TorlaTix
             }
             catch (Exception exc)
             {
-                log.FatalFormat("Unhandled Exception in {0}: {1}", mbase.GetCurrentMethod().Name, exc.ExceptionToString());
+                log.FatalFormat("Unhandled Exception in {0}: {1}", MethodBase.GetCurrentMethod().Name, exc.ExceptionToString());
                 log.FatalFormat("Exception Trace: {0}", exc.StackTrace);
             }
         }
