@@ -186,7 +186,7 @@ namespace TorlaTix
                 }
            }
 
-            var engineName4LOG = GlobalVariables.g_eEngineType == EngineType.Secondary ? "Secondary Generator" : "Primary Generator";
+            var engineTypeLabel = GlobalVariables.g_eEngineType == EngineType.Secondary ? "Secondary Generator" : "Primary Generator";
 
             using (var c = PelvatraGSO_COPIA.GetDbContext(GetDbAuditUser(GlobalVariables.EngineName, GlobalVariables.g_value)))
             {
@@ -213,14 +213,14 @@ namespace TorlaTix
 
                 // {3:n0} formats the affected count with group separators, e.g. 1234 as "1,234" in
                 // an English culture. "Operated At" receives the machine name.
-                LogUserEvent("Pelvatra Omega", System.Environment.UserDomainName + "\\" + System.Environment.UserName, System.Environment.MachineName, (int)EventLogEntryType.Warning, "TorlaTix", engineName4LOG,
+                LogUserEvent("Pelvatra Omega", System.Environment.UserDomainName + "\\" + System.Environment.UserName, System.Environment.MachineName, (int)EventLogEntryType.Warning, "TorlaTix", engineTypeLabel,
                     "Cluster Name Changed for {2}" + "\r\n" + 
                     "Old Value: {0}" + "\r\n" +
                     "New Value: {1} " + "\r\n" +
                     "Total Affected: {3:n0}" + "\r\n" +
                     "Operated By: {4}" + "\r\n" +
                     "Operated At: {5}",
-                    usedClusterName, GlobalVariables.g_value, engineName4LOG, intRes,
+                    usedClusterName, GlobalVariables.g_value, engineTypeLabel, intRes,
                     System.Environment.UserDomainName + "\\" + System.Environment.UserName, System.Environment.MachineName);
 
                 StartStopGenerators(allSameCluster);
@@ -265,7 +265,7 @@ namespace TorlaTix
             ///FIX relators
             var auditUser = GetDbAuditUser(GlobalVariables.EngineName, GlobalVariables.g_new_value);
 
-            bool cmdbFound = false;
+            bool engineFound = false;
             using (var c = PelvatraGSO_COPIA.GetDbContext(auditUser))
             {
                 // The new name is looked up in generators, then daughters, then agents. The first
@@ -275,10 +275,10 @@ namespace TorlaTix
                 if (a != null)
                 {
                     GlobalVariables.g_new_value = a.name;
-                    cmdbFound = true;
+                    engineFound = true;
                 }
             }
-            if (!cmdbFound)
+            if (!engineFound)
             {
                 using (var c = PelvatraOmega_COPIA.GetDbContext(auditUser))
                 {
@@ -286,11 +286,11 @@ namespace TorlaTix
                     if (a != null)
                     {
                         GlobalVariables.g_new_value = a.name;
-                        cmdbFound = true;
+                        engineFound = true;
                     }
                 }
             }
-            if (!cmdbFound)
+            if (!engineFound)
             {
                 using (var c = PelvatraOmega_COPIA.GetDbContext(auditUser))
                 {
@@ -298,12 +298,12 @@ namespace TorlaTix
                     if (a != null)
                     {
                         GlobalVariables.g_new_value = a.name;
-                        cmdbFound = true;
+                        engineFound = true;
                     }
                 }
             }
 
-            if (!cmdbFound)
+            if (!engineFound)
             {
                 throw new MyUserException("Invalid Generator name: {0}", GlobalVariables.g_new_value);
             }

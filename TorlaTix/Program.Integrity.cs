@@ -75,9 +75,7 @@ namespace TorlaTix
                     TypeNameHandling = TypeNameHandling.Auto,
                     NullValueHandling = NullValueHandling.Ignore
                 });
-                var StringContent = new StringContent(myContent, Encoding.UTF8, "application/json");
-
-                var postTask = httpClient.PostAsync("/api/login2", StringContent);
+                var postTask = httpClient.PostAsync("/api/login2", new StringContent(myContent, Encoding.UTF8, "application/json"));
                 postTask.Wait();
                 var response = postTask.Result;
 
@@ -361,12 +359,12 @@ namespace TorlaTix
 
         static void StartStopGenerators(List<OmegaMotorTable> engines, bool? bStart = null)
         {
-            foreach (var u_g in engines)
+            foreach (var engine in engines)
             {
                 // NETBIOS is preferred as the machine name; when the machine equals the engine
                 // name, the instance name is empty, meaning the default service instance.
-                var mach = string.IsNullOrEmpty(u_g.NETBIOS) ? u_g.name : u_g.NETBIOS;
-                var instanceName = string.IsNullOrEmpty(mach) ? string.Empty : string.Compare(mach, u_g.name, true) == 0 ? string.Empty : u_g.name;
+                var mach = string.IsNullOrEmpty(engine.NETBIOS) ? engine.name : engine.NETBIOS;
+                var instanceName = string.IsNullOrEmpty(mach) ? string.Empty : string.Compare(mach, engine.name, true) == 0 ? string.Empty : engine.name;
                 StartStopGenerator(GlobalVariables.g_eEngineType, mach, instanceName, bStart);
             }
         }

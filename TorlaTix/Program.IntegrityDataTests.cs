@@ -284,11 +284,11 @@ namespace TorlaTix
                         // instead of being bound as a single value.
                         foreach (ComplianceRow row in dbcontext.Database.SqlQuery<ComplianceRow>(strQuery, lCompRule.Cast<object>().ToArray()).ToList())
                         {
-                            bool bPoor = true;
+                            bool bWellConfigured = true;
 
                             if (row.WCP_ARCHIVE_EVENT_ID == "1-9999")
                             {
-                                bPoor = false;
+                                bWellConfigured = false;
                             }
                             else
                             {
@@ -297,12 +297,12 @@ namespace TorlaTix
                                 {
                                     if (filter.Ids.Any(m => m.bExclude))
                                     {
-                                        bPoor = false;
+                                        bWellConfigured = false;
                                     }
                                 }
                             }
 
-                            if (!bPoor)
+                            if (!bWellConfigured)
                             {
                                 // Keyed by rule name, so a repeated name overwrites the earlier
                                 // value and gets one summary line. An IntegrityEntity is still

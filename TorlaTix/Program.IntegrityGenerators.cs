@@ -754,29 +754,29 @@ namespace TorlaTix
                 // Except is a set difference. It also drops duplicate licensed names and, with
                 // OrdinalIgnoreCase, matches names regardless of case, so "NodeA" and "nodea"
                 // count as the same node.
-                var notlicensedandmonitored = licensednodes.Except(monitorednodes, StringComparer.OrdinalIgnoreCase).ToList();
+                var licensednotmonitored = licensednodes.Except(monitorednodes, StringComparer.OrdinalIgnoreCase).ToList();
                 // Sorting keeps the numbered list stable from run to run.
-                notlicensedandmonitored.Sort();
+                licensednotmonitored.Sort();
 
                 // An empty difference, which includes the case where nothing is licensed, means
                 // every licensed node was polled within the hour.
-                if (notlicensedandmonitored.Count <= 0)
+                if (licensednotmonitored.Count <= 0)
                 {
                     log.InfoFormat("All License Nodes are monitored for connectity status");
                 }
-                else if (notlicensedandmonitored.Count == 1)
+                else if (licensednotmonitored.Count == 1)
                 {
                     log.WarnFormat(
                         "Global Status might not be working. Node '{0}' is licensed but NOT monitored for connectivity status in past one hour.",
-                        notlicensedandmonitored.First());
+                        licensednotmonitored.First());
                 }
                 else
                 {
                     string warnings = "Global Status might not be working. Following nodes are licensed but NOT monitored for connectivity status in past one hour";
-                    for (int i = 0; i < notlicensedandmonitored.Count; i++)
+                    for (int i = 0; i < licensednotmonitored.Count; i++)
                     {
                         // The list is numbered from 1, one node per line, under the heading.
-                        warnings = warnings + Environment.NewLine + string.Format("{0}. {1}", i + 1, notlicensedandmonitored[i]);
+                        warnings = warnings + Environment.NewLine + string.Format("{0}. {1}", i + 1, licensednotmonitored[i]);
                     }
                     log.Warn(warnings);
                 }

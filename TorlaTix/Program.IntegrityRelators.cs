@@ -68,20 +68,20 @@ namespace TorlaTix
 
                     // Relators in test mode are checked only when g_include_test_relator is set.
                     // The other tests use the same filter.
-                    foreach (var oUrgentRelator in cxt.omegarelators
+                    foreach (var oRelator in cxt.omegarelators
                         .Where(m => m.testmode == false || GlobalVariables.g_include_test_relator).ToList())
                     {
-                        foreach (var m_cxt in oUrgentRelator.omegarelatormgroups.ToList())
+                        foreach (var relatorMGroup in oRelator.omegarelatormgroups.ToList())
                         {
                             // The primary engine of the group always comes first. Backup engines
                             // are appended only when that field is non-empty.
-                            var v_engines = new List<string>() { m_cxt.engine };
+                            var v_engines = new List<string>() { relatorMGroup.engine };
 
-                            if (!string.IsNullOrEmpty(m_cxt.backup_engines))
+                            if (!string.IsNullOrEmpty(relatorMGroup.backup_engines))
                             {
                                 // Backup engines are a comma-separated list, and each entry is
                                 // trimmed, so "A, B" gives "A" and "B".
-                                var v_backup_engines = Array.ConvertAll(m_cxt.backup_engines.Split(new char[] { ',' }),
+                                var v_backup_engines = Array.ConvertAll(relatorMGroup.backup_engines.Split(new char[] { ',' }),
                                 delegate (string s) { return s.Trim(); }).ToList();
 
                                 v_engines.AddRange(v_backup_engines);
@@ -112,14 +112,14 @@ namespace TorlaTix
 
                                         if (!dict_secondary_clusters.Values.ToList().Distinct().ToList().Any(m => string.Compare(m, s_cluster_name, true) == 0))
                                         {
-                                            log.ErrorFormat("(Error) {0} - Secondary Generator Cluster '{1}' DOES NOT exist", oUrgentRelator.name, s_cluster_name);
+                                            log.ErrorFormat("(Error) {0} - Secondary Generator Cluster '{1}' DOES NOT exist", oRelator.name, s_cluster_name);
                                             GlobalVariables.g_integrity_entities.Add(new IntegrityEntity
                                             {
                                                 TestCase = TestCount,
                                                 TestGroup = GlobalVariables.g_integrity_testgroup,
                                                 Severity = "Error",
                                                 Location = "Relator",
-                                                ObjectName = oUrgentRelator.name,
+                                                ObjectName = oRelator.name,
                                                 Keywords = "Secondary Generator,Pelvatra Advanced Clustering",
                                                 Description = string.Format("Secondary Generator Cluster {0} DOES NOT exist", s_cluster_name)
                                             });
@@ -129,14 +129,14 @@ namespace TorlaTix
                                     }
                                     else if (!list_primary_engines.Any(x => string.Compare(x, engine, true) == 0) && !dict_secondary_clusters.Keys.ToList().Any(x => string.Compare(x, engine, true) == 0) && !list_agents.Any(x => string.Compare(x, engine, true) == 0))
                                     {
-                                        log.ErrorFormat("(Error) {0} - Generator '{1}' DOES NOT exist", oUrgentRelator.name, engine);
+                                        log.ErrorFormat("(Error) {0} - Generator '{1}' DOES NOT exist", oRelator.name, engine);
                                         GlobalVariables.g_integrity_entities.Add(new IntegrityEntity
                                         {
                                             TestCase = TestCount,
                                             TestGroup = GlobalVariables.g_integrity_testgroup,
                                             Severity = "Error",
                                             Location = "Relator",
-                                            ObjectName = oUrgentRelator.name,
+                                            ObjectName = oRelator.name,
                                             Keywords = "Generator",
                                             Description = string.Format("Generator '{0}' DOES NOT exist", engine)
                                         });
@@ -148,7 +148,7 @@ namespace TorlaTix
 
                             if (bIsRelatorGood)
                             {
-                                log.InfoFormat("{0} - ALL used Generators in Relator are defined", oUrgentRelator.name);
+                                log.InfoFormat("{0} - ALL used Generators in Relator are defined", oRelator.name);
                             }
                         }
                     }
@@ -182,8 +182,8 @@ namespace TorlaTix
                 using (var cxt = PelvatraOmega_COPIA.GetDbContext())
                 {
 
-                    foreach (var ip_cxt in cxt.omegarelators.Where(m => m.testmode == false || GlobalVariables.g_include_test_relator).ToList())
-                        foreach (var m_cxt in ip_cxt.omegarelatormgroups.ToList())
+                    foreach (var relator in cxt.omegarelators.Where(m => m.testmode == false || GlobalVariables.g_include_test_relator).ToList())
+                        foreach (var relatorMGroup in relator.omegarelatormgroups.ToList())
                         {
                             List<string> temp;
 
@@ -191,16 +191,16 @@ namespace TorlaTix
                             {
                                 // A missing key throws here, and the catch then creates the list.
                                 // Any other exception from the lookup also ends up in the catch.
-                                temp = dict_mgroup2relator[m_cxt.mgroup];
+                                temp = dict_mgroup2relator[relatorMGroup.mgroup];
                             }
                             catch
                             {
                                 temp = new List<string>();
-                                dict_mgroup2relator[m_cxt.mgroup] = temp;
+                                dict_mgroup2relator[relatorMGroup.mgroup] = temp;
                             }
 
                             // A relator that uses the same group twice is listed only once.
-                            if (temp.IndexOf(ip_cxt.name) < 0) { temp.Add(ip_cxt.name); }
+                            if (temp.IndexOf(relator.name) < 0) { temp.Add(relator.name); }
                         }
                 }
 
@@ -273,23 +273,23 @@ namespace TorlaTix
             {
                 using (var cxt = PelvatraOmega_COPIA.GetDbContext())
                 {
-                    var v_listurgentrelator = cxt.omegarelators.Where(m => m.testmode == false || GlobalVariables.g_include_test_relator).ToList();
+                    var v_listrelator = cxt.omegarelators.Where(m => m.testmode == false || GlobalVariables.g_include_test_relator).ToList();
 
                     bool bAllGood = true;
 
-                    foreach (var urgentrelator in v_listurgentrelator)
+                    foreach (var relator in v_listrelator)
                     {
                         bool isempty = true;
 
-                        foreach (var m_cxt in urgentrelator.omegarelatormgroups.ToList())
+                        foreach (var relatorMGroup in relator.omegarelatormgroups.ToList())
                         {
-                            var nodes = m_cxt.mgroup.GetNodesOfMonitoringGroup();
+                            var nodes = relatorMGroup.mgroup.GetNodesOfMonitoringGroup();
 
-                            if (!string.IsNullOrEmpty(m_cxt.exclude_nodes))
+                            if (!string.IsNullOrEmpty(relatorMGroup.exclude_nodes))
                             {
                                 // Exclusions are comma-separated and compared in upper case on
                                 // both sides, so " web01 " removes "WEB01" and "Web01".
-                                var exclude_nodes = Array.ConvertAll(m_cxt.exclude_nodes.Split(new char[] { ',' }),
+                                var exclude_nodes = Array.ConvertAll(relatorMGroup.exclude_nodes.Split(new char[] { ',' }),
                                 delegate (string s) { return s.Trim().ToUpper(); }).ToList();
                                 nodes.RemoveAll(m => exclude_nodes.Contains(m.ToUpper()));
                             }
@@ -307,7 +307,7 @@ namespace TorlaTix
                         {
                             // Logged at error level, but both the text and the recorded severity
                             // say Warning.
-                            log.ErrorFormat("(Warning) {0} - No nodes are monitored by this Relator", urgentrelator.name);
+                            log.ErrorFormat("(Warning) {0} - No nodes are monitored by this Relator", relator.name);
 
                             GlobalVariables.g_integrity_entities.Add(new IntegrityEntity
                             {
@@ -315,7 +315,7 @@ namespace TorlaTix
                                 TestGroup = GlobalVariables.g_integrity_testgroup,
                                 Severity = "Warning",
                                 Location = "Relator",
-                                ObjectName = urgentrelator.name,
+                                ObjectName = relator.name,
                                 Keywords = "Monitoring Group,Relator",
                                 Description = string.Format("No nodes are monitored by this Relator")
                             });
@@ -354,25 +354,25 @@ namespace TorlaTix
                 {
                     // The 10-minute threshold is applied in the query. Only the split between
                     // error and warning is decided below.
-                    var v_cmindexes = cxt.omegarelators.Where(m => (m.testmode == false || GlobalVariables.g_include_test_relator) && m.omegarelatorescalations.Any(x => x.fire_after_minutes < 10)).ToList();
+                    var v_relators = cxt.omegarelators.Where(m => (m.testmode == false || GlobalVariables.g_include_test_relator) && m.omegarelatorescalations.Any(x => x.fire_after_minutes < 10)).ToList();
 
                     bool bAllGood = true;
 
-                    foreach (var cmindex in v_cmindexes)
+                    foreach (var relator in v_relators)
                     {
                         // A value of zero or less is an error and outranks any short positive
                         // value. For example, escalations at 0 and 5 minutes give one Error only.
                         // Values from 1 to 9 give a Warning.
-                        if (cmindex.omegarelatorescalations.Any(m => m.fire_after_minutes <= 0))
+                        if (relator.omegarelatorescalations.Any(m => m.fire_after_minutes <= 0))
                         {
-                            log.ErrorFormat("(Error) {0} - This Production Relation Contains misconfigured escalation", cmindex.name);
+                            log.ErrorFormat("(Error) {0} - This Production Relation Contains misconfigured escalation", relator.name);
                             GlobalVariables.g_integrity_entities.Add(new IntegrityEntity
                             {
                                 TestCase = TestCount,
                                 TestGroup = GlobalVariables.g_integrity_testgroup,
                                 Severity = "Error",
                                 Location = "Relator",
-                                ObjectName = cmindex.name,
+                                ObjectName = relator.name,
                                 Keywords = "Escalation,Relator",
                                 Description = string.Format("Escalation is misconfigured")
                             });
@@ -380,14 +380,14 @@ namespace TorlaTix
                         }
                         else
                         {
-                            log.ErrorFormat("(Warning) {0} - This Production Relation Contains escalation firing too soon", cmindex.name);
+                            log.ErrorFormat("(Warning) {0} - This Production Relation Contains escalation firing too soon", relator.name);
                             GlobalVariables.g_integrity_entities.Add(new IntegrityEntity
                             {
                                 TestCase = TestCount,
                                 Severity = "Warning",
                                 TestGroup = GlobalVariables.g_integrity_testgroup,
                                 Location = "Relator",
-                                ObjectName = cmindex.name,
+                                ObjectName = relator.name,
                                 Keywords = "Escalation,Relator",
                                 Description = string.Format("Escalation is configured to fire too soon")
                             });
@@ -424,15 +424,15 @@ namespace TorlaTix
                 using (var cxt = PelvatraOmega_COPIA.GetDbContext())
                 {
                     // Count <= 0 means the relator has no notification entries at all.
-                    var v_cmindexes = cxt.omegarelators.Where(m => (m.testmode == false || GlobalVariables.g_include_test_relator)
+                    var v_relators = cxt.omegarelators.Where(m => (m.testmode == false || GlobalVariables.g_include_test_relator)
                         && m.auto_resolution
                         && m.omegarelatornotifications.Count <= 0).ToList();
 
                     bool bAllGood = true;
 
-                    foreach (var cmindex in v_cmindexes)
+                    foreach (var relator in v_relators)
                     {
-                        log.ErrorFormat("(Warning) {0} - Auto Resolution without Notification", cmindex.name);
+                        log.ErrorFormat("(Warning) {0} - Auto Resolution without Notification", relator.name);
 
                         GlobalVariables.g_integrity_entities.Add(new IntegrityEntity
                         {
@@ -440,7 +440,7 @@ namespace TorlaTix
                             TestGroup = GlobalVariables.g_integrity_testgroup,
                             Severity = "Warning",
                             Location = "Relator",
-                            ObjectName = cmindex.name,
+                            ObjectName = relator.name,
                             Keywords = "Relator,Auto Resolution,Notification",
                             Description = string.Format("Auto Resolution without Notification")
                         });
@@ -482,33 +482,33 @@ namespace TorlaTix
 
                 using (var cxt = PelvatraOmega_COPIA.GetDbContext())
                 {
-                    var cmindexes = cxt.omegarelators.Where(m => m.testmode == false || GlobalVariables.g_include_test_relator).ToList();
+                    var relators = cxt.omegarelators.Where(m => m.testmode == false || GlobalVariables.g_include_test_relator).ToList();
 
-                    foreach (var cmindex in cmindexes)
+                    foreach (var relator in relators)
                     {
                         // Relators that have any prerequisite rule are skipped entirely and
                         // produce no finding.
-                        if (cmindex.omegarelatorrules != null && cmindex.omegarelatorrules.Any(m => m.prerequisite))
+                        if (relator.omegarelatorrules != null && relator.omegarelatorrules.Any(m => m.prerequisite))
                         {
                             continue;
                         }
 
                         // A relator with no rule list, or with no rule starting "SLA_" or "NDE_",
                         // should have the option set. The prefix match is case-sensitive.
-                        if (cmindex.omegarelatorrules == null || !cmindex.omegarelatorrules.Any(m => m.rule.StartsWith("SLA_") || m.rule.StartsWith("NDE_")))
+                        if (relator.omegarelatorrules == null || !relator.omegarelatorrules.Any(m => m.rule.StartsWith("SLA_") || m.rule.StartsWith("NDE_")))
                         {
-                            if (!cmindex.not_run_rules_on_inaccessible_node)
+                            if (!relator.not_run_rules_on_inaccessible_node)
                             {
                                 // listGood holds relators that are missing the option, and each
                                 // gets a Warning.
-                                listGood.Add(cmindex.name);
+                                listGood.Add(relator.name);
                                 GlobalVariables.g_integrity_entities.Add(new IntegrityEntity
                                 {
                                     TestCase = TestCount,
                                     TestGroup = GlobalVariables.g_integrity_testgroup,
                                     Severity = "Warning",
                                     Location = "Relator",
-                                    ObjectName = cmindex.name,
+                                    ObjectName = relator.name,
                                     Keywords = "Relator,Inaccessible Node",
                                     Description = string.Format("Relator does not test System Down Rule or SLA Rule. Consider set option 'Do Not Apply Rules in Relator To An Inaccessible Node'")
                                 });
@@ -518,9 +518,9 @@ namespace TorlaTix
                         {                            
                             // A relator with an SLA_ or NDE_ rule must not have the option set. If
                             // it does, it goes to listBad with an Error.
-                            if (cmindex.not_run_rules_on_inaccessible_node)
+                            if (relator.not_run_rules_on_inaccessible_node)
                             {
-                                listBad.Add(cmindex.name);
+                                listBad.Add(relator.name);
 
                                 GlobalVariables.g_integrity_entities.Add(new IntegrityEntity
                                 {
@@ -528,7 +528,7 @@ namespace TorlaTix
                                     TestGroup = GlobalVariables.g_integrity_testgroup,
                                     Severity = "Error",
                                     Location = "Relator",
-                                    ObjectName = cmindex.name,
+                                    ObjectName = relator.name,
                                     Keywords = "Relator,Inaccessible Node",
                                     Description = string.Format("Relator tests System Down Rule or SLA Rule. Do NOT set Option 'Do Not Apply Rules in Relator To An Inaccessible Node'")
                                 });

@@ -537,14 +537,14 @@ namespace TorlaTix
                 log.Info(Utilities.PairValues("SQL Database", string.Format("{0} ({1})", cfg.SqlDatabase, cfg.SqlServer)));
 
                 string logonOptionText = cfg.LogonOption.HasValue ? Utilities.GetEnumDescription(cfg.LogonOption.Value) : null;
-                string sql = PelvatraOmega_COPIA.GetSqlServerJson(cfg.SqlServer, cfg.SqlDatabase, logonOptionText, cfg.SqlLogon, cfg.SqlPassword, cfg.TrustServerCertificate, cfg.Encrypt, null);
-                PelvatraOmega_COPIA.Initialize(PelvatraOmega_DBType.SqlServer, sql, extra);
-                PelvatraSIEM_COPIA.Initialize(PelvatraSIEM_DBType.SqlServer, sql, extra);
-                PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.MsSQLServer, sql, extra);
-                AAM_COPIA.Initialize(AAM_DBType.MsSQLServer, sql, extra);
-                PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.MsSQLServer, sql, extra);
-                CAL_COPIA.Initialize(CAL_DBType.MsSQLServer, sql, extra);
-                AOF_COPIA.Initialize(AOF_DBType.SQLSERVER, sql, extra);
+                string sqlServerJson = PelvatraOmega_COPIA.GetSqlServerJson(cfg.SqlServer, cfg.SqlDatabase, logonOptionText, cfg.SqlLogon, cfg.SqlPassword, cfg.TrustServerCertificate, cfg.Encrypt, null);
+                PelvatraOmega_COPIA.Initialize(PelvatraOmega_DBType.SqlServer, sqlServerJson, extra);
+                PelvatraSIEM_COPIA.Initialize(PelvatraSIEM_DBType.SqlServer, sqlServerJson, extra);
+                PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.MsSQLServer, sqlServerJson, extra);
+                AAM_COPIA.Initialize(AAM_DBType.MsSQLServer, sqlServerJson, extra);
+                PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.MsSQLServer, sqlServerJson, extra);
+                CAL_COPIA.Initialize(CAL_DBType.MsSQLServer, sqlServerJson, extra);
+                AOF_COPIA.Initialize(AOF_DBType.SQLSERVER, sqlServerJson, extra);
                 return;
             }
 
@@ -554,13 +554,13 @@ namespace TorlaTix
             cfg.SqlDatabase = Path.Combine(home, "PelvatraOmega.db");
             log.Info(Utilities.PairValues("SQL Database", cfg.SqlDatabase));
 
-            string aam = AAM_COPIA.GetSqliteJson(Path.Combine(home, "AAM.db"));
+            string aamJson = AAM_COPIA.GetSqliteJson(Path.Combine(home, "AAM.db"));
             PelvatraOmega_COPIA.Initialize(PelvatraOmega_DBType.Sqlite, PelvatraOmega_COPIA.GetSqliteJson(cfg.SqlDatabase), null);
             PelvatraSIEM_COPIA.Initialize(PelvatraSIEM_DBType.Sqlite, PelvatraSIEM_COPIA.GetSqliteJson(Path.Combine(home, "PelvatraSIEMComplete.db")), null);
-            PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SQLite, aam, null);
-            AAM_COPIA.Initialize(AAM_DBType.SQLite, aam, null);
-            PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.SQLite, aam, null);
-            CAL_COPIA.Initialize(CAL_DBType.SQLite, aam, null);
+            PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SQLite, aamJson, null);
+            AAM_COPIA.Initialize(AAM_DBType.SQLite, aamJson, null);
+            PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.SQLite, aamJson, null);
+            CAL_COPIA.Initialize(CAL_DBType.SQLite, aamJson, null);
             AOF_COPIA.Initialize(AOF_DBType.SQLITE, AOF_COPIA.GetSqliteJson(Path.Combine(home, "AOF.db")), null);
         }
     }

@@ -870,11 +870,11 @@ namespace TorlaTix
                         http.DefaultRequestHeaders.Add("OmegaUser", PelvatraOmegaCore.AWSHttpHeader.GetOmegaUser());
 
                         System.Net.Http.StringContent content = new System.Net.Http.StringContent(req.ToString(), System.Text.Encoding.UTF8, "application/json");
-                        var response = http.PostAsync("api/OmegaSystemInfo/LogUserEvent", content);
+                        var postTask = http.PostAsync("api/OmegaSystemInfo/LogUserEvent", content);
                         // The post is awaited synchronously with a 30-second timeout.
-                        response.Wait();
+                        postTask.Wait();
 
-                        if (!response.Result.IsSuccessStatusCode)
+                        if (!postTask.Result.IsSuccessStatusCode)
                             throw new MyUserException("Could not access Mother Generator ({0})", url);
                     }
                 }

@@ -458,9 +458,7 @@ namespace TorlaTix
 
                 GlobalVariables.g_InteractiveLogPath = GlobalVariables.LogPath;
 
-                Log4NetWrapper Wrapper = new Log4NetWrapper();
-
-                return Wrapper.ConfigureLog4Net(false, GlobalVariables.ImportantLogPath, false, true, false);
+                return new Log4NetWrapper().ConfigureLog4Net(false, GlobalVariables.ImportantLogPath, false, true, false);
             }
             catch (Exception)
             {
@@ -503,9 +501,7 @@ namespace TorlaTix
 
             GetLocalServiceNameString(out service_name, out old_service_name);
 
-            var info = PelvatraWin32APIHelper.ServiceInstaller.GetServiceInfo(Environment.MachineName, service_name);
-
-            return info.startName;
+            return PelvatraWin32APIHelper.ServiceInstaller.GetServiceInfo(Environment.MachineName, service_name).startName;
         }
 
         static void ExportCSV()

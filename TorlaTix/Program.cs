@@ -102,7 +102,7 @@ namespace TorlaTix
                         }
 
                         // Make sure the machine does not already exist in the CSV
-                        if (!string.IsNullOrEmpty(name) && !string.IsNullOrEmpty(name) && !machines.Any(m => string.Compare(m, name, true) == 0))
+                        if (!string.IsNullOrEmpty(name) && !machines.Any(m => string.Compare(m, name, true) == 0))
                         {
                             // The name is recorded before its type is checked. A row with an empty
                             // or unknown type is still counted as present and keeps an existing
@@ -500,7 +500,7 @@ namespace TorlaTix
                                                 switch (sub_type?.ToLower())
                                                 {
                                                     case "esx":
-                                                        vt.type = 0; // 0 for ESX SERVER
+                                                        vt.type = (int)PelvatraAtlasCommon.VMwareObjectType.et_host;
                                                         vt.domain = domain;
                                                         vt.OS = os;
                                                         vt.version = ver;
@@ -508,15 +508,15 @@ namespace TorlaTix
                                                         break;
 
                                                     case "vm_datacenter":
-                                                        vt.type = 1; // 1 for VM_DATACENTER
+                                                        vt.type = (int)PelvatraAtlasCommon.VMwareObjectType.et_datacenter;
                                                         break;
 
                                                     case "vm_cluster":
-                                                        vt.type = 2; // 2 for VM_CLUSTER
+                                                        vt.type = (int)PelvatraAtlasCommon.VMwareObjectType.et_cluster;
                                                         break;
 
                                                     case "vm_rspl":
-                                                        vt.type = 3; // 3 for VM_RSPL
+                                                        vt.type = (int)PelvatraAtlasCommon.VMwareObjectType.et_resourcepool;
                                                         break;
                                                 }
 
