@@ -32,7 +32,7 @@ namespace CalneNia
         /// <summary>
         /// Upgrades one other pooled engine over its admin share and returns false instead of
         /// throwing, so a failing engine does not stop the caller's loop. Its service is stopped
-        /// and restarted only for the Single service type.
+        /// and restarted only for the StandaloneAAMService type.
         /// </summary>
         private static bool UpgradeAAM(string motorName, string machine, string home_path, string share, List<string> commonFiles) {
             try {
@@ -86,7 +86,7 @@ namespace CalneNia
                 catch {
                     //Squelch.
                 }
-                // The service was stopped above for Single, so its binaries are not locked while
+                // The service was stopped above for StandaloneAAMService, so its binaries are not locked while
                 // they are overwritten.
                 OmegaSetupHelper.CopyProductFiles("AAM", remotepath, commonFiles, GlobalVariables.g_AAMVersion);
 
@@ -202,7 +202,7 @@ namespace CalneNia
         }
 
         /// <summary>
-        /// Installs or upgrades the alert service on this machine. For Single it also upgrades the
+        /// Installs or upgrades the alert service on this machine. For StandaloneAAMService it also upgrades the
         /// other pooled engines. Every failure is rethrown as a MyUserException naming the service
         /// and machine.
         /// </summary>
@@ -248,7 +248,7 @@ namespace CalneNia
                         // SQL settings read from the registry must be loaded first, because
                         // InitializeAAMCOPIA picks the backend type from them.
                         InitializeAAMCOPIA();
-                        // Only a Single install that is not a single-engine upgrade walks the
+                        // Only a StandaloneAAMService install that is not a single-engine upgrade walks the
                         // engine table. This local engine is skipped by name and upgraded later in
                         // this method.
                         if (false == GlobalVariables.g_bSingleUpgrade && GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.StandaloneAAMService) {
@@ -412,8 +412,9 @@ namespace CalneNia
                             }
                         }
 
-                        // Maps the service type to its generator value: Normal is "normal", Single
-                        // is "standalone", MailQ is "mail", SMSQ is "sms". Any other type writes
+                        // Maps the service type to its generator value: AAMService is "normal",
+                        // StandaloneAAMService is "standalone", AlertSender is "mail", AlertListener
+                        // is "sms". Any other type writes
                         // no generator key.
                         string generator_value = string.Empty;
                         switch (GlobalVariables.g_eAAMServiceType) {
@@ -442,7 +443,7 @@ namespace CalneNia
 
                         config.Save();
                     }
-                    // Normal and Single also need PelvatraOmegaAAM.exe.config. MailQ and SMSQ each
+                    // AAMService and StandaloneAAMService also need PelvatraOmegaAAM.exe.config. AlertSender and AlertListener each
                     // get their own service config, which holds only the alias.
                     if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.AAMService || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.StandaloneAAMService) {
 
@@ -530,7 +531,7 @@ namespace CalneNia
                 if (GlobalVariables.g_operation == SetupOper.INSTALL) {
                     //Configure registry
                     bool bMpsDiscovery = true;
-                    // MPS discovery is enabled only for the queue service types, MailQ and SMSQ.
+                    // MPS discovery is enabled only for the queue service types, AlertSender and AlertListener.
                     if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.AAMService ||
                         GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.StandaloneAAMService) {
                         bMpsDiscovery = false;
@@ -550,7 +551,7 @@ namespace CalneNia
 
                 // Install only when AAM is not yet installed
                 if (GlobalVariables.g_eAAMServiceType != AAMCommon.AAMServiceType.AAMService) {
-                    // Normal gets no Windows service. Other types get the service installed on
+                    // AAMService gets no Windows service. Other types get the service installed on
                     // first install and started on upgrade, since it was stopped earlier for
                     // upgrade.
                     if(!GlobalVariables.g_bAAMInstalled)

@@ -541,7 +541,7 @@ namespace CalneNia
                     // same condition that guarded the peer upgrade above.
                     if ((GlobalVariables.g_eOmegaServiceType != EngineType.Offload) && (!GlobalVariables.g_bSingleUpgrade))
                     {
-                        // Upgrade all from this secondary server (Not for OmegaSlave, they are upgraded from it's parent server)
+                        // Upgrade all from this secondary server (Not for Offload engines, they are upgraded from it's parent server)
                         try
                         {
                             using (PelvatraGSO_DATA.PelvatraGSO_DataContext dc = PelvatraGSO_DAL.PelvatraGSO_COPIA.GetDbContext())

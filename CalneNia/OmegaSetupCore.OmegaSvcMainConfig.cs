@@ -29,7 +29,7 @@ namespace CalneNia
         private static void ConfigureOmegaSvcMainExe()
         {
             System.Configuration.Configuration oConfig = GlobalVariables.GetOmegaSvcMainConfiguration(GlobalVariables.g_OmegaInstallPath);
-            // An independent engine has no mother, so only the location is written for it.
+            // A Primary engine has no mother, so only the location is written for it.
             if (GlobalVariables.g_eOmegaServiceType != EngineType.Primary)
             {
                 // Each setting follows the same pattern: add the key when it is absent, otherwise

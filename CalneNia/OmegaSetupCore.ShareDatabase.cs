@@ -40,8 +40,8 @@ namespace CalneNia
         /// </summary>
         private static void PrepareShareDatabase(bool bResetData, bool bOmegaDaughter)
         {
-            // Sets up the four shared databases, registers this engine when it runs as rule
-            // processor, then loads the bundled definitions. With bResetData true, each area is
+            // Sets up the four shared databases, registers this engine when it runs as
+            // StandaloneAAMService, then loads the bundled definitions. With bResetData true, each area is
             // cleared and reseeded from the bundled files. With it false, bundled entries are
             // merged in without overwriting stored rows. With bOmegaDaughter true, the method
             // stops after the engine registration.
@@ -76,7 +76,7 @@ namespace CalneNia
             if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.StandaloneAAMService)
             {
                 {
-                    // Only the rule processor service registers itself here. The engine row is
+                    // Only a StandaloneAAMService registers itself here. The engine row is
                     // found by GlobalVariables.EngineName, so two machines sharing an engine name
                     // share one row.
                     OmegaMotorTable omotor = PelvatraGSO_DAL.PelvatraGSO_COPIA.Get<OmegaMotorTable>(e => e.name == GlobalVariables.EngineName);

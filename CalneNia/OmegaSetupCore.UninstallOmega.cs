@@ -202,8 +202,8 @@ namespace CalneNia
 
         /// <summary>
         /// Uninstalls the local Omega engine. Order: stop and remove the service, unregister from
-        /// the mother (not on a Generator), clean up the motor and agent tables, remove AAM/AOF
-        /// (Generator only), clear the registry, then delete the share and the files. Does nothing
+        /// the mother (not on a Primary), clean up the motor and agent tables, remove AAM/AOF
+        /// (Primary only), clear the registry, then delete the share and the files. Does nothing
         /// but log when the engine is not installed.
         /// </summary>
         public static void UninstallOmega()
@@ -222,7 +222,7 @@ namespace CalneNia
                     GlobalVariables.g_fnShowProgress?.Invoke(10, "Removed Windows service '{0}'",
                         GlobalVariables.OmegaServiceDisplayName);
 
-                    // A Generator has no mother to unregister from; Daughter and Trusted engines
+                    // A Primary has no mother to unregister from; Secondary and Offload engines
                     // remove their own record on the mother Generator first.
                     if (GlobalVariables.g_eOmegaServiceType != PelvatraOmegaCommon.EngineType.Primary)
                     {
@@ -365,8 +365,8 @@ namespace CalneNia
                         }
                     }
 
-                    // Trusted Agents have no local registry and database state of their own, so
-                    // only Generators and Daughters clean up their motor and agent tables.
+                    // Offload engines have no local registry and database state of their own, so
+                    // only Primary and Secondary engines clean up their motor and agent tables.
                     if (GlobalVariables.g_eOmegaServiceType != PelvatraOmegaCommon.EngineType.Offload)
                     {
                         var regKey = "Software\\Pelvatra\\PELVATRA_OMEGA";
@@ -477,7 +477,7 @@ namespace CalneNia
                         }
                     }
 
-                    // Only a Generator hosts the AAM and AOF components; each adds its share to
+                    // Only a Primary hosts the AAM and AOF components; each adds its share to
                     // the progress base.
                     if (GlobalVariables.g_eOmegaServiceType == PelvatraOmegaCommon.EngineType.Primary)
                     {
@@ -493,8 +493,8 @@ namespace CalneNia
                     var rehKey = "PELVATRA_OMEGA";
                     if (GlobalVariables.g_eOmegaServiceType == PelvatraOmegaCommon.EngineType.Secondary)
                         rehKey += "@DAUGHTER";
-                    // The product registry is cleared before the files are deleted; Daughters use
-                    // the "@DAUGHTER" key so that a Generator on the same machine is left alone.
+                    // The product registry is cleared before the files are deleted; Secondary engines use
+                    // the "@DAUGHTER" key so that a Primary on the same machine is left alone.
                     OmegaSetupHelper.ConfigureProducts(GlobalVariables.g_OmegaInstallPath, rehKey, true, GlobalVariables.g_eOmegaServiceType == PelvatraOmegaCommon.EngineType.Offload);
                     GlobalVariables.g_fnShowProgress?.Invoke(50, "Removed");
 

@@ -32,8 +32,8 @@ namespace CalneNia
             GlobalVariables.g_fnShowProgress?.Invoke(0, "Preparing Pelvatra Forecaster SQL database ({0})...", "Pelvatra Forecaster");
 
             if (!AOF_DAL.AOF_COPIA.CheckDatabase()) throw new MyUserException("Failed to prepare {0} database", "Pelvatra Forecaster");
-            // The GSO database is needed only on a Primary, because only the Primary registers the
-            // engine below.
+            // The GSO database is needed only for a StandaloneAOFService, because only it registers
+            // the engine below.
             if (GlobalVariables.g_eAOFServiceType == AOFCommon.AOFServiceType.StandaloneAOFService && !PelvatraGSO_DAL.PelvatraGSO_COPIA.CheckDatabase()) throw new MyUserException("Failed to prepare {0} database", "Pelvatra Forecaster");
             
             try

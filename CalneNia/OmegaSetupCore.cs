@@ -44,7 +44,7 @@ namespace CalneNia
                     if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.StandaloneAAMService ||
                         GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.AAMService)
                     {
-                        // The database is touched only in maintenance and application modes, and
+                        // The database is touched only for StandaloneAAMService and AAMService, and
                         // only when the server settings can be read from the component's registry
                         // key under its install path.
                         if (PelvatraSetupCommon.OmegaSetupHelper.GetSqlSettings(@"Software\Pelvatra\PELVATRA_ALERT_MECHANISM",
