@@ -55,7 +55,7 @@ namespace CalneNia
         public static bool g_bAAMInstalled = false;
         public static bool g_bAOFInstalled = false;
         public static bool g_bNGINXInstalled = false;
-        public static bool g_bUseNGIX = true;
+        public static bool g_bUseNGINX = true;
         public static string g_OmegaVersion = null;
         public static string g_AAMVersion = null;
         public static string g_AOFVersion = null;

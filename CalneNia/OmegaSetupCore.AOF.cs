@@ -382,8 +382,8 @@ namespace CalneNia
                 // An upgrade leaves the existing share and its permissions as they are.
                 if (!GlobalVariables.g_bAOFInstalled)
                 {
-                    GetDomainUsersShareACE(out List<string> dacl, out List<string> sacl);
-                    Utilities.PrepareShareFolder(GlobalVariables.g_AOFInstallPath, GetAOFShare(), "Pelvatra Forecaster share", dacl.ToArray(), sacl.ToArray() );
+                    GetDomainUsersShareACE(out List<string> readAccounts, out List<string> fullAccounts);
+                    Utilities.PrepareShareFolder(GlobalVariables.g_AOFInstallPath, GetAOFShare(), "Pelvatra Forecaster share", readAccounts.ToArray(), fullAccounts.ToArray() );
                 }
                 #endregion
 

@@ -470,7 +470,7 @@ namespace CalneNia
                 // Determine Engine Type
                 //
                 g = config.AppSettings.Settings["type"]?.Value.ToUpper();
-                SQLDbCfgInfo sql_Bed = new SQLDbCfgInfo();
+                SQLDbCfgInfo sqlSettings = new SQLDbCfgInfo();
                 if (string.IsNullOrEmpty(g))
                 {
                     //
@@ -480,11 +480,11 @@ namespace CalneNia
                     // When there is no type setting, g_SqlDatabase is not assigned, unlike in the
                     // MOTHER and default cases below. Only g_Omega_Database gets the database
                     // name.
-                    Link.GetOmegaSqlSettings(false, ref sql_Bed, false, installPath);
-                    GlobalVariables.g_SqlServer = sql_Bed.SqlServer;
-                    GlobalVariables.g_Omega_Database = sql_Bed.SqlDatabase;
-                    GlobalVariables.g_SqlLogon = sql_Bed.SqlLogon;
-                    GlobalVariables.g_SqlPassword = sql_Bed.SqlPassword;
+                    Link.GetOmegaSqlSettings(false, ref sqlSettings, false, installPath);
+                    GlobalVariables.g_SqlServer = sqlSettings.SqlServer;
+                    GlobalVariables.g_Omega_Database = sqlSettings.SqlDatabase;
+                    GlobalVariables.g_SqlLogon = sqlSettings.SqlLogon;
+                    GlobalVariables.g_SqlPassword = sqlSettings.SqlPassword;
                 }
                 else
                 {
@@ -495,11 +495,11 @@ namespace CalneNia
                             //
                             // Get SQL link
                             //
-                            Link.GetOmegaSqlSettings(false, ref sql_Bed, false, installPath);
-                            GlobalVariables.g_SqlServer = sql_Bed.SqlServer;
-                            GlobalVariables.g_SqlDatabase = GlobalVariables.g_Omega_Database = sql_Bed.SqlDatabase;
-                            GlobalVariables.g_SqlLogon = sql_Bed.SqlLogon;
-                            GlobalVariables.g_SqlPassword = sql_Bed.SqlPassword;
+                            Link.GetOmegaSqlSettings(false, ref sqlSettings, false, installPath);
+                            GlobalVariables.g_SqlServer = sqlSettings.SqlServer;
+                            GlobalVariables.g_SqlDatabase = GlobalVariables.g_Omega_Database = sqlSettings.SqlDatabase;
+                            GlobalVariables.g_SqlLogon = sqlSettings.SqlLogon;
+                            GlobalVariables.g_SqlPassword = sqlSettings.SqlPassword;
                             break;
                         case "SECONDARY":
                             type = EngineType.Secondary;
@@ -510,11 +510,11 @@ namespace CalneNia
                             //
                             // Get SQL link
                             //
-                            Link.GetOmegaSqlSettings(true, ref sql_Bed, false, installPath);
-                            GlobalVariables.g_SqlServer = sql_Bed.SqlServer;
-                            GlobalVariables.g_SqlDatabase = GlobalVariables.g_Omega_Database = sql_Bed.SqlDatabase;
-                            GlobalVariables.g_SqlLogon = sql_Bed.SqlLogon;
-                            GlobalVariables.g_SqlPassword = sql_Bed.SqlPassword;
+                            Link.GetOmegaSqlSettings(true, ref sqlSettings, false, installPath);
+                            GlobalVariables.g_SqlServer = sqlSettings.SqlServer;
+                            GlobalVariables.g_SqlDatabase = GlobalVariables.g_Omega_Database = sqlSettings.SqlDatabase;
+                            GlobalVariables.g_SqlLogon = sqlSettings.SqlLogon;
+                            GlobalVariables.g_SqlPassword = sqlSettings.SqlPassword;
                             break;
                         // An engine whose service was found as Secondary or Mother but whose
                         // config says AGENT is re-typed as Agent here, and its SQL settings are
@@ -528,11 +528,11 @@ namespace CalneNia
                             //
                             // Get SQL link
                             //
-                            Link.GetOmegaSqlSettings(false, ref sql_Bed, false, installPath);
-                            GlobalVariables.g_SqlServer = sql_Bed.SqlServer;
-                            GlobalVariables.g_SqlDatabase = GlobalVariables.g_Omega_Database = sql_Bed.SqlDatabase;
-                            GlobalVariables.g_SqlLogon = sql_Bed.SqlLogon;
-                            GlobalVariables.g_SqlPassword = sql_Bed.SqlPassword;
+                            Link.GetOmegaSqlSettings(false, ref sqlSettings, false, installPath);
+                            GlobalVariables.g_SqlServer = sqlSettings.SqlServer;
+                            GlobalVariables.g_SqlDatabase = GlobalVariables.g_Omega_Database = sqlSettings.SqlDatabase;
+                            GlobalVariables.g_SqlLogon = sqlSettings.SqlLogon;
+                            GlobalVariables.g_SqlPassword = sqlSettings.SqlPassword;
                             break;
                     }
                 }

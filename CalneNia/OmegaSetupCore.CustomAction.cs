@@ -127,7 +127,7 @@ namespace CalneNia
             // The model store configuration is disabled before any data layer is initialized, so
             // the contexts are built from the connection string given here.
             DbConfigurationUsingModelStore.bDisabled = true;
-            string connstring;
+            string sJson;
             bool bret;
             // Each setting comes from the AAM-specific database config when one exists, otherwise
             // from the global SQL settings. The two sources are never mixed field by field.
@@ -145,31 +145,31 @@ namespace CalneNia
                 // Any unknown SQL type is treated as SQL Server.
                 default:
                 case MySQLType.MsSQLServer:
-                    connstring = AAM_COPIA.GetSqlServerJson(my_db_server,
+                    sJson = AAM_COPIA.GetSqlServerJson(my_db_server,
                                        my_db_name,
                                        my_db_logon_option,
                                        my_db_logon,
                                        my_db_pwd,
                                        my_trust_server_certificate,
                                        my_bEncrypt);
-                    bret = AAM_COPIA.Initialize(AAM_DBType.MsSQLServer, connstring, GlobalVariables.g_ConnectionStringExtra);
-                    PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.MsSQLServer, connstring, GlobalVariables.g_ConnectionStringExtra);
-                    CAL_COPIA.Initialize(CAL_DBType.MsSQLServer, connstring, GlobalVariables.g_ConnectionStringExtra);
-                    PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.MsSQLServer, connstring, GlobalVariables.g_ConnectionStringExtra);
+                    bret = AAM_COPIA.Initialize(AAM_DBType.MsSQLServer, sJson, GlobalVariables.g_ConnectionStringExtra);
+                    PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.MsSQLServer, sJson, GlobalVariables.g_ConnectionStringExtra);
+                    CAL_COPIA.Initialize(CAL_DBType.MsSQLServer, sJson, GlobalVariables.g_ConnectionStringExtra);
+                    PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.MsSQLServer, sJson, GlobalVariables.g_ConnectionStringExtra);
                     break;
                 case MySQLType.SqlServerCompact:
-                    connstring = AAM_COPIA.GetSqlServerCompactJson(my_db_name);
-                    bret = AAM_COPIA.Initialize(AAM_DBType.MS_SQLCE, connstring, GlobalVariables.g_ConnectionStringExtra);
-                    PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.MS_SQLCE, connstring, GlobalVariables.g_ConnectionStringExtra);
-                    CAL_COPIA.Initialize(CAL_DBType.MS_SQLCE, connstring, GlobalVariables.g_ConnectionStringExtra);
-                    PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.MS_SQLCE, connstring, GlobalVariables.g_ConnectionStringExtra);
+                    sJson = AAM_COPIA.GetSqlServerCompactJson(my_db_name);
+                    bret = AAM_COPIA.Initialize(AAM_DBType.MS_SQLCE, sJson, GlobalVariables.g_ConnectionStringExtra);
+                    PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.MS_SQLCE, sJson, GlobalVariables.g_ConnectionStringExtra);
+                    CAL_COPIA.Initialize(CAL_DBType.MS_SQLCE, sJson, GlobalVariables.g_ConnectionStringExtra);
+                    PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.MS_SQLCE, sJson, GlobalVariables.g_ConnectionStringExtra);
                     break;
                 case MySQLType.SQLITE:
-                    connstring = AAM_COPIA.GetSqliteJson(my_db_name);
-                    bret = AAM_COPIA.Initialize(AAM_DBType.SQLite, connstring, GlobalVariables.g_ConnectionStringExtra);
-                    PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.SQLite, connstring, GlobalVariables.g_ConnectionStringExtra);
-                    CAL_COPIA.Initialize(CAL_DBType.SQLite, connstring, GlobalVariables.g_ConnectionStringExtra);
-                    PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SQLite, connstring, GlobalVariables.g_ConnectionStringExtra);
+                    sJson = AAM_COPIA.GetSqliteJson(my_db_name);
+                    bret = AAM_COPIA.Initialize(AAM_DBType.SQLite, sJson, GlobalVariables.g_ConnectionStringExtra);
+                    PelvatraAtlas_COPIA.Initialize(PelvatraAtlas_DBType.SQLite, sJson, GlobalVariables.g_ConnectionStringExtra);
+                    CAL_COPIA.Initialize(CAL_DBType.SQLite, sJson, GlobalVariables.g_ConnectionStringExtra);
+                    PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SQLite, sJson, GlobalVariables.g_ConnectionStringExtra);
                     break;
             }
             // Only the AAM initialization result decides success. The other three layers are
@@ -362,9 +362,9 @@ namespace CalneNia
                 // keep the existing share.
                 if (false == GlobalVariables.g_bAAMInstalled) {
                     //Installing product
-                    List<string> usernames, userdomains;
-                    GetDomainUsersShareACE(out usernames, out userdomains);
-                    PelvatraCommon.Utilities.PrepareShareFolder(GlobalVariables.g_AAMInstallPath, GetAAMShare(), "Pelvatra Alert Mechanism share", usernames.ToArray(), userdomains.ToArray());
+                    List<string> readAccounts, fullAccounts;
+                    GetDomainUsersShareACE(out readAccounts, out fullAccounts);
+                    PelvatraCommon.Utilities.PrepareShareFolder(GlobalVariables.g_AAMInstallPath, GetAAMShare(), "Pelvatra Alert Mechanism share", readAccounts.ToArray(), fullAccounts.ToArray());
                 }
 
                 // The model store files are cleared right before the copy, so a stale model cannot

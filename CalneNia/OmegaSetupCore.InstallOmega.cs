@@ -31,7 +31,7 @@ namespace CalneNia
                 // SLA text, chosen by license type.
                 List<string> OmegaToCopyFiles = OmegaSetupHelper.GetCommonFiles(sInputPath, "OMEGA");
 
-                // Need special treatment for un-encrypted mysql databases
+                // Need special treatment for un-encrypted SQLite databases
                 UpdateSqliteCommonFiles(OmegaToCopyFiles);
 
                 if (GlobalVariables.g_bLiteLicense)
@@ -164,7 +164,7 @@ namespace CalneNia
                             // The cluster name is taken from the first engine row only when the
                             // input config lacks one. If the table is empty or its cluster is
                             // empty, the name stays unset.
-                            if ((int)GlobalVariables.g_eOmegaServiceType == (int)EngineType.Primary || GlobalVariables.g_eOmegaServiceType == EngineType.Secondary)
+                            if (GlobalVariables.g_eOmegaServiceType == EngineType.Primary || GlobalVariables.g_eOmegaServiceType == EngineType.Secondary)
                             {
                                 // Make sure that the input SetupCfg.xml got the cluster set (for input .zip file cluster wont be set)
                                 PelvatraGSO_DATA.Models.OmegaMotorTable eOmega = PelvatraGSO_DAL.PelvatraGSO_COPIA.Query<PelvatraGSO_DATA.Models.OmegaMotorTable>().FirstOrDefault();
@@ -305,14 +305,14 @@ namespace CalneNia
                 // keeps the existing share.
                 if (!GlobalVariables.g_bOmegaInstalled)
                 {
-                    GetDomainUsersShareACE(out List<string> shareUserlist, out List<string> shareAccesslist);
+                    GetDomainUsersShareACE(out List<string> readAccounts, out List<string> fullAccounts);
 
                     PelvatraCommon.Utilities.PrepareShareFolder(
                         GlobalVariables.g_OmegaInstallPath,
                         GetOmegaShare(),
                         "Pelvatra Omega share",
-                        shareUserlist.ToArray(),
-                        shareAccesslist.ToArray());
+                        readAccounts.ToArray(),
+                        fullAccounts.ToArray());
                 }
 
                 // Make sure not to hold it by any other process after Pelvatra Omega Service is stopped

@@ -214,7 +214,7 @@ namespace CalneNia
         /// </summary>
         private static void InitializeCOPIA()
         {
-            string sConnectionString;
+            string sJson;
             bool bConnected;
 
             // This flag is set before any Initialize call below.
@@ -241,41 +241,41 @@ namespace CalneNia
                 case MySQLType.MsSQLServer:
                 // Any unrecognised type is treated as SQL Server.
                 default:
-                    sConnectionString = PelvatraOmega_COPIA.GetSqlServerJson(GlobalVariables.g_SqlServer, GlobalVariables.GetOmegaDatabase(), sAAM_SQLMILogonOption, GlobalVariables.g_SqlLogon,
+                    sJson = PelvatraOmega_COPIA.GetSqlServerJson(GlobalVariables.g_SqlServer, GlobalVariables.GetOmegaDatabase(), sAAM_SQLMILogonOption, GlobalVariables.g_SqlLogon,
                         GlobalVariables.g_SqlPassword, GlobalVariables.g_TrustServerCertificate, GlobalVariables.g_Encrypt, null);
-                    bConnected = PelvatraOmega_COPIA.Initialize(PelvatraOmega_DAL.PelvatraOmega_DBType.SqlServer, sConnectionString, GlobalVariables.g_ConnectionStringExtra,
+                    bConnected = PelvatraOmega_COPIA.Initialize(PelvatraOmega_DAL.PelvatraOmega_DBType.SqlServer, sJson, GlobalVariables.g_ConnectionStringExtra,
                         null);
 
                     // On SQL Server, SIEM shares the Omega connection string. On the file-based
                     // backends it gets its own database file.
-                    PelvatraSIEM_COPIA.Initialize(PelvatraSIEM_DAL.PelvatraSIEM_DBType.SqlServer, sConnectionString, GlobalVariables.g_ConnectionStringExtra, null);
+                    PelvatraSIEM_COPIA.Initialize(PelvatraSIEM_DAL.PelvatraSIEM_DBType.SqlServer, sJson, GlobalVariables.g_ConnectionStringExtra, null);
 
                     // GSO is connected to the AAM database, using the AAM-specific or fallback
                     // settings resolved above.
-                    sConnectionString = AAM_COPIA.GetSqlServerJson(sAAM_SqlServer, sAAM_SqlDatabase, sAAM_SQLMILogonOption, sAAM_SqlLogon, sAAM_SqlPassword, bAAM_TrustServerCertificate, bAAM_Encrypt, null);
-                    PelvatraGSO_COPIA.Initialize(PelvatraGSO_DAL.PelvatraGSO_DBType.MsSQLServer, sConnectionString, GlobalVariables.g_ConnectionStringExtra, null);
+                    sJson = AAM_COPIA.GetSqlServerJson(sAAM_SqlServer, sAAM_SqlDatabase, sAAM_SQLMILogonOption, sAAM_SqlLogon, sAAM_SqlPassword, bAAM_TrustServerCertificate, bAAM_Encrypt, null);
+                    PelvatraGSO_COPIA.Initialize(PelvatraGSO_DAL.PelvatraGSO_DBType.MsSQLServer, sJson, GlobalVariables.g_ConnectionStringExtra, null);
                     break;
                 case MySQLType.SqlServerCompact:
                     // The file-based backends use only the database names; the server, logon and
                     // encryption settings are ignored.
-                    sConnectionString = PelvatraOmega_COPIA.GetSqlServerCompactJson(GlobalVariables.GetOmegaDatabase(), null);
-                    bConnected = PelvatraOmega_COPIA.Initialize(PelvatraOmega_DAL.PelvatraOmega_DBType.SqlServerCompact, sConnectionString, GlobalVariables.g_ConnectionStringExtra, null);
+                    sJson = PelvatraOmega_COPIA.GetSqlServerCompactJson(GlobalVariables.GetOmegaDatabase(), null);
+                    bConnected = PelvatraOmega_COPIA.Initialize(PelvatraOmega_DAL.PelvatraOmega_DBType.SqlServerCompact, sJson, GlobalVariables.g_ConnectionStringExtra, null);
 
-                    sConnectionString = PelvatraSIEM_COPIA.GetSqlServerCompactJson(GlobalVariables.GetSIEMDatabase(), null);
-                    PelvatraSIEM_COPIA.Initialize(PelvatraSIEM_DAL.PelvatraSIEM_DBType.SqlServerCompact, sConnectionString, GlobalVariables.g_ConnectionStringExtra, null);
+                    sJson = PelvatraSIEM_COPIA.GetSqlServerCompactJson(GlobalVariables.GetSIEMDatabase(), null);
+                    PelvatraSIEM_COPIA.Initialize(PelvatraSIEM_DAL.PelvatraSIEM_DBType.SqlServerCompact, sJson, GlobalVariables.g_ConnectionStringExtra, null);
 
-                    sConnectionString = AAM_COPIA.GetSqlServerCompactJson(sAAM_SqlDatabase, null);
-                    PelvatraGSO_COPIA.Initialize(PelvatraGSO_DAL.PelvatraGSO_DBType.MS_SQLCE, sConnectionString, GlobalVariables.g_ConnectionStringExtra, null);
+                    sJson = AAM_COPIA.GetSqlServerCompactJson(sAAM_SqlDatabase, null);
+                    PelvatraGSO_COPIA.Initialize(PelvatraGSO_DAL.PelvatraGSO_DBType.MS_SQLCE, sJson, GlobalVariables.g_ConnectionStringExtra, null);
                     break;
                 case MySQLType.SQLITE:
-                    sConnectionString = PelvatraOmega_COPIA.GetSqliteJson(GlobalVariables.GetOmegaDatabase(), null);
-                    bConnected = PelvatraOmega_COPIA.Initialize(PelvatraOmega_DAL.PelvatraOmega_DBType.Sqlite, sConnectionString, GlobalVariables.g_ConnectionStringExtra, null);
+                    sJson = PelvatraOmega_COPIA.GetSqliteJson(GlobalVariables.GetOmegaDatabase(), null);
+                    bConnected = PelvatraOmega_COPIA.Initialize(PelvatraOmega_DAL.PelvatraOmega_DBType.Sqlite, sJson, GlobalVariables.g_ConnectionStringExtra, null);
 
-                    sConnectionString = PelvatraSIEM_COPIA.GetSqlServerCompactJson(GlobalVariables.GetSIEMDatabase(), null);
-                    PelvatraSIEM_COPIA.Initialize(PelvatraSIEM_DAL.PelvatraSIEM_DBType.Sqlite, sConnectionString, GlobalVariables.g_ConnectionStringExtra, null);
+                    sJson = PelvatraSIEM_COPIA.GetSqliteJson(GlobalVariables.GetSIEMDatabase(), null);
+                    PelvatraSIEM_COPIA.Initialize(PelvatraSIEM_DAL.PelvatraSIEM_DBType.Sqlite, sJson, GlobalVariables.g_ConnectionStringExtra, null);
 
-                    sConnectionString = AAM_COPIA.GetSqliteJson(sAAM_SqlDatabase, null);
-                    PelvatraGSO_COPIA.Initialize(PelvatraGSO_DAL.PelvatraGSO_DBType.SQLite, sConnectionString, GlobalVariables.g_ConnectionStringExtra, null);
+                    sJson = AAM_COPIA.GetSqliteJson(sAAM_SqlDatabase, null);
+                    PelvatraGSO_COPIA.Initialize(PelvatraGSO_DAL.PelvatraGSO_DBType.SQLite, sJson, GlobalVariables.g_ConnectionStringExtra, null);
                     break;
             }
 

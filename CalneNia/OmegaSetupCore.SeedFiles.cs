@@ -62,11 +62,11 @@ namespace CalneNia
 			{
 				return System.IO.File.OpenText(jsonPath);
 			}
-			System.Reflection.Assembly _assembly = System.Reflection.Assembly.GetExecutingAssembly();
-			string jsonString = string.Format("CalneNia.JSON.{0}.{1}", section, json);
+			System.Reflection.Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
+			string resourceName = string.Format("CalneNia.JSON.{0}.{1}", section, json);
 			// If neither the file nor the resource exists, GetManifestResourceStream returns null
 			// and the StreamReader constructor throws ArgumentNullException.
-			return new System.IO.StreamReader(_assembly.GetManifestResourceStream(jsonString));
+			return new System.IO.StreamReader(assembly.GetManifestResourceStream(resourceName));
 		}
 
 		private static string[] GacDlls = new[]

@@ -98,7 +98,7 @@ namespace CalneNia
                             tz_bias = (int)TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow).TotalMinutes,
                             location = GlobalVariables.ComputerLocation,
                             dr_backup_engine = GlobalVariables.g_bDR,
-                            status = 1,
+                            status = (int)Constants.EngineStatus.PRIMARY_GENERATOR,
                             running = false,
                             active = false,
                             heartbeat = DateTime.UtcNow
@@ -1761,7 +1761,7 @@ namespace CalneNia
                         context.SaveChanges();
                     }
                     //Add in the current computer
-                    WindowServerTable myComputer = context.entitys.OfType<WindowServerTable>().Where(s => s.name == System.Environment.MachineName).FirstOrDefault() as WindowServerTable;
+                    WindowServerTable myComputer = context.entitys.OfType<WindowServerTable>().Where(s => s.name == System.Environment.MachineName).FirstOrDefault();
                     // The computer is looked up by machine name among Windows server entities and
                     // added only when none is found. A rerun therefore does not add a second entry
                     // for this machine.

@@ -209,7 +209,7 @@ namespace CalneNia
         public static void UninstallOmega()
         {
             // Only filled as the ref output of ParseMotherAlias; its value is not read afterwards.
-            string motherInst = null;//dummy variable
+            string motherAlias = null;//dummy variable
             try
             {
                 string motherBaseUrl = null;
@@ -229,15 +229,15 @@ namespace CalneNia
                         //try removing entry from database
                         try
                         {
-                            string motherAlias;
+                            string mother;
                             var config = GlobalVariables.GetOmegaSvcMainConfiguration(GlobalVariables.g_OmegaInstallPath);
                             if (config == null)
                                 throw new MyUserException("Could not load {0}",
                                     GlobalVariables.g_OmegaInstallPath + @"\" + GlobalVariables.OmegaProcess + ".config");
-                            motherAlias = config.AppSettings.Settings["mother"]?.Value;
-                            if (string.IsNullOrEmpty(motherAlias))
+                            mother = config.AppSettings.Settings["mother"]?.Value;
+                            if (string.IsNullOrEmpty(mother))
                                 throw new MyUserException("Could not determine Mother Generator");
-                            motherAlias = Utilities.ParseMotherAlias(motherAlias, ref motherInst);
+                            mother = Utilities.ParseMotherAlias(mother, ref motherAlias);
                             var remote = config.AppSettings.Settings["remote"]?.Value?.ToLower();
                             // The HTTP API is used when the config says "webapi" or HTTP is forced
                             // globally; otherwise the SSL socket request below is used.
@@ -245,7 +245,7 @@ namespace CalneNia
                             {
                                 motherBaseUrl = config.AppSettings.Settings["mother_base_url"]?.Value;
                                 if (string.IsNullOrEmpty(motherBaseUrl))
-                                    motherBaseUrl = $"http://{motherAlias}:{GlobalVariables.HttpPort}";
+                                    motherBaseUrl = $"http://{mother}:{GlobalVariables.HttpPort}";
                                 try
                                 {
                                     // Daughters and Trusted Agents are deleted through different
@@ -318,11 +318,11 @@ namespace CalneNia
                                 // ssl_port gives 5001. A failed TryParse sets port to 0, so an
                                 // unparsable ssl_port with no valid port setting leaves 0.
                                 int port = GlobalVariables.SSLPort;
-                                var P = config.AppSettings.Settings["ssl_port"]?.Value;
-                                if (P == null || !int.TryParse(P, out port))
+                                var portSetting = config.AppSettings.Settings["ssl_port"]?.Value;
+                                if (portSetting == null || !int.TryParse(portSetting, out port))
                                 {
-                                    P = config.AppSettings.Settings["port"]?.Value;
-                                    if (P != null && int.TryParse(P, out port))
+                                    portSetting = config.AppSettings.Settings["port"]?.Value;
+                                    if (portSetting != null && int.TryParse(portSetting, out port))
                                         port++;
                                 }
 
@@ -339,7 +339,7 @@ namespace CalneNia
                                         });
                                     try
                                     {
-                                        myipport.ConnectSSL(motherAlias, port);
+                                        myipport.ConnectSSL(mother, port);
                                         myipport.SendReqData(SSLServerRequest.DELETE_ENGINE, postData);
                                         // Blocks until the SSL client signals completion; the
                                         // result is then read from status and data.
@@ -451,8 +451,8 @@ namespace CalneNia
 
                             // Local offload agents are removed only when no motor remains in the
                             // table, since other motors may still use them.
-                            var count = PelvatraGSO_COPIA.Query<OmegaMotorTable>().Any();
-                            if (!count)
+                            var anyMotorLeft = PelvatraGSO_COPIA.Query<OmegaMotorTable>().Any();
+                            if (!anyMotorLeft)
                             {
                                 // Only agents with remote false and whose scheduler is one of the
                                 // motors read above are uninstalled here.
@@ -490,12 +490,12 @@ namespace CalneNia
 
                     GlobalVariables.g_fnShowProgress?.Invoke(50, "Removing product system registry entries...");
 
-                    var rehKey = "PELVATRA_OMEGA";
+                    var productKey = "PELVATRA_OMEGA";
                     if (GlobalVariables.g_eOmegaServiceType == PelvatraOmegaCommon.EngineType.Secondary)
-                        rehKey += "@DAUGHTER";
+                        productKey += "@DAUGHTER";
                     // The product registry is cleared before the files are deleted; Secondary engines use
                     // the "@DAUGHTER" key so that a Primary on the same machine is left alone.
-                    OmegaSetupHelper.ConfigureProducts(GlobalVariables.g_OmegaInstallPath, rehKey, true, GlobalVariables.g_eOmegaServiceType == PelvatraOmegaCommon.EngineType.Offload);
+                    OmegaSetupHelper.ConfigureProducts(GlobalVariables.g_OmegaInstallPath, productKey, true, GlobalVariables.g_eOmegaServiceType == PelvatraOmegaCommon.EngineType.Offload);
                     GlobalVariables.g_fnShowProgress?.Invoke(50, "Removed");
 
                     GlobalVariables.g_fnShowProgress?.Invoke(80, "Deleting product files...");

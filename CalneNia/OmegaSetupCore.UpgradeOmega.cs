@@ -44,7 +44,7 @@ namespace CalneNia
                     // because the table is cleared before the insert.
                     AOF_DAL.AOF_COPIA.ClearObjectDB <AOF_DATA.Models.DataStoreTable>();
 
-                    AOF_DATA.Models.DataStoreTable dataStoreUknTable = new AOF_DATA.Models.DataStoreTable
+                    AOF_DATA.Models.DataStoreTable demoDataStore = new AOF_DATA.Models.DataStoreTable
                     {
                         uuid = Guid.NewGuid(),
                         name = "DS_DEMO",
@@ -55,34 +55,34 @@ namespace CalneNia
 
                     // The three custom intervals are children of the demo store through
                     // mother_uuid and are saved with it in the single Add call below.
-                    dataStoreUknTable.datastorecustomintervals = new List<AOF_DATA.Models.DataStoreCustomIntervalTable>();
-                    AOF_DATA.Models.DataStoreCustomIntervalTable dataStoreCustomIntervalUkn = new AOF_DATA.Models.DataStoreCustomIntervalTable
+                    demoDataStore.datastorecustomintervals = new List<AOF_DATA.Models.DataStoreCustomIntervalTable>();
+                    AOF_DATA.Models.DataStoreCustomIntervalTable customInterval = new AOF_DATA.Models.DataStoreCustomIntervalTable
                     {
                         uuid = Guid.NewGuid(),
-                        mother_uuid = dataStoreUknTable.uuid,
+                        mother_uuid = demoDataStore.uuid,
                         interval = 15,
                         interval_unit = 1
                     };
-                    dataStoreUknTable.datastorecustomintervals.Add(dataStoreCustomIntervalUkn);
-                    dataStoreCustomIntervalUkn = new AOF_DATA.Models.DataStoreCustomIntervalTable
+                    demoDataStore.datastorecustomintervals.Add(customInterval);
+                    customInterval = new AOF_DATA.Models.DataStoreCustomIntervalTable
                     {
                         uuid = Guid.NewGuid(),
-                        mother_uuid = dataStoreUknTable.uuid,
+                        mother_uuid = demoDataStore.uuid,
                         interval = 1,
                         interval_unit = 2
                     };
-                    dataStoreUknTable.datastorecustomintervals.Add(dataStoreCustomIntervalUkn);
-                    dataStoreCustomIntervalUkn = new AOF_DATA.Models.DataStoreCustomIntervalTable
+                    demoDataStore.datastorecustomintervals.Add(customInterval);
+                    customInterval = new AOF_DATA.Models.DataStoreCustomIntervalTable
                     {
                         uuid = Guid.NewGuid(),
-                        mother_uuid = dataStoreUknTable.uuid,
+                        mother_uuid = demoDataStore.uuid,
                         interval = 1,
                         interval_unit = 3
                     };
-                    dataStoreUknTable.datastorecustomintervals.Add(dataStoreCustomIntervalUkn);
+                    demoDataStore.datastorecustomintervals.Add(customInterval);
                     
 
-                    AOF_DAL.AOF_COPIA.Add<AOF_DATA.Models.DataStoreTable>(dataStoreUknTable);
+                    AOF_DAL.AOF_COPIA.Add<AOF_DATA.Models.DataStoreTable>(demoDataStore);
                     MainAppDomainLogWebApiMessage(OmegaErrLevel.level_info, string.Format("Successfully inserted sample DataStore '{0}'", "DS_DEMO"));
                 }
 
@@ -140,7 +140,6 @@ namespace CalneNia
                         // summer offset it is 120.
                         engine.tz_bias = (int)TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow).TotalMinutes;
                         engine.location = GlobalVariables.ComputerLocation;
-                        engine.status = (int)Constants.EngineStatus.PRIMARY_GENERATOR;
                         engine.dr_backup_engine = GlobalVariables.g_bDR;
                         engine.running = false;
                         engine.active = false;
@@ -190,9 +189,9 @@ namespace CalneNia
         /// service already being installed decides between upgrade and fresh install and also
         /// decides where the files go.
         /// </summary>
-        public static void InstallNGIX()
+        public static void InstallNGINX()
         {
-            string wiafolder; 
+            string othersFolder; 
             string inputFolder;
             string destFolder;
             List<string> commonFiles;
@@ -213,7 +212,7 @@ namespace CalneNia
                 if (GlobalVariables.g_eOmegaServiceType != EngineType.Primary) throw new MyUserException("Local machine is not an Pelvatra Omega Primary Generator");
 
                 inputFolder = GlobalVariables.InputPath;
-                wiafolder = inputFolder + "\\OTHERS";
+                othersFolder = inputFolder + "\\OTHERS";
 
                 commonFiles = OmegaSetupHelper.GetCommonFiles(inputFolder, "OTHERS");
 
@@ -257,7 +256,7 @@ namespace CalneNia
                     // An installed service is treated as the .NET proxy only when its wrapper
                     // "program" setting names the proxy executable exactly; any other value, or no
                     // value, selects NGINX, so the existing choice survives an upgrade.
-                    GlobalVariables.g_bUseNGIX = GlobalVariables.GetPelvatraServiceWrapperConfiguration(destFolder).AppSettings.Settings["program"]?.Value != "WIA\\PelvatraOmegaWIAProxy.exe";
+                    GlobalVariables.g_bUseNGINX = GlobalVariables.GetPelvatraServiceWrapperConfiguration(destFolder).AppSettings.Settings["program"]?.Value != "WIA\\PelvatraOmegaWIAProxy.exe";
                 }
 
 
@@ -278,11 +277,11 @@ namespace CalneNia
                 if (bNGINXInstalled)
                 {
                     string cfgFile;
-                    cfgFile = destFolder + (GlobalVariables.g_bUseNGIX ? "\\nginx-1.17.10\\conf\\nginx.conf" : "\\WIA\\appsettings.json");
+                    cfgFile = destFolder + (GlobalVariables.g_bUseNGINX ? "\\nginx-1.17.10\\conf\\nginx.conf" : "\\WIA\\appsettings.json");
                     
                     if (!System.IO.File.Exists(cfgFile))
                     {
-                        throw new ApplicationException(string.Format("Corrupted {0} installation. Missing configuration file: {1}", GlobalVariables.g_bUseNGIX ? "NGINX" : "WIA", cfgFile));
+                        throw new ApplicationException(string.Format("Corrupted {0} installation. Missing configuration file: {1}", GlobalVariables.g_bUseNGINX ? "NGINX" : "WIA", cfgFile));
                     }
 
                     // The live configuration is copied to a temp file before product files are
@@ -304,7 +303,7 @@ namespace CalneNia
                     Configuration cfg;
                     cfg = GlobalVariables.GetPelvatraServiceWrapperConfiguration(destFolder);
 
-                    if (GlobalVariables.g_bUseNGIX)
+                    if (GlobalVariables.g_bUseNGINX)
                     {
                         string value = "nginx-1.17.10\\nginx.exe";
                         var setting = cfg.AppSettings.Settings["program"];
@@ -342,7 +341,7 @@ namespace CalneNia
 
 
                 string zippedFileName;
-                zippedFileName = destFolder + "\\" + (GlobalVariables.g_bUseNGIX ? "nginx-1.17.10.zip" : "PelvatraOmegaWIAProxy_bin.zip");
+                zippedFileName = destFolder + "\\" + (GlobalVariables.g_bUseNGINX ? "nginx-1.17.10.zip" : "PelvatraOmegaWIAProxy_bin.zip");
                 
 
                 // Extraction runs after CopyProductFiles because the archive is one of the copied
@@ -363,17 +362,17 @@ namespace CalneNia
                 // On an upgrade the saved configuration replaces whatever the archive just
                 // extracted; on a fresh NGINX install the config is built from the template
                 // instead, with the machine FQDN and the install path filled in.
-                if (GlobalVariables.g_bUseNGIX)
+                if (GlobalVariables.g_bUseNGINX)
                 {
                     if (bNGINXInstalled)
                     {
-                        string uuu = destFolder + "\\nginx-1.17.10\\conf\\nginx.conf";
-                        System.IO.File.Copy(backupConfigurationFile, uuu, true);
+                        string nginxConfFile = destFolder + "\\nginx-1.17.10\\conf\\nginx.conf";
+                        System.IO.File.Copy(backupConfigurationFile, nginxConfFile, true);
                         System.IO.File.Delete(backupConfigurationFile);
                     }
                     else
                     {
-                        string cnf = System.IO.File.ReadAllText(wiafolder + "\\nginx.conf.tmpl");
+                        string cnf = System.IO.File.ReadAllText(othersFolder + "\\nginx.conf.tmpl");
                         cnf = cnf.Replace("###local_fqdn###", PelvatraCommon.Utilities.GetFQDN());
                         cnf = cnf.Replace("###omega_dir###", PelvatraSetupCommon.GlobalVariables.g_OmegaInstallPath);
                         System.IO.File.WriteAllText(destFolder + "\\nginx-1.17.10\\conf\\nginx.conf", cnf);
@@ -386,8 +385,8 @@ namespace CalneNia
 
                     if (bNGINXInstalled)
                     {
-                        string cnf = destFolder + "\\WIA\\appsettings.json";
-                        System.IO.File.Copy(backupConfigurationFile, cnf, true);
+                        string appSettingsFile = destFolder + "\\WIA\\appsettings.json";
+                        System.IO.File.Copy(backupConfigurationFile, appSettingsFile, true);
                         System.IO.File.Delete(backupConfigurationFile);
                     }
 
@@ -534,7 +533,7 @@ namespace CalneNia
         {
             try
             {
-                string montorAlias;
+                string motorAlias;
                 string motorMachine;
 
                 // If the "Machine" is not set (which means the motor is the local one), "Machine" will be set to "MotorName".
@@ -543,27 +542,27 @@ namespace CalneNia
                 if (String.IsNullOrEmpty(machine))
                 {
                     machine = motorName;
-                    montorAlias = string.Empty;
+                    motorAlias = string.Empty;
                     motorMachine = string.Empty;
                 }
                 else if (String.Compare(machine, motorName, true) == 0)
                 {
-                    montorAlias = string.Empty;
+                    motorAlias = string.Empty;
                     motorMachine = string.Empty;
                 }
                 else
                 {
-                    montorAlias = motorName;
+                    motorAlias = motorName;
                     motorMachine = motorName;
                 }
                 string serviceName;
                 string serviceDisplayName;
-                serviceName = PelvatraCommon.Utilities.GetServiceInternalString((GlobalVariables.g_eOmegaServiceType == EngineType.Secondary ? "PelvatraSecondaryGeneratorService" : "PelvatraOmegaService"), montorAlias);
-                serviceDisplayName = PelvatraCommon.Utilities.GetServiceDisplayString((GlobalVariables.g_eOmegaServiceType == EngineType.Secondary ? "Pelvatra Omega Secondary Generator" : "Pelvatra Omega"), montorAlias);
+                serviceName = PelvatraCommon.Utilities.GetServiceInternalString((GlobalVariables.g_eOmegaServiceType == EngineType.Secondary ? "PelvatraSecondaryGeneratorService" : "PelvatraOmegaService"), motorAlias);
+                serviceDisplayName = PelvatraCommon.Utilities.GetServiceDisplayString((GlobalVariables.g_eOmegaServiceType == EngineType.Secondary ? "Pelvatra Omega Secondary Generator" : "Pelvatra Omega"), motorAlias);
 
                 var inputFolder = GlobalVariables.InputPath;
 
-                //GMS1 - here we need to UNINSTALL the GMSServices before stop and start service
+                // here we need to UNINSTALL the GMSServices before stop and start service
                 GlobalVariables.g_fnShowProgress?.Invoke(1, "Uninstall Pelvatra Omega GMSA Executor services at " + machine);
                 //Remove GMSA services here
                 GMSAExecutorExtension.UninstallAllGMSAServices(motorMachine, machine);
@@ -643,12 +642,12 @@ namespace CalneNia
                 try { System.IO.File.Delete(System.IO.Path.Combine(machineShare, "package.patch")); } catch { }
                 OmegaSetupHelper.CopyProductFiles("OMEGA", machineShare, commonFiles, GlobalVariables.g_OmegaVersion);
 
-                List<string> AWS_files = new List<string>();
-                AWS_files.Add("PelvatraServiceWrapper.exe");
-                AWS_files.Add("PelvatraServiceWrapper.exe.config");
-                AWS_files.Add("nginx-1.17.10.zip");
-                AWS_files.Add("PelvatraOmegaWIAProxy_bin.zip");
-                foreach (string fileName in AWS_files)
+                List<string> alwaysCopyFiles = new List<string>();
+                alwaysCopyFiles.Add("PelvatraServiceWrapper.exe");
+                alwaysCopyFiles.Add("PelvatraServiceWrapper.exe.config");
+                alwaysCopyFiles.Add("nginx-1.17.10.zip");
+                alwaysCopyFiles.Add("PelvatraOmegaWIAProxy_bin.zip");
+                foreach (string fileName in alwaysCopyFiles)
                 {
                     // The wrapper and both proxy archives are shipped into the engine folder, so a
                     // later proxy install on that machine can use them.
@@ -659,12 +658,12 @@ namespace CalneNia
                 }
 
                 // needed to be removed as other version required it....
-                string _mic1 = System.IO.Path.Combine(machineShare, "Microsoft.Identity.Client.dll");
+                string identityClientDll = System.IO.Path.Combine(machineShare, "Microsoft.Identity.Client.dll");
                 
                     //if the dll exist remove it as a new one will be copied
-                    if (System.IO.File.Exists(_mic1))
+                    if (System.IO.File.Exists(identityClientDll))
                     {
-                        try { System.IO.File.Delete(_mic1); } catch { }
+                        try { System.IO.File.Delete(identityClientDll); } catch { }
                     }
                     //Extract the MsGraph 2 dll libraries 
                     ExtractMSGraphEmailDll(machineShare);

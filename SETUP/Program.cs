@@ -846,7 +846,7 @@ namespace SETUP
                                 result = 0;
                                 return result;
                             }
-                            OmegaSetupCore.InstallNGIX();
+                            OmegaSetupCore.InstallNGINX();
                             break;
                         case OperIndex.UNINSTALL:
                             OmegaSetupCore.UninstallNGINX();

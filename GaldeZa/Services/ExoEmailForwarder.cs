@@ -32,9 +32,9 @@ namespace GaldeZa.Services
             _domain = _defaultFromAddress.Split('@').Last(); // Extract domain from default address
             _fromDisplayName = configuration["ExoAuth:FromDisplayName"] ?? "SMTP Relay"; // Default if not configured
 
-            var options = new ClientSecretCredential(tenantId, clientId, clientSecret);
+            var credential = new ClientSecretCredential(tenantId, clientId, clientSecret);
 
-            _graphClient = new GraphServiceClient(options);
+            _graphClient = new GraphServiceClient(credential);
             _logger = logger;
         }
 
