@@ -25,11 +25,11 @@ namespace AldeZo
             // The counter goes up before the cancel check, so a cancelled test still uses a
             // number. The status callback returns true to ask for cancellation, and cancelling is
             // the only way this method throws.
-            var sName = string.Format("{0} - Test {1}: Access of SharePoint Online\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, sName, false) == true)
+            var updateString = string.Format("{0} - Test {1}: Access of SharePoint Online\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, updateString, false) == true)
                 throw new MyUserException("User Cancelled");
 
-            reason += sName;
+            reason += updateString;
 
 
             // Each missing input gives a SKIPPED line and false without opening a runspace. The
@@ -159,11 +159,11 @@ namespace AldeZo
         {
             // Same flow as the SharePoint test: number the test, offer cancellation, check inputs,
             // check the module, then connect and disconnect in one script.
-            var sName = string.Format("{0} - Test {1}: Access of Microsoft Teams\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, sName, false) == true)
+            var updateString = string.Format("{0} - Test {1}: Access of Microsoft Teams\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, updateString, false) == true)
                 throw new MyUserException("User Cancelled");
 
-            reason += sName;
+            reason += updateString;
 
 
             if (string.IsNullOrEmpty(applicationId))
@@ -272,10 +272,10 @@ namespace AldeZo
         /// </summary>
         /// <param name="reason"></param>
         /// <returns>true - success, false - error</returns>
-        public static bool TestOffice365(string machine, string applicationId,  string directoryId, string thumbprint, string organization, string spUrl, ref int iTestCount, ref string reason, out string SDK, out int SDKEnabled, UpdateTestConnectStatus fnUpdateTestConnectStatus)
+        public static bool TestOffice365(string machine, string applicationId,  string directoryId, string thumbprint, string organization, string spUrl, ref int iTestCount, ref string reason, out string SKU, out int SKUEnabled, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
-            // Only the Azure AD check fills the SDK out values.
-            var result1 = TestAzureAD(machine, applicationId, directoryId, thumbprint, organization, ref iTestCount, ref reason, out SDK, out SDKEnabled, fnUpdateTestConnectStatus);
+            // Only the Azure AD check fills the SKU out values.
+            var result1 = TestAzureAD(machine, applicationId, directoryId, thumbprint, organization, ref iTestCount, ref reason, out SKU, out SKUEnabled, fnUpdateTestConnectStatus);
 
             reason += Environment.NewLine + Environment.NewLine + Environment.NewLine;
 
@@ -302,8 +302,8 @@ namespace AldeZo
         /// <returns>true - success, false - error</returns>
         public static bool TestGeneric(string machine, Guid  objectUUID, string logon, string password, ref int iTestCount, ref string reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
-            var sName = string.Format("Generic");
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, sName, false) == true)
+            var updateString = "Generic";
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, updateString, false) == true)
                 throw new MyUserException("User Cancelled");
 
             reason += string.Format("{0} - Test {1}: Access of Generic Object\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
@@ -322,11 +322,11 @@ namespace AldeZo
         /// <returns>true - success, false - error</returns>
         public static bool TestEAP(string machine, ref int iTestCount, ref string reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
-            var sName = string.Format("{0} - Test {1}: Access of Enterprise Application Object\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, sName, false) == true)
+            var updateString = string.Format("{0} - Test {1}: Access of Enterprise Application Object\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, updateString, false) == true)
                 throw new MyUserException("User Cancelled");
 
-            reason += sName;
+            reason += updateString;
            
             reason += string.Format("{0} - *** NOT TESTED *** \r\n", DateTime.UtcNow.ToString("HH:mm:ss"));
 
@@ -339,11 +339,11 @@ namespace AldeZo
         /// </summary>
         public static bool TestExchangeNotConfigured(ref int iTestCount, ref string reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
-            var sName = string.Format("{0} - Test {1}: Access of Exchange Server\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, sName, false) == true)
+            var updateString = string.Format("{0} - Test {1}: Access of Exchange Server\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount);
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, updateString, false) == true)
                 throw new MyUserException("User Cancelled");
             
-            reason += sName;
+            reason += updateString;
             reason += string.Format("{0} - *** Not Configured ***\r\n", DateTime.UtcNow.ToString("HH:mm:ss"));
 
             reason += Environment.NewLine + Environment.NewLine + Environment.NewLine;
@@ -370,11 +370,11 @@ namespace AldeZo
             // The out parameter must be set before the method can return or throw cancellation.
             iVersion = null;
 
-            var sName = string.Format("{0} - Test {1}: Access of Exchange Server ({2})\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, sExchangeServer);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, sName, false) == true)
+            var updateString = string.Format("{0} - Test {1}: Access of Exchange Server ({2})\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, sExchangeServer);
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, updateString, false) == true)
                 throw new MyUserException("User Cancelled");
 
-            reason += sName;
+            reason += updateString;
 
             Runspace runspace = null;
             var bSessionCreated = false;
@@ -488,11 +488,11 @@ namespace AldeZo
         /// </summary>
         public static bool TestPSModuleInstalled(string module, ref int iTestCount, ref string reason, UpdateTestConnectStatus fnUpdateTestConnectStatus)
         {
-            var sName = string.Format("{0} - Test {1}: PowerShell Module '{2}'\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, module);
-            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, sName, false) == true)
+            var updateString = string.Format("{0} - Test {1}: PowerShell Module '{2}'\r\n", DateTime.UtcNow.ToString("HH:mm:ss"), ++iTestCount, module);
+            if (fnUpdateTestConnectStatus?.Invoke(WEBAPI_WO_Status.REQ_WO_IN_PROGRESS, updateString, false) == true)
                 throw new MyUserException("User Cancelled");
 
-            reason += sName;
+            reason += updateString;
 
             try
             {

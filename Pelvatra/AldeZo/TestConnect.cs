@@ -198,15 +198,15 @@ namespace AldeZo
             {
                 // OpenEventLog returns a null handle on failure and sets the last error, which is
                 // read straight away before another call can overwrite it.
-                IntPtr rslt = OpenEventLog(machine, "Security");
-                if (rslt == IntPtr.Zero)
+                IntPtr hEventLog = OpenEventLog(machine, "Security");
+                if (hEventLog == IntPtr.Zero)
                 {
                     int error = Marshal.GetLastWin32Error();
                     throw new MyUserException("Win32 Error Code: {0}", error);
                 }
                 // The handle is closed at once because only the ability to open the log is being
                 // tested.
-                CloseEventLog(rslt);
+                CloseEventLog(hEventLog);
                 reason += string.Format(@"{0} - [VALID]" + "\r\n", DateTime.UtcNow.ToString("HH:mm:ss"));
                 return true;
             }

@@ -54,7 +54,7 @@ namespace DalvoTia {
           }
           // The uuid comes from the record loaded before the update. The update filters by name,
           // so the uuid is not changed and the returned id stays valid.
-          ruleUuid = ((OmegaSDKRuleTableBase)dbRule).uuid;
+          ruleUuid = dbRule.uuid;
         } else {
           // insert
           var record = new OmegaRuleSSLCertTable {
@@ -195,7 +195,7 @@ namespace DalvoTia {
           }
           // The uuid is taken from the record loaded before the update. Updating by name leaves it
           // unchanged.
-          ruleUuid = ((OmegaSDKRuleTableBase)dbRule).uuid;
+          ruleUuid = dbRule.uuid;
         } else {
           // insert
           var record = new OmegaRuleDownTable {
@@ -340,7 +340,7 @@ namespace DalvoTia {
             throw new MyUserException("Failed to update rule definition");
           }
           // Read from the record loaded before the update, which keeps its uuid.
-          ruleUuid = ((OmegaSDKRuleTableBase)dbRule).uuid;
+          ruleUuid = dbRule.uuid;
         } else {
           // insert
           var record = new OmegaRuleServiceTable {
@@ -446,7 +446,7 @@ namespace DalvoTia {
             throw new MyUserException("Failed to update rule definition");
           }
           // The uuid comes from the pre-update record, and an update by name does not change it.
-          ruleUuid = ((OmegaSDKRuleTableBase)dbRule).uuid;
+          ruleUuid = dbRule.uuid;
         } else {
           // insert
           var record = new OmegaRuleProcTable {

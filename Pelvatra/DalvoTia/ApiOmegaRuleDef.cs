@@ -18,7 +18,7 @@ namespace DalvoTia
         private Guid SaveAS400TextRule(OmegaBaselineRuleAS400Text rule, bool insert, OmegaDbAuditUser auditUser)
         {
             OmegaBaselineRuleTable checkRule;
-            Guid rulesetUuid;
+            Guid ruleUuid;
             using (PelvatraOmega_DataContext db = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 try
@@ -84,7 +84,7 @@ namespace DalvoTia
 
                     // An update keeps the uuid of the record that already exists, so callers get
                     // the same id back every time they save.
-                    rulesetUuid = checkRule.uuid;
+                    ruleUuid = checkRule.uuid;
                 }
                 else
                 {
@@ -119,12 +119,12 @@ namespace DalvoTia
 
                     // The uuid is read only after Add has succeeded, so it reflects whatever value
                     // the add step gave the new entity.
-                    rulesetUuid = newRule.uuid;
+                    ruleUuid = newRule.uuid;
                 }
             }
             // The data context is disposed by the using block before this return, and also when
             // any of the exceptions above is thrown.
-            return rulesetUuid;
+            return ruleUuid;
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace DalvoTia
         private Guid SaveAS400MsgQRule(OmegaBaselineRuleAS400MsgQ rule, bool insert, OmegaDbAuditUser auditUser)
         {
             OmegaBaselineRuleTable checkRule;
-            Guid rulesetUuid;
+            Guid ruleUuid;
             using (PelvatraOmega_DataContext db = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 try
@@ -196,7 +196,7 @@ namespace DalvoTia
                     }
 
                     // The existing uuid is returned unchanged on update.
-                    rulesetUuid = checkRule.uuid;
+                    ruleUuid = checkRule.uuid;
                 }
                 else
                 {
@@ -231,10 +231,10 @@ namespace DalvoTia
                     }
 
                     // The uuid is read only after a successful Add.
-                    rulesetUuid = newRule.uuid;
+                    ruleUuid = newRule.uuid;
                 }
             }
-            return rulesetUuid;
+            return ruleUuid;
         }
 
         /// <summary>
@@ -244,7 +244,7 @@ namespace DalvoTia
         private Guid SaveWUSRule(OmegaBaselineRuleWUS rule, bool insert, OmegaDbAuditUser auditUser)
         {
             OmegaBaselineRuleTable checkRule;
-            Guid rulesetUuid;
+            Guid ruleUuid;
             using (PelvatraOmega_DataContext db = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 try
@@ -305,7 +305,7 @@ namespace DalvoTia
                     }
 
                     // The existing record's uuid is kept and returned.
-                    rulesetUuid = checkRule.uuid;
+                    ruleUuid = checkRule.uuid;
                 }
                 else
                 {
@@ -338,10 +338,10 @@ namespace DalvoTia
                     }
 
                     // The uuid is taken from the entity after Add succeeds.
-                    rulesetUuid = newRule.uuid;
+                    ruleUuid = newRule.uuid;
                 }
             }
-            return rulesetUuid;
+            return ruleUuid;
         }
 
         /// <summary>
@@ -351,7 +351,7 @@ namespace DalvoTia
         private Guid SaveConnectRule(OmegaBaselineRuleConnect rule, bool insert, OmegaDbAuditUser auditUser)
         {
             OmegaBaselineRuleTable checkRule;
-            Guid rulesetUuid;
+            Guid ruleUuid;
             using (PelvatraOmega_DataContext db = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 try
@@ -404,7 +404,7 @@ namespace DalvoTia
                     }
 
                     // On update, the caller gets back the uuid of the existing record.
-                    rulesetUuid = checkRule.uuid;
+                    ruleUuid = checkRule.uuid;
                 }
                 else
                 {
@@ -431,10 +431,10 @@ namespace DalvoTia
                     }
 
                     // The uuid is read after a successful Add.
-                    rulesetUuid = newRule.uuid;
+                    ruleUuid = newRule.uuid;
                 }
             }
-            return rulesetUuid;
+            return ruleUuid;
         }
 
         /// <summary>
@@ -444,7 +444,7 @@ namespace DalvoTia
         private Guid SaveFileRule(OmegaBaselineRuleFile rule, bool insert, OmegaDbAuditUser auditUser)
         {
             OmegaBaselineRuleTable checkRule;
-            Guid rulesetUuid;
+            Guid ruleUuid;
             using (PelvatraOmega_DataContext db = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 try
@@ -524,7 +524,7 @@ namespace DalvoTia
                     }
 
                     // The existing uuid is returned for updates.
-                    rulesetUuid = checkRule.uuid;
+                    ruleUuid = checkRule.uuid;
                 }
                 else
                 {
@@ -578,10 +578,10 @@ namespace DalvoTia
                     }
 
                     // The uuid is read after a successful Add.
-                    rulesetUuid = newRule.uuid;
+                    ruleUuid = newRule.uuid;
                 }
             }
-            return rulesetUuid;
+            return ruleUuid;
         }
 
         /// <summary>
@@ -591,7 +591,7 @@ namespace DalvoTia
         private Guid SaveCommandRule(OmegaBaselineRuleCommand rule, bool insert, OmegaDbAuditUser auditUser)
         {
             OmegaBaselineRuleTable checkRule;
-            Guid rulesetUuid;
+            Guid ruleUuid;
             using (PelvatraOmega_DataContext db = PelvatraOmega_COPIA.GetDbContext(GetDbAuditUser(auditUser)))
             {
                 try
@@ -661,7 +661,7 @@ namespace DalvoTia
                     }
 
                     // An update returns the uuid of the existing rule.
-                    rulesetUuid = checkRule.uuid;
+                    ruleUuid = checkRule.uuid;
                 }
                 else
                 {
@@ -704,10 +704,10 @@ namespace DalvoTia
                     }
 
                     // The uuid is read only after Add has succeeded.
-                    rulesetUuid = newRule.uuid;
+                    ruleUuid = newRule.uuid;
                 }
             }
-            return rulesetUuid;
+            return ruleUuid;
         }
     }
 }

@@ -105,31 +105,31 @@ namespace FenvaNix
                         var orgname = name;
                         // Three-state include flag. It is null when no explicit list is given.
                         // Otherwise it is true when the name appears in the list and false when it
-                        // does not. Both comparisons ignore case.
-                        bool? ignore = explictObjects == null ? (bool?)null : explictObjects.Any(m => String.Compare(m, name, true) == 0);
+                        // does not. Both comparisons include case.
+                        bool? include = explictObjects == null ? (bool?)null : explictObjects.Any(m => String.Compare(m, name, true) == 0);
                         bool implicitMatch = implicitObjects != null && implicitObjects.Any(m => String.Compare(m, name, true) == 0);
 
                         // An implicit match forces the rule to count as included, even when the
                         // explicit list does not name it. Such a rule is later skipped if it
                         // already exists.
                         if (implicitMatch)
-                            ignore = true;
+                            include = true;
 
                         // With an explicit list, any name it does not contain stops here. Example:
                         // explictObjects = ["A"] drops rule "B" as IGNORED.
-                        if (ignore == false)
+                        if (include == false)
                         {
                             bku.excluded++;
                             log.InfoFormat("IGNORED - {0}", name);
                             continue;
                         }
 
-                        // Uuid exclusion only applies when no include decision was made (ignore is
+                        // Uuid exclusion only applies when no include decision was made (include is
                         // null). It needs all three conditions: excludeUuids contains the source
                         // uuid, usedRuleNames is non-null, and the name is absent from
                         // usedRuleNames. A null excludeUuids makes the comparison false, so
                         // nothing is excluded.
-                        if (ignore != true && excludeUuids?.IndexOf(cache.uuid) >= 0 && usedRuleNames != null && !usedRuleNames.Any(m => String.Compare(m, orgname, true) == 0))
+                        if (include != true && excludeUuids?.IndexOf(cache.uuid) >= 0 && usedRuleNames != null && !usedRuleNames.Any(m => String.Compare(m, orgname, true) == 0))
                         {
                             bku.excluded++;
                             log.InfoFormat("EXCLUDED - {0}", name);
@@ -207,9 +207,7 @@ namespace FenvaNix
 
                                     // The cast cannot yield null here, because both branches above
                                     // guarantee the rule is of this type.
-                                    var imp_s1 = rule as OmegaSDKRuleIISWebsiteAvailabilityTable;
-
-                                    FillIISWebsiteAvailabilityRuleInfo(cache, imp_s1);
+                                    FillIISWebsiteAvailabilityRuleInfo(cache, rule as OmegaSDKRuleIISWebsiteAvailabilityTable);
 
                                 break;
                                 #endregion
@@ -235,9 +233,7 @@ namespace FenvaNix
 
                                     cache.FillRuleBaseInfo(rule, folderUuid);
 
-                                    var imp_s2 = rule as OmegaSDKRuleIISWebsiteResponseTimeTable;
-
-                                    FillIISWebsiteResponseTimeRuleInfo(cache, imp_s2);
+                                    FillIISWebsiteResponseTimeRuleInfo(cache, rule as OmegaSDKRuleIISWebsiteResponseTimeTable);
 
                                 break;
                                 #endregion
@@ -263,9 +259,7 @@ namespace FenvaNix
 
                                     cache.FillRuleBaseInfo(rule, folderUuid);
 
-                                    var imp_s3 = rule as OmegaSDKRuleIISWebsiteErrorCodeCheckTable;
-
-                                    FillIISWebsiteErrorCodeCheckRuleInfo(cache, imp_s3);
+                                    FillIISWebsiteErrorCodeCheckRuleInfo(cache, rule as OmegaSDKRuleIISWebsiteErrorCodeCheckTable);
 
                                     break;
                                 #endregion
@@ -291,9 +285,7 @@ namespace FenvaNix
 
                                     cache.FillRuleBaseInfo(rule, folderUuid);
 
-                                    var imp_s4 = rule as OmegaSDKRuleIISApplicationPoolAvailabilityTable;
-
-                                    FillIISApplicationPoolAvailabilityRuleInfo(cache, imp_s4);
+                                    FillIISApplicationPoolAvailabilityRuleInfo(cache, rule as OmegaSDKRuleIISApplicationPoolAvailabilityTable);
 
                                     break;
                                 #endregion
@@ -319,9 +311,7 @@ namespace FenvaNix
 
                                     cache.FillRuleBaseInfo(rule, folderUuid);
 
-                                    var imp_s5 = rule as OmegaSDKRuleIISWorkerProcessCPUUsageTable;
-
-                                    FillIISWorkerProcessCPUUsageRuleInfo(cache, imp_s5);
+                                    FillIISWorkerProcessCPUUsageRuleInfo(cache, rule as OmegaSDKRuleIISWorkerProcessCPUUsageTable);
 
                                     break;
                                 #endregion
@@ -347,9 +337,7 @@ namespace FenvaNix
 
                                     cache.FillRuleBaseInfo(rule, folderUuid);
 
-                                    var imp_s6 = rule as OmegaSDKRuleIISWorkerProcessCountTable;
-
-                                    FillIISWorkerProcessCountRuleInfo(cache, imp_s6);
+                                    FillIISWorkerProcessCountRuleInfo(cache, rule as OmegaSDKRuleIISWorkerProcessCountTable);
 
                                     break;
                                 #endregion
@@ -375,9 +363,7 @@ namespace FenvaNix
 
                                     cache.FillRuleBaseInfo(rule, folderUuid);
 
-                                    var imp_s7 = rule as OmegaSDKRuleIISWorkerProcessStatusTable;
-
-                                    FillIISWorkerProcessStatusRuleInfo(cache, imp_s7);
+                                    FillIISWorkerProcessStatusRuleInfo(cache, rule as OmegaSDKRuleIISWorkerProcessStatusTable);
                                     
                                     break;
                                 #endregion
@@ -403,9 +389,7 @@ namespace FenvaNix
 
                                     cache.FillRuleBaseInfo(rule, folderUuid);
 
-                                    var imp_s8 = rule as OmegaSDKRuleServerUptimeTable;
-
-                                    FillApacheServerUptimeRuleInfo(cache, imp_s8);
+                                    FillApacheServerUptimeRuleInfo(cache, rule as OmegaSDKRuleServerUptimeTable);
 
                                     break;
                                 #endregion
@@ -431,9 +415,7 @@ namespace FenvaNix
 
                                     cache.FillRuleBaseInfo(rule, folderUuid);
 
-                                    var imp_s9 = rule as OmegaSDKRuleIdleWorkersTable;
-
-                                    FillApacheIdleWorkersRuleInfo(cache, imp_s9);
+                                    FillApacheIdleWorkersRuleInfo(cache, rule as OmegaSDKRuleIdleWorkersTable);
 
                                     break;
                                 #endregion
@@ -459,9 +441,7 @@ namespace FenvaNix
 
                                     cache.FillRuleBaseInfo(rule, folderUuid);
 
-                                    var imp_s10 = rule as OmegaSDKRuleBusyWorkersTable;
-
-                                    FillApacheBusyWorkersRuleInfo(cache, imp_s10);
+                                    FillApacheBusyWorkersRuleInfo(cache, rule as OmegaSDKRuleBusyWorkersTable);
 
                                     break;
                                 #endregion
@@ -487,9 +467,7 @@ namespace FenvaNix
 
                                     cache.FillRuleBaseInfo(rule, folderUuid);
 
-                                    var imp_s11 = rule as OmegaSDKRuleTotalAccessTable;
-
-                                    FillApacheTotalAccessRuleInfo(cache, imp_s11);
+                                    FillApacheTotalAccessRuleInfo(cache, rule as OmegaSDKRuleTotalAccessTable);
 
                                     break;
                                 #endregion
@@ -515,9 +493,7 @@ namespace FenvaNix
 
                                     cache.FillRuleBaseInfo(rule, folderUuid);
 
-                                    var imp_s12 = rule as OmegaSDKRuleRequestPerSecondTable;
-
-                                    FillApacheRequestPerSecondRuleInfo(cache, imp_s12);
+                                    FillApacheRequestPerSecondRuleInfo(cache, rule as OmegaSDKRuleRequestPerSecondTable);
 
                                     break;
                                 #endregion
@@ -543,9 +519,7 @@ namespace FenvaNix
 
                                     cache.FillRuleBaseInfo(rule, folderUuid);
 
-                                    var imp_s13 = rule as OmegaSDKRuleBytesPerSecondTable;
-
-                                    FillApacheBytesPerSecondRuleInfo(cache, imp_s13);
+                                    FillApacheBytesPerSecondRuleInfo(cache, rule as OmegaSDKRuleBytesPerSecondTable);
 
                                     break;
                                 #endregion
@@ -573,9 +547,7 @@ namespace FenvaNix
 
                                     cache.FillRuleBaseInfo(rule, folderUuid);
 
-                                    var imp_s14 = rule as OmegaSDKRuleWebsiteAvailabilityTable;
-
-                                    FillWebsiteAvailabilityRuleInfo(cache, imp_s14);
+                                    FillWebsiteAvailabilityRuleInfo(cache, rule as OmegaSDKRuleWebsiteAvailabilityTable);
 
                                     break;
                                 #endregion
@@ -601,9 +573,7 @@ namespace FenvaNix
 
                                     cache.FillRuleBaseInfo(rule, folderUuid);
 
-                                    var imp_s15 = rule as OmegaSDKRuleWebsiteResponseTimeTable;
-
-                                    FillWebsiteResponseRuleInfo(cache, imp_s15);
+                                    FillWebsiteResponseRuleInfo(cache, rule as OmegaSDKRuleWebsiteResponseTimeTable);
 
                                     break;
                                 #endregion
@@ -629,9 +599,7 @@ namespace FenvaNix
 
                                     cache.FillRuleBaseInfo(rule, folderUuid);
 
-                                    var imp_s16 = rule as OmegaSDKRuleWebsiteReliabilityTable;
-
-                                    FillWebsiteReliabilityRuleInfo(cache, imp_s16);
+                                    FillWebsiteReliabilityRuleInfo(cache, rule as OmegaSDKRuleWebsiteReliabilityTable);
 
                                     break;
                                 #endregion
@@ -659,9 +627,7 @@ namespace FenvaNix
 
                                     cache.FillRuleBaseInfo(rule, folderUuid);
 
-                                    var imp_s17 = rule as OmegaSDKRuleEmailPerformanceTable;
-
-                                    FillEmailPerformanceRuleInfo(cache, imp_s17);
+                                    FillEmailPerformanceRuleInfo(cache, rule as OmegaSDKRuleEmailPerformanceTable);
 
                                     break;
                                 #endregion
@@ -687,9 +653,7 @@ namespace FenvaNix
 
                                     cache.FillRuleBaseInfo(rule, folderUuid);
 
-                                    var imp_s18 = rule as OmegaSDKRuleFTPSiteTable;
-
-                                    FillFTPSiteRuleInfo(cache, imp_s18);
+                                    FillFTPSiteRuleInfo(cache, rule as OmegaSDKRuleFTPSiteTable);
 
                                     break;
                                 #endregion

@@ -31,17 +31,17 @@ namespace AAM_DB_SQLITE.Common
             updateProgressMessage?.Invoke("Prepared SQL table: " + FullSqlTable);
 
             // Make sure the table exists
-            if (!CreateTable(out List<ColumnInfo> missingColumns, false, false))
+            if (!CreateTable(out List<ColumnInfo> columns, false, false))
                 return false;
 
             // Check column structure if the table exists
-            if (missingColumns == null)
+            if (columns == null)
                 return true;
             using AAM_DataContext context = new(connectionString, false);
-            // A null missingColumns list ends the check early, and the method returns true without
+            // A null columns list ends the check early, and the method returns true without
             // opening a context. Otherwise the result of the column check is returned. The context
             // is disposed when the method ends, because it is declared with using.
-            return CheckTableStructure(context, missingColumns);
+            return CheckTableStructure(context, columns);
             }
         }
     }

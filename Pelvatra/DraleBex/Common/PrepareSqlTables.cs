@@ -16,15 +16,15 @@ namespace DraleBex.Common
         {
             if (updateProgressMessage != null) updateProgressMessage($"Prepared SQL table: {FullSqlTable}");
 
-            if (CreateTable(out List<RalriTor.ColumnInfo> columnsReview, false, false))
+            if (CreateTable(out List<RalriTor.ColumnInfo> columns, false, false))
             {
                 // A null column list means nothing is compared and the table is taken as ready; a
                 // non-null list is checked against the data model.
-                if (columnsReview != null)
+                if (columns != null)
                 {
                     using (PelvatraOmegaforOracle_DataContext context = new PelvatraOmegaforOracle_DataContext(connectionString, false))
                     {
-                        return CheckTableStructure(context, columnsReview);
+                        return CheckTableStructure(context, columns);
                     }
                 }
                 else

@@ -11,7 +11,7 @@ namespace FenleRo.ADO
     public class PrepareEntityTable : PrepareSqlTables
     {
         public PrepareEntityTable(string connectionString)
-            : base(connectionString, null, "VALNEVO_CMDBX_ENTITY")
+            : base(connectionString, null, EntityTable.TableName)
         {
         }
 

@@ -29,7 +29,7 @@ namespace SelsaTec.Common
             // The context exists only to supply the model for the comparison and is disposed right
             // after it.
             using (var dataContext = new PelvatraOmegaforActiveDirectory_DataContext(connectionString, false))
-                return CheckTableStructure((DbContext)dataContext, colList);
+                return CheckTableStructure(dataContext, colList);
         }
     }
 }

@@ -23,16 +23,16 @@ namespace SolvaTia.Common
                 updateProgressMessage(String.Format("Prepared SQL table: {0}", this.FullSqlTable));
 
             // create the table if required
-            List<ColumnInfo> missingColumns;
-            // A null missingColumns list means no structure check is needed, so the method
+            List<ColumnInfo> columns;
+            // A null columns list means no structure check is needed, so the method
             // succeeds without opening a data context.
-            if (!CreateTable(out missingColumns, false, false))
+            if (!CreateTable(out columns, false, false))
                 return false;
 
             // schema verification
-            if (missingColumns != null)
+            if (columns != null)
                 using (var sqlContext = new PelvatraSIEM_DataContext(connectionString, false))
-                    return CheckTableStructure(sqlContext, missingColumns);
+                    return CheckTableStructure(sqlContext, columns);
             else
                 return true;
         }

@@ -28,8 +28,7 @@ namespace SydaLin.ADO
       {
          // The schema check compares against the data-model type with this name, so renaming that
          // type breaks the check.
-         Type type = typeof(RalriTor.OmegaSDKRulePSParamTable);
-         return type.Name;
+         return typeof(RalriTor.OmegaSDKRulePSParamTable).Name;
       }
 
       #endregion
@@ -38,11 +37,11 @@ namespace SydaLin.ADO
 
       protected override string[] GetCreationScript()
       {
-         List<string> addTables = new List<string>();
+         List<string> script = new List<string>();
 
          // TYPE is NOT NULL, so every parameter row needs a type; deleting a rule also deletes its
          // parameters.
-         addTables.Add(@"
+         script.Add(@"
 CREATE TABLE [VALNEVO_OMEGA_ARGENTCOMPLIANCEAUTOMATOR_RULE_PS_PARAM](
     [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
 	[MOTHER_UUID] [uniqueidentifier] NOT NULL,
@@ -56,11 +55,11 @@ CREATE TABLE [VALNEVO_OMEGA_ARGENTCOMPLIANCEAUTOMATOR_RULE_PS_PARAM](
 )
 ");
          // Must follow the table script; the index serves lookups and cascade deletes by rule.
-         addTables.Add(@"
+         script.Add(@"
 CREATE INDEX [MOTHER_UUID_BAA9E7B4-7094-4267-904B-9E6384F95D21] ON [VALNEVO_OMEGA_ARGENTCOMPLIANCEAUTOMATOR_RULE_PS_PARAM] ([MOTHER_UUID] ASC)
 ");
 
-         return addTables.ToArray();
+         return script.ToArray();
       }
 
       #endregion

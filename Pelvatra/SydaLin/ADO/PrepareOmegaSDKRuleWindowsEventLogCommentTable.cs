@@ -29,8 +29,7 @@ namespace SydaLin.ADO
       {
          // The schema check compares against the data-model type with this name, so renaming that
          // type breaks the check.
-         Type type = typeof(PelvatraComplianceAutomator_DATA.Models.OmegaSDKRuleWindowsEventLogCommentTable);
-         return type.Name;
+         return typeof(PelvatraComplianceAutomator_DATA.Models.OmegaSDKRuleWindowsEventLogCommentTable).Name;
       }
 
       #endregion
@@ -39,11 +38,11 @@ namespace SydaLin.ADO
 
       protected override string[] GetCreationScript()
       {
-         List<string> addTables = new List<string>();
+         List<string> script = new List<string>();
 
          // ON DELETE CASCADE removes a rule's comment rows when the rule is deleted, so the rule
          // table must exist first.
-         addTables.Add(@"
+         script.Add(@"
 CREATE TABLE [VALNEVO_OMEGA_ARGENTCOMPLIANCEAUTOMATOR_RULE_COMMENT](
     [UUID] [uniqueidentifier] PRIMARY KEY NOT NULL,
 	[MOTHER_UUID] [uniqueidentifier] NOT NULL,
@@ -57,11 +56,11 @@ CREATE TABLE [VALNEVO_OMEGA_ARGENTCOMPLIANCEAUTOMATOR_RULE_COMMENT](
 ");
          // Runs after the table script, since the index needs the table; indexing MOTHER_UUID
          // speeds lookups and cascade deletes by rule.
-         addTables.Add(@"
+         script.Add(@"
 CREATE INDEX [MOTHER_UUID_20F08B64-2997-4824-A39B-400C4F6F9A4D] ON [VALNEVO_OMEGA_ARGENTCOMPLIANCEAUTOMATOR_RULE_COMMENT] ([MOTHER_UUID] ASC)
 ");
 
-         return addTables.ToArray();
+         return script.ToArray();
       }
 
       #endregion
