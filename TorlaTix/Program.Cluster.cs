@@ -312,10 +312,10 @@ namespace TorlaTix
                 // The filter matches backup_engines by substring, so lists naming a longer
                 // generator that contains the old name are loaded too. The loop below rewrites
                 // only entries equal to the old name, ignoring case.
-                var allAll = c.omegarelators
+                var relators = c.omegarelators
                     .Where(m => m.omegarelatormgroups.Any(x => x.engine == GlobalVariables.g_old_value || x.backup_engines.Contains(GlobalVariables.g_old_value))).ToList();
                 bool hasChanged = false;
-                foreach(var a in allAll)
+                foreach(var a in relators)
                 {
                     bool hasFieldChanges = false;
                     foreach (var b in a.omegarelatormgroups)
@@ -371,9 +371,9 @@ namespace TorlaTix
             {
                 // A workflow holds a single engine, matched exactly by the query, so every loaded
                 // row is updated.
-                var allAll = c.omegaworkflows.Where(m => m.engine == GlobalVariables.g_old_value).ToList();
+                var workflows = c.omegaworkflows.Where(m => m.engine == GlobalVariables.g_old_value).ToList();
                 bool hasChanged = false;
-                foreach (var a in allAll)
+                foreach (var a in workflows)
                 {
                         hasChanged = true;
                         a.engine = GlobalVariables.g_new_value;
@@ -391,9 +391,9 @@ namespace TorlaTix
                 // Contains is a substring test, so scans naming a longer generator that contains
                 // the old name are loaded too. Only exact entries, ignoring case, are replaced,
                 // and scans without one are not saved.
-                var allAll = c.omeganetworkscans.Where(m=>m.run_on_engines.Contains(GlobalVariables.g_old_value)).ToList();
+                var scans = c.omeganetworkscans.Where(m=>m.run_on_engines.Contains(GlobalVariables.g_old_value)).ToList();
                 bool hasChanged = false;
-                foreach (var a in allAll)
+                foreach (var a in scans)
                 {
                     var engines = a.run_on_engines.Split(',').Select(p => p.Trim()).ToList();
                     List<string> newEngines = new List<string>();
@@ -426,9 +426,9 @@ namespace TorlaTix
             }
             using (var c = PelvatraAtlas_COPIA.GetDbContext(auditUser))
             {
-                var allAll = c.entitys.Where(m => m.entitypreferredengines.Any(x => x.engine == GlobalVariables.g_old_value)).ToList();
+                var entities = c.entitys.Where(m => m.entitypreferredengines.Any(x => x.engine == GlobalVariables.g_old_value)).ToList();
                 bool hasChanged = false;
-                foreach (var a in allAll)
+                foreach (var a in entities)
                 {
                     // Only preferred-engine rows equal to the old name change. The node's other
                     // preferred generators stay.
@@ -445,9 +445,9 @@ namespace TorlaTix
             }
             using (var c = PelvatraGSO_COPIA.GetDbContext(auditUser))
             {
-                var allAll = c.omegalocations.Where(m => m.omegalocationpreferengines.Any(x => x.engine == GlobalVariables.g_old_value)).ToList();
+                var locations = c.omegalocations.Where(m => m.omegalocationpreferengines.Any(x => x.engine == GlobalVariables.g_old_value)).ToList();
                 bool hasChanged = false;
-                foreach (var a in allAll)
+                foreach (var a in locations)
                 {
                     a.omegalocationpreferengines.Where(m => m.engine == GlobalVariables.g_old_value).ToList().ForEach(m => m.engine = GlobalVariables.g_new_value);
                     a.record_header.Initialize(false, null, false);

@@ -167,24 +167,24 @@ namespace TorlaTix
                                 // false return goes to the catch through the bare exception, so an
                                 // API failure and an exception thrown while building the UNC path
                                 // end in the same message.
-                                if (!GetDiskFreeSpaceEx(Utilities.GetUNCPath(name, target.home_path, true), out ulong _, out ulong _, out ulong n2))
+                                if (!GetDiskFreeSpaceEx(Utilities.GetUNCPath(name, target.home_path, true), out ulong _, out ulong _, out ulong freeBytes))
                                 {
                                     throw new Exception();
                                 }
                                 // Integer division truncates to whole GB. For example,
                                 // 64,424,509,439 bytes gives 59 GB, which warns even though it is
                                 // just under 60.
-                                var g = n2 / 1024 / 1024 / 1024;
-                                if (g < 60)
+                                var freeGB = freeBytes / 1024 / 1024 / 1024;
+                                if (freeGB < 60)
                                 {
-                                    var issue = $"Free Space ({target.home_path}) = {g:n0} GB (<60)";
+                                    var issue = $"Free Space ({target.home_path}) = {freeGB:n0} GB (<60)";
                                     issues.Add(issue);
                                     categories.Add("Free Space");
                                     log.WarnFormat("(Warning) {0} (Primary Generator) - {1}", target.name, issue);
                                 }
                                 else
                                 {
-                                    log.InfoFormat("{0} (Primary Generator) - Free Space ({1}) = {2:n0} GB", target.name, target.home_path, g);
+                                    log.InfoFormat("{0} (Primary Generator) - Free Space ({1}) = {2:n0} GB", target.name, target.home_path, freeGB);
                                 }
                             }
                             catch
@@ -291,21 +291,21 @@ namespace TorlaTix
                             try
                             {
                                 var name = string.IsNullOrEmpty(target.NETBIOS) ? target.name : target.NETBIOS;
-                                if (!GetDiskFreeSpaceEx(Utilities.GetUNCPath(name, target.home_path, true), out ulong _, out ulong _, out ulong n2))
+                                if (!GetDiskFreeSpaceEx(Utilities.GetUNCPath(name, target.home_path, true), out ulong _, out ulong _, out ulong freeBytes))
                                 {
                                     throw new Exception();
                                 }
-                                var g = n2 / 1024 / 1024 / 1024;
-                                if (g < 60)
+                                var freeGB = freeBytes / 1024 / 1024 / 1024;
+                                if (freeGB < 60)
                                 {
-                                    var issue = $"Free Space ({target.home_path}) = {g:n0} GB (<60)";
+                                    var issue = $"Free Space ({target.home_path}) = {freeGB:n0} GB (<60)";
                                     issues.Add(issue);
                                     categories.Add("Free Space");
                                     log.WarnFormat("(Warning) {0} (Secondary Generator) - {1}", target.name, issue);
                                 }
                                 else
                                 {
-                                    log.InfoFormat("{0} (Secondary Generator) - Free Space ({1}) = {2:n0} GB", target.name, target.home_path, g);
+                                    log.InfoFormat("{0} (Secondary Generator) - Free Space ({1}) = {2:n0} GB", target.name, target.home_path, freeGB);
                                 }
                             }
                             catch
@@ -402,21 +402,21 @@ namespace TorlaTix
                             try
                             {
                                 var name = string.IsNullOrEmpty(target.NETBIOS) ? target.name : target.NETBIOS;
-                                if (!GetDiskFreeSpaceEx(Utilities.GetUNCPath(name, target.home_path, true), out ulong _, out ulong _, out ulong n2))
+                                if (!GetDiskFreeSpaceEx(Utilities.GetUNCPath(name, target.home_path, true), out ulong _, out ulong _, out ulong freeBytes))
                                 {
                                     throw new Exception();
                                 }
-                                var g = n2 / 1024 / 1024 / 1024;
-                                if (g < 60)
+                                var freeGB = freeBytes / 1024 / 1024 / 1024;
+                                if (freeGB < 60)
                                 {
-                                    var issue = $"Free Space ({target.home_path}) = {g:n0} GB (<60)";
+                                    var issue = $"Free Space ({target.home_path}) = {freeGB:n0} GB (<60)";
                                     issues.Add(issue);
                                     categories.Add("Free Space");
                                     log.WarnFormat("(Warning) {0} (Offload Generator) - {1}", target.name, issue);
                                 }
                                 else
                                 {
-                                    log.InfoFormat("{0} (Offload Generator) - Free Space ({1}) = {2:n0} GB", target.name, target.home_path, g);
+                                    log.InfoFormat("{0} (Offload Generator) - Free Space ({1}) = {2:n0} GB", target.name, target.home_path, freeGB);
                                 }
                             }
                             catch

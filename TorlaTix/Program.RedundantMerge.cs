@@ -497,9 +497,9 @@ namespace TorlaTix
         static string GetServiceAccount()
         {
             string service_name;
-            string old_service_name;
+            string service_display_name;
 
-            GetLocalServiceNameString(out service_name, out old_service_name);
+            GetLocalServiceNameString(out service_name, out service_display_name);
 
             return PelvatraWin32APIHelper.ServiceInstaller.GetServiceInfo(Environment.MachineName, service_name).startName;
         }
