@@ -86,8 +86,8 @@ namespace CalneNia
                 catch {
                     //Squelch.
                 }
-                // The service was stopped above for StandaloneAAMService, so its binaries are not locked while
-                // they are overwritten.
+                // The service was stopped above for StandaloneAAMService, so its binaries are not
+                // locked while they are overwritten.
                 OmegaSetupHelper.CopyProductFiles("AAM", remotepath, commonFiles, GlobalVariables.g_AAMVersion);
 
                 // Delete conflicting dll (non-unmanaged)
@@ -202,9 +202,9 @@ namespace CalneNia
         }
 
         /// <summary>
-        /// Installs or upgrades the alert service on this machine. For StandaloneAAMService it also upgrades the
-        /// other pooled engines. Every failure is rethrown as a MyUserException naming the service
-        /// and machine.
+        /// Installs or upgrades the alert service on this machine. For StandaloneAAMService it also
+        /// upgrades the other pooled engines. Every failure is rethrown as a MyUserException naming
+        /// the service and machine.
         /// </summary>
         public static void InstallAAM() {
             try {
@@ -414,8 +414,7 @@ namespace CalneNia
 
                         // Maps the service type to its generator value: AAMService is "normal",
                         // StandaloneAAMService is "standalone", AlertSender is "mail", AlertListener
-                        // is "sms". Any other type writes
-                        // no generator key.
+                        // is "sms". Any other type writes no generator key.
                         string generator_value = string.Empty;
                         switch (GlobalVariables.g_eAAMServiceType) {
                             case AAMCommon.AAMServiceType.AAMService:
@@ -443,8 +442,9 @@ namespace CalneNia
 
                         config.Save();
                     }
-                    // AAMService and StandaloneAAMService also need PelvatraOmegaAAM.exe.config. AlertSender and AlertListener each
-                    // get their own service config, which holds only the alias.
+                    // AAMService and StandaloneAAMService also need PelvatraOmegaAAM.exe.config.
+                    // AlertSender and AlertListener each get their own service config, which holds
+                    // only the alias.
                     if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.AAMService || GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.StandaloneAAMService) {
 
                         //Save PelvatraOmegaAAM.exe.config
@@ -531,7 +531,8 @@ namespace CalneNia
                 if (GlobalVariables.g_operation == SetupOper.INSTALL) {
                     //Configure registry
                     bool bMpsDiscovery = true;
-                    // MPS discovery is enabled only for the queue service types, AlertSender and AlertListener.
+                    // MPS discovery is enabled only for the queue service types, AlertSender and
+                    // AlertListener.
                     if (GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.AAMService ||
                         GlobalVariables.g_eAAMServiceType == AAMCommon.AAMServiceType.StandaloneAAMService) {
                         bMpsDiscovery = false;

@@ -562,7 +562,7 @@ namespace CalneNia
 
                 var inputFolder = GlobalVariables.InputPath;
 
-                // here we need to UNINSTALL the GMSServices before stop and start service
+                // Here we need to UNINSTALL the GMSServices before stop and start service
                 GlobalVariables.g_fnShowProgress?.Invoke(1, "Uninstall Pelvatra Omega GMSA Executor services at " + machine);
                 //Remove GMSA services here
                 GMSAExecutorExtension.UninstallAllGMSAServices(motorMachine, machine);

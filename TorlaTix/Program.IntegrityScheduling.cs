@@ -366,7 +366,8 @@ namespace TorlaTix
                                 List<PSModule> psModules;
                                 // The vendor whose abbrev equals this prefix supplies the
                                 // prerequisite XML, and GetTestPSModules lists the PowerShell
-                                // modules that XML requires for that vendor. An unknown prefix has no XML and no modules.
+                                // modules that XML requires for that vendor. An unknown prefix has
+                                // no XML and so no modules.
                                 PelvatraPrerequisiteTest.Test.GetTestPSModules(VendorInfo.GetPrequisiteXml(list.Where(m => m.abbrev == rule.assembly_prefix).FirstOrDefault()?.name), out psModules);
                                 foreach (PSModule aModule in psModules)
                                 {

@@ -399,7 +399,8 @@ namespace TorlaTix
 
                         // If an earlier IP group already merged primaryNetbios away, the name it
                         // was merged into is used instead.
-                        while (mergedInto.ContainsKey(primaryNetbios)) primaryNetbios = mergedInto[primaryNetbios];
+                        while (mergedInto.ContainsKey(primaryNetbios))
+                            primaryNetbios = mergedInto[primaryNetbios];
 
                         List<EntityTable> list = dictNB[primaryNetbios];
 
@@ -411,7 +412,8 @@ namespace TorlaTix
 
                             // The name may already be gone if another shared IP merged it into a
                             // different primary; that primary is used instead.
-                            while (mergedInto.ContainsKey(otherNetbios)) otherNetbios = mergedInto[otherNetbios];
+                            while (mergedInto.ContainsKey(otherNetbios))
+                                otherNetbios = mergedInto[otherNetbios];
 
                             if (otherNetbios != primaryNetbios && dictNB.ContainsKey(otherNetbios))
                             {

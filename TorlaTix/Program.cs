@@ -84,8 +84,9 @@ namespace TorlaTix
                         try
                         {
                             // A failed read leaves name null, the row is then skipped entirely
-                            // and the delete step is not applied. The header check above guarantees the column exists, so
-                            // the else branch only guards that assumption.
+                            // and the delete step is not applied. The header check above
+                            // guarantees the column exists, so the else branch only guards that
+                            // assumption.
                             var s_name = headers.Where(m => string.Compare(m, "name", true) == 0).FirstOrDefault();
                             if (s_name != null)
                             {
@@ -658,8 +659,9 @@ namespace TorlaTix
                         }
                     }
 
-                    // Runs only after every row has been read. Unless a name could not be read, any entity whose name is not in
-                    // machines is deleted, whatever its kind and whether or not this run added it.
+                    // Runs only after every row has been read. Unless a name could not be read,
+                    // any entity whose name is not in machines is deleted, whatever its kind and
+                    // whether or not this run added it.
                     // A file with a header but no data rows leaves machines empty, so every entity
                     // is removed.
                     using (PelvatraAtlas_DataContext m_DbContext = PelvatraAtlas_DAL.PelvatraAtlas_COPIA.GetDbContext())

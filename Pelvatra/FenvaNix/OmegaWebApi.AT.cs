@@ -105,7 +105,7 @@ namespace FenvaNix
                         var orgname = name;
                         // Three-state include flag. It is null when no explicit list is given.
                         // Otherwise it is true when the name appears in the list and false when it
-                        // does not. Both comparisons include case.
+                        // does not. Both comparisons ignore case.
                         bool? include = explictObjects == null ? (bool?)null : explictObjects.Any(m => String.Compare(m, name, true) == 0);
                         bool implicitMatch = implicitObjects != null && implicitObjects.Any(m => String.Compare(m, name, true) == 0);
 
