@@ -591,9 +591,9 @@ namespace CalneNia
                     // never blocks uninstall.
                     if (OmegaSetupHelper.GetSqlSettings("Software\\Pelvatra\\PELVATRA_OMEGA_FORECASTER", GlobalVariables.g_AOFInstallPath))
                     {
-                        InitializeAOFCOPIA();
                         try
                         {
+                            InitializeAOFCOPIA();
                             using (PelvatraGSO_DATA.PelvatraGSO_DataContext gso = PelvatraGSO_DAL.PelvatraGSO_COPIA.GetDbContext(null))
                             {
                                 PelvatraGSO_DATA.Models.OmegaMotorTable motor = gso.omegamotors.Where(e => e.name == GlobalVariables.EngineName).FirstOrDefault();

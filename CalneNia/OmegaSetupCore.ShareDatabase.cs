@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Data;
+using System.Globalization;
 using System.Collections.Generic;
 using Microsoft.VisualBasic.Devices;
 using System.Reflection;
@@ -146,9 +147,9 @@ namespace CalneNia
 
             if (bResetData)
             {
-                // On reset, engines, event console entries, entities, alerts and macro programs
-                // are emptied before any reseeding.
-                PelvatraGSO_DAL.PelvatraGSO_COPIA.ClearObjectDB<OmegaMotorTable>();
+                // On reset, the other engines, event console entries, entities, alerts and macro
+                // programs are emptied before any reseeding. This engine's row stays.
+                PelvatraGSO_DAL.PelvatraGSO_COPIA.Delete<OmegaMotorTable>(e => e.name != GlobalVariables.EngineName);
                 AAM_DAL.AAM_COPIA.ClearObjectDB<EventConsoleTable>();
                 PelvatraAtlas_DAL.PelvatraAtlas_COPIA.ClearObjectDB<EntityTable>();
                 // All alert types live in the one alerts set and it is cleared only here. The
@@ -1856,16 +1857,14 @@ namespace CalneNia
                 {
                     // The result is "CITY,latitude,longitude", for example "PARIS,48.85,2.35".
                     // ToUpper needs g_Computer_City to be non-null once geolocation is marked
-                    // determined. string.Format renders the numbers with the current culture's
-                    // decimal separator.
-                    DefaultLocation = string.Format("{0},{1},{2}", GlobalVariables.g_Computer_City.ToUpper(), GlobalVariables.g_Computer_Latitude, GlobalVariables.g_Computer_Longitude);
+                    // determined. The numbers always take a dot as decimal separator.
+                    DefaultLocation = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", GlobalVariables.g_Computer_City.ToUpper(), GlobalVariables.g_Computer_Latitude, GlobalVariables.g_Computer_Longitude);
                 }
                 else
                 {
-                    // The fallback gives "NYC,40.706193,-74.00916" under a culture whose decimal
-                    // separator is a dot. This matches the fallback coordinates of the location
-                    // row above.
-                    DefaultLocation = string.Format("{0},{1},{2}", "NYC", 40.706193, -74.00916);
+                    // The fallback gives "NYC,40.706193,-74.00916". This matches the fallback
+                    // coordinates of the location row above.
+                    DefaultLocation = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", "NYC", 40.706193, -74.00916);
                 }
                 AAM_DAL.AAM_COPIA.Add(new ConfigTable() { uuid = Guid.NewGuid(), key_name = "DEFAULT_LOCATION", key_value = DefaultLocation, key_type = 2 });
 

@@ -44,10 +44,10 @@ namespace CalneNia
 				default:
 					{
 						string sJson = PelvatraOmega_COPIA.GetSqlServerJson(GlobalVariables.g_SqlServer, GlobalVariables.g_SqlDatabase, GlobalVariables.g_SMILogonOption.HasValue ? Utilities.GetEnumDescription<SQLMILogonOption>(GlobalVariables.g_SMILogonOption.Value) : null, GlobalVariables.g_SqlLogon, GlobalVariables.g_SqlPassword, GlobalVariables.g_TrustServerCertificate, GlobalVariables.g_Encrypt, null);
-						// Only the Omega library's result decides failure. The GSO and SIEM
-						// results are not checked.
+						// The Omega and GSO libraries' results decide failure. The SIEM result is
+						// not checked.
 						bool bInitialized = PelvatraOmega_COPIA.Initialize(PelvatraOmega_DBType.SqlServer, sJson, GlobalVariables.g_ConnectionStringExtra);
-						PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.MsSQLServer, sJson, GlobalVariables.g_ConnectionStringExtra);
+						bInitialized &= PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.MsSQLServer, sJson, GlobalVariables.g_ConnectionStringExtra);
 						PelvatraSIEM_COPIA.Initialize(PelvatraSIEM_DBType.SqlServer, sJson, GlobalVariables.g_ConnectionStringExtra);
 						if (!bInitialized)
 						{
@@ -60,7 +60,7 @@ namespace CalneNia
 					{
 						string sJson = PelvatraOmega_COPIA.GetSqlServerCompactJson(GlobalVariables.g_SqlDatabase, null);
 						bool bInitialized = PelvatraOmega_COPIA.Initialize(PelvatraOmega_DBType.SqlServerCompact, sJson, GlobalVariables.g_ConnectionStringExtra);
-						PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.MS_SQLCE, sJson, GlobalVariables.g_ConnectionStringExtra);
+						bInitialized &= PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.MS_SQLCE, sJson, GlobalVariables.g_ConnectionStringExtra);
 						PelvatraSIEM_COPIA.Initialize(PelvatraSIEM_DBType.SqlServerCompact, sJson, GlobalVariables.g_ConnectionStringExtra);
 						if (!bInitialized)
 						{
@@ -73,7 +73,7 @@ namespace CalneNia
 					{
 						string sJson = PelvatraOmega_COPIA.GetSqliteJson(GlobalVariables.g_SqlDatabase, null);
 						bool bInitialized = PelvatraOmega_COPIA.Initialize(PelvatraOmega_DBType.Sqlite, sJson, GlobalVariables.g_ConnectionStringExtra);
-						PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SQLite, sJson, GlobalVariables.g_ConnectionStringExtra);
+						bInitialized &= PelvatraGSO_COPIA.Initialize(PelvatraGSO_DBType.SQLite, sJson, GlobalVariables.g_ConnectionStringExtra);
 						PelvatraSIEM_COPIA.Initialize(PelvatraSIEM_DBType.Sqlite, sJson, GlobalVariables.g_ConnectionStringExtra);
 						if (!bInitialized)
 						{

@@ -50,11 +50,11 @@ namespace CalneNia
                         if (PelvatraSetupCommon.OmegaSetupHelper.GetSqlSettings(@"Software\Pelvatra\PELVATRA_ALERT_MECHANISM",
                             GlobalVariables.g_AAMInstallPath))//read server name and Catalog
                         {
-                            InitializeAAMCOPIA();
-                            // Failure to remove the engine record is swallowed, so the uninstall
-                            // continues with the registry and file steps.
+                            // Failure to reach the database or remove the engine record is
+                            // swallowed, so the uninstall continues with the registry and file steps.
                             try
                             {
+                                InitializeAAMCOPIA();
                                 using (var context = PelvatraGSO_COPIA.GetDbContext())
                                 {
                                     // Only the first engine whose name matches is removed; other

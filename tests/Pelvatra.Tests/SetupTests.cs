@@ -1,6 +1,7 @@
 using System;
 using System.Data.SQLite;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -22,9 +23,11 @@ namespace Pelvatra.Tests
     public class SetupTests : IDisposable
     {
         private readonly string folder = Directory.CreateTempSubdirectory("setup-").FullName;
+        private readonly CultureInfo culture = CultureInfo.CurrentCulture;
 
         public void Dispose()
         {
+            CultureInfo.CurrentCulture = culture;
             SQLiteConnection.ClearAllPools();
             Directory.Delete(folder, true);
         }
@@ -78,7 +81,10 @@ namespace Pelvatra.Tests
         [Fact]
         public void InstallDatabaseSteps_MakeAndSeedLiteDatabases()
         {
-            // The steps InstallOmega takes on a first Lite install of a Primary Generator.
+            // The steps InstallOmega takes on a first Lite install of a Primary Generator, with the
+            // rule processor service, on a machine whose decimal separator is a comma.
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            GlobalVariables.g_eAAMServiceType = AAMCommon.AAMServiceType.StandaloneAAMService;
             GlobalVariables.g_bLiteLicense = true;
             GlobalVariables.g_SqlType = MySQLType.SQLITE;
             GlobalVariables.g_operation = SetupOper.INSTALL;
@@ -93,6 +99,7 @@ namespace Pelvatra.Tests
             Call("InitializeCOPIA");
             Call("InitializeAAMCOPIA");
             Call("PrepareShareDatabase", true, false);
+            Assert.Equal(GlobalVariables.EngineName, PelvatraGSO_COPIA.Query<OmegaMotorTable>().Single().name);
             Call("InitializeAOFCOPIA");
             Call("PrepareAOFDatabase", true);
             Call("PrepareOmegaDatabase", true);
@@ -104,7 +111,7 @@ namespace Pelvatra.Tests
             Assert.Contains(PelvatraOmega_COPIA.Query<OmegaRelatorTable>(), m => m.name == "ENTERPRISE_APPLICATION_OBJECT_STATUS" && m.bundled);
             Assert.Equal(GlobalVariables.EngineName, PelvatraGSO_COPIA.Query<OmegaMotorTable>().Single().name);
             using (var aam = AAM_COPIA.GetDbContext())
-                Assert.Contains(aam.configs, m => m.key_name == "DEFAULT_LOCATION" && m.key_value.StartsWith("NYC,"));
+                Assert.Contains(aam.configs, m => m.key_name == "DEFAULT_LOCATION" && m.key_value == "NYC,40.706193,-74.00916");
             using (var aof = AOF_COPIA.GetDbContext())
                 Assert.Equal("DS_DEMO", aof.datastores.Single().name);
             foreach (string db in new[] { GlobalVariables.g_Omega_Database, GlobalVariables.g_SIEM_Database, GlobalVariables.g_AAM_Database, GlobalVariables.g_AOF_Database })
