@@ -51,7 +51,8 @@ namespace CalneNia
                             GlobalVariables.g_AAMInstallPath))//read server name and Catalog
                         {
                             // Failure to reach the database or remove the engine record is
-                            // swallowed, so the uninstall continues with the registry and file steps.
+                            // swallowed, so the uninstall continues with the registry and
+                            // file steps.
                             try
                             {
                                 InitializeAAMCOPIA();
